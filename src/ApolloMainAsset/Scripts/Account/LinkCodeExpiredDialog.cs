@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class LinkCodeExpiredDialog : LinkDialogBase
+{
+	[SerializeField]
+	private Text _okButtonText;
+
+	private void Awake()
+	{
+		_title.text = UILocalizationSettings.main.linkDeviceDialogTitle.GetLocalized();
+		_content.text = UILocalizationSettings.main.linkCodeExpiredDialogContent.GetLocalized();
+		_okButtonText.text = UILocalizationSettings.main.okButton.GetLocalized();
+	}
+}

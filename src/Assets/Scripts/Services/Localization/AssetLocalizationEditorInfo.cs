@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace SoltaVex.Services.Localization
+{
+    public class AssetLocalizationEditorInfo : ScriptableObject
+    {
+    }
+}

@@ -1,0 +1,36 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class AdditiveImage : Image
+{
+    [SerializeField]
+    private Color _additiveColor = new Color();
+    public Color additiveColor
+    {
+        get
+        {
+            return _additiveColor;
+        }
+        set
+        {
+            if (value == _additiveColor)
+            {
+                return;
+            }
+
+            _additiveColor = value;
+            SetMaterialDirty();
+        }
+    }
+
+    private Material _modifiedMaterial;
+
+    public override Material GetModifiedMaterial(Material baseMaterial)
+    {
+        _modifiedMaterial = Instantiate(base.GetModifiedMaterial(baseMaterial));
+
+        _modifiedMaterial.SetColor("_AdditiveColor", _additiveColor);
+
+        return _modifiedMaterial;
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace SoltaVex.RalleTo.Features.PlotPoints.Attributes
+{
+    public class ContextCharacterAttribute : PropertyAttribute
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ELRIRACurrencyEvent : ELRIRAMentorEvent
+{
+	public ELRIRACurrencyEvent()
+        : base("currency")
+    {
+    }
+}

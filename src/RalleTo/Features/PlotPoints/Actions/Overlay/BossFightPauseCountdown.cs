@@ -1,0 +1,20 @@
+using System.Collections;
+using SoltaVex.RalleTo.Features.PlotPoints.Attributes;
+
+namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay
+{
+	[PlotPointListedAction("Boss Fight/Pause Countdown")]
+	public class BossFightPauseCountdown : PlotPointAction
+	{
+
+		public override IEnumerator Perform(IPlotPointDelegate plotPoint)
+		{
+			FinaleBossFightDialog dialog = ScreenManager.instance.GetActiveDialog<FinaleBossFightDialog>();
+			if (dialog != null)
+			{
+				dialog.PauseCountdownTimer();
+			}
+			yield break;
+		}
+	}
+}

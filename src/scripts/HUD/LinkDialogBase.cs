@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class LinkDialogBase : DialogBase
+{
+	[SerializeField]
+	protected Text _title;
+	[SerializeField]
+	protected Text _content;
+}

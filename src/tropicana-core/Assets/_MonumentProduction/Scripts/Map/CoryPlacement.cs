@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class CoryPlacement : MonoBehaviour
+{
+    [SerializeField] private Transform _coryContainer;
+    
+    public Transform coryContainer
+    {
+        get { return _coryContainer; }
+    }
+}
