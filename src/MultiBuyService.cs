@@ -171,7 +171,7 @@ public class MultiBuyService : ServiceBase
 
             if (!cachedLevelUpPrices.TryGetValue(refLevel, out cost))
             {
-                cost = Math.Ceiling(business.GetLevelUpgradeCost(refLevel));
+                cost = Math.Ceiling(business.GetLevelUpgradeCost(refLevel, 0));
                 cachedLevelUpPrices.Add(refLevel, cost);
             }
 

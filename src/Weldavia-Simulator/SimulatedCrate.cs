@@ -14,7 +14,7 @@ public class SimulatedCrate {
         double cashReward = data.GenerateCashReward();
         if (cashReward > 0)
         {
-            UserData.current.AddCurrency(UserData.Currency.Cash, cashReward);
+            UserData.current.AddCurrency(UserData.Currency.Cash, cashReward, false);
         }
         
         List<CrateItemDataBase> rewards = data.GetCrateContents();
@@ -27,7 +27,7 @@ public class SimulatedCrate {
             if(crateContentType == CrateContentType.Character)
             {
                 //Sim: ignoring CrateService PlayRewardEffect stuff
-                reward.RewardPlayer(quantityToAdd);
+                reward.RewardPlayer(quantityToAdd, string.Empty, string.Empty);
                 Character character = UserData.current.GetCharacterFromCharacterData((reward as CharacterCrateItemData).characterData);
 
             } 
@@ -47,7 +47,7 @@ public class SimulatedCrate {
                 }
 
                 if (!string.IsNullOrEmpty(rewardName)){
-                    reward.RewardPlayer(quantityToAdd);
+                    reward.RewardPlayer(quantityToAdd, string.Empty, string.Empty);
                 }
             }
             else if (crateContentType == CrateContentType.Cash)
@@ -56,7 +56,7 @@ public class SimulatedCrate {
                 {
                     //Sim: ignoring CrateService PlayRewardEffect stuff                   
                     double pbal = UserData.current.cash;
-                    reward.RewardPlayer(quantityToAdd);
+                    reward.RewardPlayer(quantityToAdd, string.Empty, string.Empty);
                 }
                 
             }
@@ -64,7 +64,7 @@ public class SimulatedCrate {
             {
                 //Sim: ignoring CrateService PlayRewardEffect stuff
                 double pbal = UserData.current.liquors;
-                reward.RewardPlayer(quantityToAdd);
+                reward.RewardPlayer(quantityToAdd, string.Empty, string.Empty);
                 
                 
             }
@@ -72,7 +72,7 @@ public class SimulatedCrate {
             {
                 //Sim: ignoring CrateService PlayRewardEffect stuff
                 double pbal = UserData.current.hashCoins;                    
-                reward.RewardPlayer(quantityToAdd);
+                reward.RewardPlayer(quantityToAdd, string.Empty, string.Empty);
             }            
         }
 

@@ -19,7 +19,7 @@ namespace SoltaVex.Simulator
                 //Sim: ignoring anim stuff
                 if(goalData.rewardCharacter != null)
                 {
-                    UserData.current.AddCharacter(new Character(goalData.rewardCharacter));
+                    UserData.current.AddCharacter(new Character(goalData.rewardCharacter), true);
                 }
                 else if(goalData.rewardCrate != null)
                 {
@@ -30,22 +30,22 @@ namespace SoltaVex.Simulator
                 else if(goalData.rewardCard != null && goalData.rewardAmount != null)
                 {
                     //Sim: ignoring SoundManager & particle stuff
-                    UserData.current.cards.AddCards(goalData.rewardCard.cardType, (int)goalData.rewardAmount.Evaluate());
+                    UserData.current.cards.AddCards(goalData.rewardCard.cardType, (int)goalData.rewardAmount.Evaluate(), false);
                 } 
                 else if (goalData.rewardCurrency != UserData.Currency.None && goalData.rewardAmount != null)
                 {
                     //Sim: ignoring SoundManager stuff
                     if(goalData.rewardCurrency == UserData.Currency.Cash)
                     {
-                        UserData.current.AddCurrency(UserData.Currency.Cash, goalData.rewardAmount.Evaluate());
+                        UserData.current.AddCurrency(UserData.Currency.Cash, goalData.rewardAmount.Evaluate(), false);
                     }
                     else if (goalData.rewardCurrency == UserData.Currency.HashCoins)
                     {
-                        UserData.current.AddCurrency(UserData.Currency.HashCoins, goalData.rewardAmount.Evaluate());
+                        UserData.current.AddCurrency(UserData.Currency.HashCoins, goalData.rewardAmount.Evaluate(), false);
                     }
                     else if (goalData.rewardCurrency == UserData.Currency.Liquor)
                     {
-                        UserData.current.AddCurrency(UserData.Currency.Liquor, goalData.rewardAmount.Evaluate());
+                        UserData.current.AddCurrency(UserData.Currency.Liquor, goalData.rewardAmount.Evaluate(), false);
                     }
                 }
                 

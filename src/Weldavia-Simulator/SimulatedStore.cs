@@ -13,7 +13,7 @@ public class SimulatedStore {
 			//Find current card in season crates, remove appropriate currency
 			if(seasonalCrateData.crateData == _crateData)
 			{
-				UserData.current.RemoveCurrency(seasonalCrateData.purchaseCurrency, seasonalCrateData.purchasePrice);
+				UserData.current.RemoveCurrency(seasonalCrateData.purchaseCurrency, seasonalCrateData.purchasePrice, false);
 				SimulatedCrate.SimulateCrateOpened(_crateData, "purchased trunk " + _crateData.displayName + " from store");
 				break;
 			}

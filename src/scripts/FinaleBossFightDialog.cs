@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Linq;
 using SoltaVex.Services.Mentor;
-using SoltaVex.Singleton;
+using SoltaVex;
 using SoltaVex.RalleTo.Features.PlotPoints;
 using SoundKit;
 using UnityEngine;

@@ -1,5 +1,5 @@
 using UnityEngine;
- using SoltaVex.Singleton;
+ using SoltaVex;
 using TMPro;
 using UnityEngine.UI;
 

@@ -1,5 +1,5 @@
 using SoltaVex.Core;
-using SoltaVex.Singleton;
+using SoltaVex;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

@@ -62,7 +62,7 @@ public class EpicTrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
     public void Refresh()
     {
         double unformattedCashAmount = _seasonalStoreCrateData.crateData.maximumCashReward.Evaluate();
-        string cashString = FormattingUtilities.GetFormattedNumber(unformattedCashAmount);
+        string cashString = FormattingUtilities.GetFormattedNumber(unformattedCashAmount, false);
         _cashQuantityText.text = string.Format("Up to {0}", cashString);
 
         int cardQuantity = _seasonalStoreCrateData.crateData.numberOfRewards;

@@ -136,7 +136,7 @@ public partial class UserData : GSObject, INotifyPropertyChanged, IEconomyBindin
 
     public string clientVersion
     {
-        get { return GetProperty<string>(TrackedBundleVersion.Current.version); }
+        get { return GetProperty<string>(TrackedBundleVersion.Current.version, "clientVersion"); }
         set { SetProperty(value); }
     }
 
@@ -1486,6 +1486,11 @@ public partial class UserData : GSObject, INotifyPropertyChanged, IEconomyBindin
         mediumGoalState.hashCoinsSpent += amount;
         hardGoalState.hashCoinsSpent += amount;
 
+        hashCoins = hashCoins - amount;
+    }
+
+    private void AddHashCoins(double amount)
+    {
         hashCoins = hashCoins + amount;
     }
 
@@ -1504,7 +1509,7 @@ public partial class UserData : GSObject, INotifyPropertyChanged, IEconomyBindin
         mediumGoalState.liquorSpent += amount;
         hardGoalState.liquorSpent += amount;
 
-        liquors = liquors + amount;
+        liquors = liquors - amount;
     }
 
     #endregion

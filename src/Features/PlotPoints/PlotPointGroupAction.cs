@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
+using SoltaVex.RalleTo.Features.PlotPoints.Attributes;
 
 namespace SoltaVex.RalleTo.Features.PlotPoints.Actions
 {

@@ -82,7 +82,7 @@ public class LiquorAdController : MonoBehaviour, IVideoAdHandler, IRewardedVideo
   public void SkipTime(double timeInHours) {
     if (AdAvailable() && SeasonRequirementMet() && UserData.current.liquorAdAvailableTime != DateTime.MinValue && !TimeRequirementMet()) {
       UserData.current.liquorAdAvailableTime = UserData.current.liquorAdAvailableTime.AddHours(-timeInHours);
-      TimerService.instance.AmendTrigger(_timerRequest, _timerRequest.scheduledTime.AddHours(-timeInHours), UserData.current.liquorAdAvailableTime, OnTimerComplete);
+      TimerService.instance.AmendTrigger(_timerRequest, _timerRequest.scheduledTime.AddHours(-timeInHours), UserData.current.liquorAdAvailableTime, OnTimerComplete, false);
     }
   }
 

@@ -32,7 +32,7 @@ public class BasicDialog : DialogBase
 
     #region Public Functions
 
-    public void Initialize(string title, string content, string okButtonText, Action cancelCallback, Action okCallback, bool hideCancel = false, bool useRedButton = false)
+    public void Initialize(string title, string content, string okButtonText, Action cancelCallback = null, Action okCallback = null, bool hideCancel = false, bool useRedButton = false)
     {
         _title.text = title;
         _content.text = content;

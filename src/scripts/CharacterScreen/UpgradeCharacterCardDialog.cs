@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using System;
 using TMPro;
 using SoltaVex;
+using SoltaVex.Screens;
 
 public class UpgradeCharacterCardDialog : DialogBase, IDuplicatable
 {

@@ -46,12 +46,12 @@ public sealed class LootExplosion
             {
                 if (pair.Key == LootType.cash)
                 {
-                    var cashInEvent = new ELRIRACashInEvent((double) pair.Value, source, subsource);
+                    var cashInEvent = new ELRIRACashInEvent((double) pair.Value, source, subsource, string.Empty, string.Empty, 0);
                     Mentor.Instance.SendEvent(cashInEvent);
                 }
                 else if (pair.Key == LootType.hashcoins)
                 {
-                    currencyEvent.AddCurrencyIn(UserData.Currency.HashCoins, (double) pair.Value, source, subsource);
+                    currencyEvent.AddCurrencyIn(UserData.Currency.HashCoins, (double) pair.Value, source, subsource, string.Empty, string.Empty, string.Empty, 0, 0, string.Empty);
                 }
             }
             Mentor.Instance.SendEvent(currencyEvent);
@@ -148,7 +148,7 @@ public sealed class LootExplosion
                 if (spawnedItem != null)
                 {
                     spawnedItem.InvokeOnCollected();
-                    spawnedItem.Recycle();
+                    spawnedItem.gameObject.Recycle();
                 }
             }
         }

@@ -96,7 +96,7 @@ public class LootItemDisplay:MonoBehaviour
         InvokeOnCollected();
         _target = null;
         _onCollected = null;
-        this.Recycle();
+        this.gameObject.Recycle();
     }
 
     private void OnDisable()

@@ -57,7 +57,7 @@ public class SmallCardDialog : DialogBase, IConfirmPurchaseDialog, IDuplicatable
         }
     }
 
-    public void Setup(StoreLiquorCardData liquorCardData, HashCoinsCardData hashCoinsCardData, TimeSkipCardData timeSkipData)
+    public void Setup(StoreLiquorCardData liquorCardData, HashCoinsCardData hashCoinsCardData, TimeSkipCardData timeSkipData = null)
 	{
 		_liquorCardData = liquorCardData;
 		_hashCoinsCardData = hashCoinsCardData;

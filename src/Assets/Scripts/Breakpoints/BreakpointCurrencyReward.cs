@@ -2,6 +2,7 @@ using SoltaVex;
 using SoltaVex.Core;
 using UnityEngine;
 using UnityEngine.UI;
+using DG.Tweening;
 
 public class BreakpointCurrencyReward : BreakpointRewardBase
 {

@@ -152,7 +152,7 @@ namespace SoltaVex.GenericStore
             return set.Contains(value);
         }
 
-        public T GetProperty<T>(string key)
+        public T GetProperty<T>([System.Runtime.CompilerServices.CallerMemberName] string key = "")
         {
             if (data.ContainsKey(key))
             {
@@ -163,7 +163,7 @@ namespace SoltaVex.GenericStore
             return default(T);
         }
 
-        public T GetProperty<T>(System.Func<T> defaultValueConstructor, string key)
+        public T GetProperty<T>(System.Func<T> defaultValueConstructor, [System.Runtime.CompilerServices.CallerMemberName] string key = "")
         {
             if (data.ContainsKey(key))
             {
@@ -175,7 +175,7 @@ namespace SoltaVex.GenericStore
             return value;
         }
 
-        public T GetProperty<T>(T defaultValue, string key)
+        public T GetProperty<T>(T defaultValue, [System.Runtime.CompilerServices.CallerMemberName] string key = "")
         {
             if (data.ContainsKey(key))
             {
@@ -186,7 +186,7 @@ namespace SoltaVex.GenericStore
             return defaultValue;
         }
 
-        public bool SetProperty<T>(T value, string key)
+        public bool SetProperty<T>(T value, [System.Runtime.CompilerServices.CallerMemberName] string key = "")
         {
             bool isDirty = false;
             if (!data.ContainsKey(key) || !EqualityComparer<T>.Default.Equals((T)System.Convert.ChangeType(data[key], typeof(T)), value))

@@ -42,7 +42,7 @@ public class StoreDialogCrate : MonoBehaviour
             _buyButton.interactable = (UserData.current.hashCoins >= seasonalCrateData.purchasePrice);
         }
 
-        _buyButtonText.text = FormattingUtilities.GetFormattedNumber(seasonalCrateData.purchasePrice, forceWholeNumber: true);
+        _buyButtonText.text = FormattingUtilities.GetFormattedNumber(seasonalCrateData.purchasePrice, false, decimalPlaces: 0);
     }
 
     public void Cleanup()

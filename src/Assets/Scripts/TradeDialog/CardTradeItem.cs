@@ -21,7 +21,7 @@ public class CardTradeItem : MonoBehaviour
         Character character = UserData.current.GetCharacterForCardType(cardData.cardType);
         if (character != null)
         {
-            _cardItem.Setup(character);
+            _cardItem.Setup(character, null);
         }
         else
         {
@@ -29,7 +29,7 @@ public class CardTradeItem : MonoBehaviour
 
             if (business != null)
             {
-                _cardItem.Setup(business);
+                _cardItem.Setup(business, null);
             }
             else
             {

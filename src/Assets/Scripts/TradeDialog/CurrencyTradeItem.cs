@@ -31,7 +31,7 @@ public class CurrencyTradeItem : MonoBehaviour
         _icon.sprite = DataManager.instance.coreConfigurationData.GetCurrencySpriteFromCurrency(currency);
         _smallIcon.sprite = DataManager.instance.coreConfigurationData.GetCurrencySpriteFromCurrency(currency);
 
-        _givesAmount.text = FormattingUtilities.GetFormattedNumber(amount, forceWholeNumber: true);
+        _givesAmount.text = FormattingUtilities.GetFormattedNumber(amount, true, decimalPlaces: 0);
 
         if (isRewardView)
         {
@@ -42,7 +42,7 @@ public class CurrencyTradeItem : MonoBehaviour
         else
         {
             _youHaveLabel.text = UILocalizationSettings.main.tradeDialogYouHaveText.GetLocalized();
-            _youHaveAmount.text = FormattingUtilities.GetFormattedNumber(UserData.current.GetCurrencyQuantity(currency), forceWholeNumber: true);
+            _youHaveAmount.text = FormattingUtilities.GetFormattedNumber(UserData.current.GetCurrencyQuantity(currency), true, decimalPlaces: 0);
         }
     }
 }

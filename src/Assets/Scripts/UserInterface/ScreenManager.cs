@@ -11,6 +11,7 @@ using SoltaVex.ECS;
 using SoltaVex.Core.Config;
 using SoltaVex.RalleTo;
 using SoltaVex.RalleTo.Features.PlotPoints;
+using SoltaVex.Screens;
 
 public class ScreenManager : MonoBehaviour {
     public delegate void ScreenTransitionAction (ScreenID previousScreenID, ScreenID currentScreenID);
@@ -422,7 +423,7 @@ public class ScreenManager : MonoBehaviour {
         }
     }
 
-    public void ShowOverlay(Color color, float alpha) {
+    public void ShowOverlay(Color color, float alpha = 1f) {
         _overlay.gameObject.SetActive(true);
         _overlay.color = new Color(color.r, color.g, color.b, alpha);
     }

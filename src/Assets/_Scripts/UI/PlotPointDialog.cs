@@ -3,7 +3,7 @@ using System.Collections;
 using SoltaVex.Core;
 using SoltaVex.RalleTo.Features.PlotPoints;
 using SoltaVex.RalleTo.Features.PlotPoints.Actions;
-using SoltaVex.RalleTo.Features.PlotPoints.Actions.Dialogue;
+using static SoltaVex.RalleTo.Features.PlotPoints.Actions.Dialogue;
 using System;
 using TMPro;
 using UnityEngine.UI;

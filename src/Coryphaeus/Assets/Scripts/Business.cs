@@ -253,7 +253,7 @@ public class Business : BusinessBase
         {
             if (UserData.current.cash >= _businessDataBaseCache.buyingCost)
             {
-                UserData.current.RemoveCurrency(UserData.Currency.Cash, _businessDataBaseCache.buyingCost, analyticsTransactionContext: "Build Business", analyticsItemSubtype: _businessDataBaseCache.name);
+                UserData.current.RemoveCurrency(UserData.Currency.Cash, _businessDataBaseCache.buyingCost, true, "Build Business", _businessDataBaseCache.name);
             }
             else
             {
@@ -390,7 +390,7 @@ public class Business : BusinessBase
     {
         if(purchased && isBuilt)
         {
-            UserData.current.RemoveCurrency(UserData.Currency.Cash, SeasonService.instance.currentSeasonData.GetActiveBusinessData(businessData).autoCollectCost.Evaluate(), analyticsTransactionContext: "Auto Collect", analyticsItemSubtype: _businessDataBaseCache.name);
+            UserData.current.RemoveCurrency(UserData.Currency.Cash, SeasonService.instance.currentSeasonData.GetActiveBusinessData(businessData).autoCollectCost.Evaluate(), true, "Auto Collect", _businessDataBaseCache.name);
             hasAutoCollect = true;
             CoryManager.Instance.AddToAutomatedBusinesses(businessData);
             double timerDuration = businessData.GetTimerDuration(level, timerReductionMultiplier);
@@ -638,7 +638,7 @@ public class Business : BusinessBase
         var timerDuration = businessData.GetTimerDuration(level, timerReductionMultiplier);
         if (addCash && timerDuration > MIN_COLLECTION_TIME)
         {
-            BaseGameController.instance.user.userData.AddCurrency(UserData.Currency.Cash, payout);
+            BaseGameController.instance.user.userData.AddCurrency(UserData.Currency.Cash, payout, false);
         }
 
         if (UserData.current.bossState.isBossActive &&
@@ -707,7 +707,7 @@ public class Business : BusinessBase
             UserData.current.GetCurrencyQuantityWithOffset(UserData.Currency.Cash);
         if (cost <= BaseGameController.instance.user.userData.cash && cost <= currentCurrency)
         {
-            BaseGameController.instance.user.userData.RemoveCurrency(UserData.Currency.Cash, cost, analyticsTransactionContext: "Add Customers", analyticsItemSubtype: _businessDataBaseCache.name, analyticsQuantity: quantity);
+            BaseGameController.instance.user.userData.RemoveCurrency(UserData.Currency.Cash, cost, true, "Add Customers", _businessDataBaseCache.name, itemCountPerPurchase: quantity);
             level += quantity;
 
             UserData.current.easyGoalState.customersPurchased += quantity;
@@ -790,7 +790,7 @@ public class Business : BusinessBase
 
     private void OnCollectionTriggerComplete()
     {
-        BaseGameController.instance.user.userData.AddCurrency(UserData.Currency.Cash, _cachedOnCollectedAmount);
+        BaseGameController.instance.user.userData.AddCurrency(UserData.Currency.Cash, _cachedOnCollectedAmount, false);
         _cachedOnCollectedAmount = 0;
         if (hasAutoCollect)
         {

@@ -2,6 +2,7 @@ using System.Collections;
 using SoltaVex;
 using UnityEngine.UI;
 using UnityEngine;
+using DG.Tweening;
 
 public class BreakpointCardReward:BreakpointRewardBase
 {    
@@ -16,7 +17,7 @@ public class BreakpointCardReward:BreakpointRewardBase
     protected override void CreateTrigger(BreakpointSequenceData sequence)
     {
         var now = TimerService.instance.now;
-        _eventTrigger = TimerService.instance.CreateTrigger(now, now.AddSeconds(_actionDelay), OnTriggerComplete);
+        _eventTrigger = TimerService.instance.CreateTrigger(now, now.AddSeconds(_actionDelay), OnTriggerComplete, false);
         _eventTrigger.id = "BREAKPOINT CARD CONSTRUCT: " + _sequence.crateReward.GetRewardName();
     }
 

@@ -44,7 +44,7 @@ public class StoreState : GSObject, INotifyPropertyChanged
 	public CardData slot1CardData
 	{
 		get {
-			return GetCardData( this.GetProperty<string>( string.Empty ) );
+			return GetCardData( this.GetProperty<string>( string.Empty, "slot1CardData" ) );
 		}
 		set {
 			this.SetPropertyAndNotify<string>( value != null ? value.cardType.ToString() : string.Empty );
@@ -54,7 +54,7 @@ public class StoreState : GSObject, INotifyPropertyChanged
 	public CardData slot2CardData
 	{
 		get {
-			return GetCardData( this.GetProperty<string>( string.Empty ) );
+			return GetCardData( this.GetProperty<string>( string.Empty, "slot2CardData" ) );
 		}
 		set {
 			this.SetPropertyAndNotify<string>( value != null ? value.cardType.ToString() : string.Empty );
@@ -64,7 +64,7 @@ public class StoreState : GSObject, INotifyPropertyChanged
 	public CardData slot3CardData
 	{
 		get {
-			return GetCardData( this.GetProperty<string>( string.Empty ) );
+			return GetCardData( this.GetProperty<string>( string.Empty, "slot3CardData" ) );
 		}
 		set {
 			this.SetPropertyAndNotify<string>( value != null ? value.cardType.ToString() : string.Empty );

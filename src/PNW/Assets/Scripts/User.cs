@@ -69,7 +69,7 @@ public class User : GSObject, IMentorUserData
 	public string email
 	{
 		get {
-			return this.GetProperty<string>( string.Empty );
+			return this.GetProperty<string>( string.Empty, "email" );
 		}
 		set {
 			this.SetProperty<string>( value );

@@ -6,7 +6,7 @@ public class CardLootType : LootType
     public override void Give(object amountOrData)
     {
         var data = (LootCardData) amountOrData;
-        UserData.current.cards.AddCards(data.cardData.cardType, (int) data.amount);
+        UserData.current.cards.AddCards(data.cardData.cardType, (int) data.amount, false);
     }
 
     public override void RemoveOffset(object amountOrData)

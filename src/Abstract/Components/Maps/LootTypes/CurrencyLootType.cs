@@ -12,10 +12,10 @@ public class CurrencyLootType : SpriteRankLootType
         switch (_currency)
         {
             case UserData.Currency.Cash:
-                UserData.current.AddCurrency(UserData.Currency.Cash, amount);
+                UserData.current.AddCurrency(UserData.Currency.Cash, amount, false);
                 break;
             case UserData.Currency.HashCoins:
-                UserData.current.AddCurrency(UserData.Currency.HashCoins, amount);
+                UserData.current.AddCurrency(UserData.Currency.HashCoins, amount, false);
                 break;
         }
     }

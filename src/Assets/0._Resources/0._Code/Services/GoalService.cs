@@ -470,7 +470,7 @@ public class GoalService : ServiceBase {
             PurchaseBusinessHelper(business, mapPanelItem, source, subsource);
             int noCol = goalTargetData.numberOfCollect - business.numberOfCollect;
             for (int i = 0; i < noCol; i++) {
-                business.CollectProduction();
+                business.CollectProduction(false);
             }
 
             business.numberOfCollect = goalTargetData.numberOfCollect;
@@ -581,7 +581,7 @@ public class GoalService : ServiceBase {
         if (goalTargetData.rewardCharacter != null) {
             // add new character and let the gamescreen show explosion when ready
             if (!goalTargetData.characterRewardIsCards) {
-                UserData.current.AddCharacter(new Character(goalTargetData.rewardCharacter));
+                UserData.current.AddCharacter(new Character(goalTargetData.rewardCharacter), true);
             }
             else {
                 int cardsAwarded = Singleton<DataManager>.instance.coreConfigurationData.GetCardRewardForUnlockedCharacter(goalTargetData.rewardCharacter);
@@ -624,14 +624,14 @@ public class GoalService : ServiceBase {
             bool complete = false;
 
             if (goalTargetData.rewardCurrency == UserData.Currency.Cash) {
-                UserData.current.AddCurrency(UserData.Currency.Cash, goalTargetData.rewardAmount.Evaluate());
+                UserData.current.AddCurrency(UserData.Currency.Cash, goalTargetData.rewardAmount.Evaluate(), false);
                 LootExplosion.ExplodeCash(goalTargetData.rewardAmount.Evaluate(), lootExplosionPosition, true, "Goal Reward", goalTargetData.name, null, () => {
                     complete = true;
                     UserData.current.ClearCurrencyOffset(UserData.Currency.Cash);
                 });
             }
             else if (goalTargetData.rewardCurrency == UserData.Currency.HashCoins) {
-                UserData.current.AddCurrency(UserData.Currency.HashCoins, goalTargetData.rewardAmount.Evaluate());
+                UserData.current.AddCurrency(UserData.Currency.HashCoins, goalTargetData.rewardAmount.Evaluate(), false);
                 LootExplosion.ExplodeHashcoins(goalTargetData.rewardAmount.Evaluate(), lootExplosionPosition, true, "Goal Reward", goalTargetData.name, null, () => {
                     complete = true;
                     UserData.current.ClearCurrencyOffset(UserData.Currency.HashCoins);
@@ -866,7 +866,7 @@ public class GoalService : ServiceBase {
         if (goal.rewardCharacter != null) {
             Character awardedChar = new Character(goal.rewardCharacter);
             if (UserData.current.CanUnlockCharacter(goal.rewardCharacter) && !UserData.current.IsCharacterUnlocked(awardedChar)) {
-                UserData.current.AddCharacter(awardedChar);
+                UserData.current.AddCharacter(awardedChar, true);
             }
         }
         else if (goal.rewardCrate != null) {

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using SoltaVex.ThirdParty.TaskManager;
+using SoltaVex.Core;
 
 [CreateAssetMenu]
 public class CharacterDataSortedList : ScriptableObject

@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 
 using SoltaVex.Core;
-using SoltaVex.RalleTo.Features.PlotPoints.Actions.Dialogue;
+using static SoltaVex.RalleTo.Features.PlotPoints.Actions.Dialogue;
 using SoltaVex.RalleTo.Features.PlotPoints.QuickSkip;
 
 namespace SoltaVex.RalleTo.Features.PlotPoints

@@ -608,8 +608,8 @@ public class MapPanelItem : MonoBehaviour, ICameraCrewParent
         {
             Singleton<AudioController>.instance.PlayOneShot(Singleton<DataManager>.instance.audioConfigurationData.buyCustomer.asset);
 
-            int multiplier;
-            double cost = MultiBuyService.instance.GetCost(_business, out multiplier);
+            int multiplier = 0;
+            double cost = MultiBuyService.instance.GetCost(_business, ref multiplier);
 
             _business.AddCustomers(multiplier, cost);
 
@@ -705,11 +705,11 @@ public class MapPanelItem : MonoBehaviour, ICameraCrewParent
 
     public void CollectPayoutTapped()
     {
-        _business.CollectProduction();
+        _business.CollectProduction(false);
 
         _businessAnimator.SetTrigger("Collect");
 
-        LootExplosion.ExplodeCash(_business.GetCurrentPayout(), _collectButton.transform.position);
+        LootExplosion.ExplodeCash(_business.GetCurrentPayout(), _collectButton.transform.position, false);
 
         _business.StartProduction();
 
@@ -769,8 +769,8 @@ public class MapPanelItem : MonoBehaviour, ICameraCrewParent
     {
         if (_business.isBuilt)
         {
-            int multiplier;
-            double cost = MultiBuyService.instance.GetCost(_business, out multiplier);
+            int multiplier = 0;
+            double cost = MultiBuyService.instance.GetCost(_business, ref multiplier);
 
             if((null != _levelSpeechBubble))
             {
@@ -903,8 +903,8 @@ public class MapPanelItem : MonoBehaviour, ICameraCrewParent
                 _upgradeButton.gameObject.SetActive(true);
             }
 
-            int multiplier;
-            double cost = MultiBuyService.instance.GetCost(_business, out multiplier);
+            int multiplier = 0;
+            double cost = MultiBuyService.instance.GetCost(_business, ref multiplier);
 
             if (multiplier > 0)
             {
@@ -1018,7 +1018,7 @@ public class MapPanelItem : MonoBehaviour, ICameraCrewParent
 
         CrateData crate = data.breakpointCrateData;
 
-        UserData.current.AddCrate(crate.crateType);
+        UserData.current.AddCrate(crate.crateType, 1);
 
         //wait here if there is another sparkle going on
         yield return new WaitWhile(() => { return ScreenManager.instance.inBusinessSparkleSequence; });

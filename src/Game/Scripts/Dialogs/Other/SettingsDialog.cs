@@ -127,7 +127,7 @@ public class SettingsDialog : DialogBase {
     }
 
     public void HandleHelpButtonPressed() {
-		ScreenManager.instance.ShowDialogAsync<HelpDialog>("HelpDialog", true);
+		ScreenManager.instance.ShowDialogAsync<HelpDialog>("HelpDialog", true, false, null);
 		Close();
     }
 

@@ -8,7 +8,7 @@ public class ShareDialog : DialogBase
 
     public static ShareDialog Show(string text)
     {
-        ShareDialog shareDialog = ScreenManager.instance.ShowDialogSync<ShareDialog> ("ShareDialog", true);
+        ShareDialog shareDialog = ScreenManager.instance.ShowDialogSync<ShareDialog> ("ShareDialog", true, false);
         shareDialog.Text.text = text;
         return shareDialog;
     }

@@ -16,7 +16,7 @@ public class CashBar : MonoBehaviour, ILootTarget
     {
         double cash = UserData.current.GetCurrencyQuantityWithOffset(UserData.Currency.Cash);
         string formattedCash = FormattingUtilities.GetFormattedNumber(cash, true, false);
-        string shorthandSymbol = FormattingUtilities.GetSymbol(cash);
+        string shorthandSymbol = FormattingUtilities.GetSymbol(cash, true);
         _cashAmount.text = string.Format("{0} <size=60%>{1}</size>", formattedCash, shorthandSymbol);
 
         if (!_addCashButton.activeSelf && Singleton<DataManager>.instance.coreConfigurationData.CanHudButtonBeEnabled(ScreenID.Store))

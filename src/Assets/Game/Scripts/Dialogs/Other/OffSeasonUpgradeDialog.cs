@@ -116,7 +116,7 @@ public class OffSeasonUpgradeDialog : DialogBase {
         System.Collections.Generic.List<UpgradePerkType> upgradePerkTypes = _business.GetUpgradePerkTypes();
         for (int i = 0; i < upgradePerkTypes.Count; i++)
         {
-            _upgradeFloatingText.Run(_business, upgradePerkTypes[i]);
+            _upgradeFloatingText.Run(_business, upgradePerkTypes[i], null);
         }
 
         // store bonus text update
@@ -166,7 +166,7 @@ public class OffSeasonUpgradeDialog : DialogBase {
         System.Collections.Generic.List<UpgradePerkType> upgradePerkTypes = _character.GetUpgradePerkTypes();
         for (int i = 0; i < upgradePerkTypes.Count; i++)
         {
-            _upgradeFloatingText.Run(_character, upgradePerkTypes[i]);
+            _upgradeFloatingText.Run(_character, upgradePerkTypes[i], null);
         }
 
         yield return new UnityEngine.WaitForSeconds(_delayBeforeClose);

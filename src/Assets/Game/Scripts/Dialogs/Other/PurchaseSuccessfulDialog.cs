@@ -37,10 +37,10 @@ public class PurchaseSuccessfulDialog : DialogBase
         switch (_cardData.rewardCurrency)
         {
             case UserData.Currency.Cash:
-                LootExplosion.ExplodeCash(_cardData.rewardQuantity, spawnPosition, false, allItemsCollected: _onAllItemsCollected);
+                LootExplosion.ExplodeCash(_cardData.rewardQuantity, spawnPosition, false, onAllItemsCollected: _onAllItemsCollected, isOffset: true);
                 break;
             case UserData.Currency.HashCoins:
-                LootExplosion.ExplodeHashcoins(_cardData.rewardQuantity, spawnPosition, false, allItemsCollected: _onAllItemsCollected);
+                LootExplosion.ExplodeHashcoins(_cardData.rewardQuantity, spawnPosition, false, onAllItemsCollected: _onAllItemsCollected, isOffset: true);
                 break;
         }
         base.HandleCloseButtonPress();

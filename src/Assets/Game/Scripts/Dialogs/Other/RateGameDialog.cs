@@ -61,7 +61,7 @@ public class RateGameDialog : DialogBase, IDuplicatable {
     {
         Close();
         Mentor.Instance.SendEvent(new ELRIRAActionEvent("RateGame", "close"));
-        ScreenManager.instance.ShowDialogAsync("RateLaterDialog", true);
+        ScreenManager.instance.ShowDialogAsync("RateLaterDialog", true, false, null);
     }
 
 	public GameObject CreateVisualDuplicate()

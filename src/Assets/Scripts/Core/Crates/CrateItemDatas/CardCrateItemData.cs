@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using SoltaVex.Core;
 
 [CreateAssetMenu]
 public class CardCrateItemData : CrateItemDataBase, ICardCrateItem
@@ -15,7 +16,7 @@ public class CardCrateItemData : CrateItemDataBase, ICardCrateItem
 
     public CharacterData GetCharacterData()
     {
-        List<CharacterData> characterDatas = DataManager.instance.allCharacterDatas;
+        IEnumerable<CharacterData> characterDatas = DataManager.instance.allCharacterDatas;
 
         foreach( CharacterData data in characterDatas )
         {
@@ -29,7 +30,7 @@ public class CardCrateItemData : CrateItemDataBase, ICardCrateItem
 
     public BusinessData GetBusinessData()
     {
-        List<BusinessData> businessDatas = DataManager.instance.allBusinessDatas;
+        IEnumerable<BusinessData> businessDatas = DataManager.instance.allBusinessDatas;
 
         foreach( BusinessData data in businessDatas )
         {
@@ -43,7 +44,7 @@ public class CardCrateItemData : CrateItemDataBase, ICardCrateItem
 
     public override ItemRarity GetRarity()
     {
-        List<CharacterData> characterDatas = DataManager.instance.allCharacterDatas;
+        IEnumerable<CharacterData> characterDatas = DataManager.instance.allCharacterDatas;
 
         foreach( CharacterData data in characterDatas )
         {
@@ -53,7 +54,7 @@ public class CardCrateItemData : CrateItemDataBase, ICardCrateItem
             }
         }
 
-        List<BusinessData> businessDatas = DataManager.instance.allBusinessDatas;
+        IEnumerable<BusinessData> businessDatas = DataManager.instance.allBusinessDatas;
 
         foreach( BusinessData data in businessDatas )
         {

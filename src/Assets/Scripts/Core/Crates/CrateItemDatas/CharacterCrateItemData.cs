@@ -1,4 +1,5 @@
 using UnityEngine;
+using SoltaVex.Core;
 
 [CreateAssetMenu]
 public class CharacterCrateItemData : CrateItemDataBase

@@ -65,7 +65,7 @@ namespace SoltaVex.Screens
 
 				_cardsOwnedText.text = $"{cardsOwned}";
 				_cardsRequiredText.text = $"/{cardsRequired}";
-				_liquorText.text = FormattingUtilities.GetFormattedNumber(liquorRequired);
+				_liquorText.text = FormattingUtilities.GetFormattedNumber(liquorRequired, false);
 			}
 
 		}
@@ -101,7 +101,7 @@ namespace SoltaVex.Screens
 			
 				_cardsOwnedText.text = $"{cardsOwned}";
 				_cardsRequiredText.text = $"/{cardsRequired}";
-				_liquorText.text = FormattingUtilities.GetFormattedNumber(liquorRequired);
+				_liquorText.text = FormattingUtilities.GetFormattedNumber(liquorRequired, false);
 			
 				bool hasRequirements = UserData.current.CanAffordUpgrade(_business);
 				if (!hasRequirements)

@@ -134,7 +134,7 @@ namespace SoltaVex.Screens
 				// Upgrade the character
 				_character.Upgrade();
 				// Play character upgraded animation
-				ScreenManager.instance.StartCharacterReveal(_character.characterData);
+				ScreenManager.instance.StartCharacterReveal(_character.characterData, null, false);
 			}
 			else if (UserData.current.hashCoins < _hashcoinPrice)
 			{

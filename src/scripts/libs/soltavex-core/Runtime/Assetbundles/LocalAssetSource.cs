@@ -56,11 +56,11 @@ namespace SoltaVex.Core
 		{
 			List<AssetBundle> bundles = new List<AssetBundle>();
 
-			foreach (var depBundle in manifest.GetAllDependencies(bundleName))
+			foreach (var depBundle in new List<string>(manifest.GetAllDependencies(bundleName)) { bundleName }) //the bundle itself loads even when it has no dependencies
 			{
-				if (bundles.Find(assetBundle => assetBundle.name == bundleName) == false) //if the bundle is not already loaded...
+				if (bundles.Find(assetBundle => assetBundle.name == depBundle) == false) //if the bundle is not already loaded...
 				{
-					string path = _pathToBundles + bundleName;
+					string path = _pathToBundles + depBundle;
 
 					using (var www = new WWW(path))
 					{

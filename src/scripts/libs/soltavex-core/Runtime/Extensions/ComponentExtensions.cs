@@ -6,7 +6,7 @@ namespace SoltaVex.Core
 {
 	public static class ComponentExtensions
 	{
-		public static T CopyTo<T>(this Component component, GameObject target, bool alwaysAdd) where T : Component
+		public static T CopyTo<T>(this T component, GameObject target, bool alwaysAdd) where T : Component
 		{
 			if (component == null || target == null) return null;
 

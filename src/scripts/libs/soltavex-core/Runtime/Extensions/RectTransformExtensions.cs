@@ -30,7 +30,7 @@ namespace SoltaVex.Core
 			return new Rect(screenPoints[0], screenPoints[1] - screenPoints[0]);
 		}
 	    
-	    public static Matrix4x4 GetRectTransformFitMatrix(RectTransform source, RectTransform target, bool maintainAspectRatio = false)
+	    public static Matrix4x4 GetRectTransformFitMatrix(this RectTransform source, RectTransform target, bool maintainAspectRatio = false)
 	    {
 	        Rect sourceRect = source.GetWorldRect();
 	        Rect targetRect = target.GetWorldRect();

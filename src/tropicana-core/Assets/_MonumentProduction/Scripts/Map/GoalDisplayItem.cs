@@ -105,20 +105,20 @@ public class GoalDisplayItem : MonoBehaviour
                 totalDecimals = 1;
             }
             
-            string currentStr = FormattingUtilities.GetFormattedNumber(current, true, true, currentDecimals:currentDecimals);
-            string totalStr = FormattingUtilities.GetFormattedNumber(total, true, true, currentDecimals:totalDecimals);
+            string currentStr = FormattingUtilities.GetFormattedNumber(current, true, true, decimalPlaces:currentDecimals);
+            string totalStr = FormattingUtilities.GetFormattedNumber(total, true, true, decimalPlaces:totalDecimals);
 
             if (total > 10000f && currentStr == totalStr)
             {
-                string currentStrWOSuffix = FormattingUtilities.GetFormattedNumber(current, true, false, currentDecimals:currentDecimals);
-                string totalStrWOSuffix = FormattingUtilities.GetFormattedNumber(total, true, false, currentDecimals:totalDecimals);
+                string currentStrWOSuffix = FormattingUtilities.GetFormattedNumber(current, true, false, decimalPlaces:currentDecimals);
+                string totalStrWOSuffix = FormattingUtilities.GetFormattedNumber(total, true, false, decimalPlaces:totalDecimals);
             
                 if (currentStrWOSuffix == totalStrWOSuffix)
                 {
                     currentDecimals = 2;
                     totalDecimals = 2;
-                    currentStr = FormattingUtilities.GetFormattedNumber(current, true, true, currentDecimals:currentDecimals);
-                    totalStr = FormattingUtilities.GetFormattedNumber(total, true, true, currentDecimals:totalDecimals);
+                    currentStr = FormattingUtilities.GetFormattedNumber(current, true, true, decimalPlaces:currentDecimals);
+                    totalStr = FormattingUtilities.GetFormattedNumber(total, true, true, decimalPlaces:totalDecimals);
                 }
             }
 

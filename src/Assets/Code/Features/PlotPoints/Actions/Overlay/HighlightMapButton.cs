@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.Serialization;
+using SoltaVex.Core;
 
 namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay
 {

@@ -5,6 +5,7 @@ using SoltaVex.RalleTo.Features.Screens.ScreenInteractions;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using SoltaVex.Core;
 
 namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay
 {

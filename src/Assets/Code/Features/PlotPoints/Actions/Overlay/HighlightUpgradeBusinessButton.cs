@@ -6,6 +6,8 @@ using SoltaVex.RalleTo.Features.Screens.ScreenSaveManager;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using SoltaVex.Screens;
+using SoltaVex.Core;
 
 namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay
 {

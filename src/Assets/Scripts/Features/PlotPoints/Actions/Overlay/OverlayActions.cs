@@ -7,6 +7,7 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using SoltaVex.Economy;
 using SoltaVex.RalleTo.Features.PlotPoints.Attributes;
+using SoltaVex.Screens;
 
 namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay
 {

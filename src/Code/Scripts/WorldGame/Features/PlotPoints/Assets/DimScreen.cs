@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using SoltaVex.Core;
 using System.Collections;
 using System.Collections.Generic;
+using SoltaVex.Screens;
 
 public class DimScreen : MonoBehaviour {
     private Dictionary<GameObject, Reference> _references;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using SoltaVex.Core;
 using UnityEngine;
 using UnityEngine.UI;
+using SoltaVex.Screens;
 
 public class BusinessUpgradePanelItem : MonoBehaviour, IDuplicatable {
   [SerializeField] private Transform  _businessIcon;
@@ -238,7 +239,7 @@ public class BusinessUpgradePanelItem : MonoBehaviour, IDuplicatable {
 
     if (_business.isBuilt && _business.hasAutoCollect)
     {
-      _payoutPerSecText.text           = FormattingUtilities.GetFormattedNumber(payoutPerSec);
+      _payoutPerSecText.text           = FormattingUtilities.GetFormattedNumber(payoutPerSec, true);
     }
     else
     {

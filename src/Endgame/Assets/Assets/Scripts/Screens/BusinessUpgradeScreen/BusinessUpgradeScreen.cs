@@ -7,6 +7,7 @@ using SoltaVex.Core;
 using SoltaVex.Structs;
 using UnityEngine;
 using UnityEngine.UI;
+using SoltaVex.Screens;
 
 public class BusinessUpgradeScreen : ScreenBase {
   [SerializeField] private BusinessUpgradeList      _activeBusinessList;

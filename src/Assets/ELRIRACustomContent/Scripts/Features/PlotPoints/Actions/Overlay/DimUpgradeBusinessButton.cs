@@ -1,6 +1,7 @@
 using System.Collections;
 using SoltaVex.RalleTo.Features.PlotPoints.Attributes;
 using UnityEngine;
+using SoltaVex.Screens;
 
 namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay
 {

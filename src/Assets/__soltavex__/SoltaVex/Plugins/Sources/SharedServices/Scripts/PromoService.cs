@@ -188,7 +188,7 @@ public class PromoService : ServiceBase
 		System.DateTime startTime = TimerService.instance.now;
 		System.DateTime expirationTime = UserData.current.promoState.promoExpirationTime;
 
-		_promoExpiresTimer = TimerService.instance.CreateTrigger(startTime, expirationTime, OnPromoTimerFinished);
+		_promoExpiresTimer = TimerService.instance.CreateTrigger(startTime, expirationTime, OnPromoTimerFinished, false);
 		_promoExpiresTimer.id = "PROMO EXPIRATION";
     }
 

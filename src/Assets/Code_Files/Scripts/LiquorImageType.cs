@@ -1,0 +1,9 @@
+/// <summary>
+/// Which liquor art a store liquor card shows.
+/// </summary>
+public enum LiquorImageType
+{
+    Small,
+    Medium,
+    Large
+}

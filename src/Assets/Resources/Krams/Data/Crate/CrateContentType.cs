@@ -1,0 +1,11 @@
+/// <summary>
+/// What a crate item rewards.
+/// </summary>
+public enum CrateContentType
+{
+    Cash,
+    HashCoins,
+    Liquors,
+    Card,
+    Character
+}

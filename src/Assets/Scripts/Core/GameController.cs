@@ -1,0 +1,167 @@
+using System;
+using System.Collections;
+using SoltaVex;
+using SoltaVex.GenericStore;
+using SoltaVex.Services.Backend;
+using SoltaVex.Services.Localization;
+using SoltaVex.Services.Mentor;
+using UnityEngine;
+
+/// <summary>
+/// The controller of the real game: loads the user, the data and the services, then brings up the screens,
+/// plays the intro on the first start and saves when the application is paused or quit.
+/// </summary>
+public class GameController : BaseGameController
+{
+    #region Fields
+    private IntroSequence _introSequence;
+    private bool _introSequenceActive;
+    #endregion
+
+    #region Properties
+    public bool introSequenceActive { get { return _introSequenceActive; } }
+    #endregion
+
+    #region Unity Messages
+    protected override void Awake()
+    {
+        base.Awake();
+
+        GenericStore.instance.AddStoreService(new BackendServiceCallStoreWrapper());
+        GenericStore.instance.AddStoreService(new LocalStoreService(null));
+
+        StartCoroutine(WaitForData());
+
+        isInitialized = false;
+    }
+
+    private void Start()
+    {
+        GenericStore.instance.Initialize(null);
+        GenericStore.instance.LoadAsync(OnGenericStoreLoaded, StoreServiceType.Both);
+    }
+
+    private void OnApplicationPause(bool paused)
+    {
+        InvokeOnApplicationPause(paused);
+
+        if (!isInitialized) { return; }
+
+        if (paused)
+        {
+            user.SaveDataLocalSync();
+        }
+    }
+
+    private void OnApplicationQuit()
+    {
+        InvokeOnApplicationQuit();
+
+        if (!isInitialized) { return; }
+
+        user.SaveDataLocalSync();
+        user.Deactivate();
+    }
+    #endregion
+
+    #region Start-up
+    private void OnGenericStoreLoaded(GSError error)
+    {
+        if (GenericStore.instance.data == null)
+        {
+            SoltaVex.Services.Debugging.Debug.LogError("GameController: the user's data could not be loaded");
+            return;
+        }
+
+        user = GenericStore.instance.Get<User>(() => { return new User(); }, "user");
+
+        Mentor.Instance.Setup(buildSettings.GetConfig(), user);
+        Mentor.Instance.AddLogger<MentorLogger>();
+
+        StartCoroutine(Singleton<DataManager>.instance.LoadDataAndServicesAsync());
+    }
+
+    private IEnumerator WaitForData()
+    {
+        while (!Singleton<DataManager>.instance.isInitialized)
+        {
+            yield return null;
+        }
+
+        LocalizationManager.Init(Singleton<DataManager>.instance.localizationMetaData);
+        LocalizationManager.Instance.SetLibrary(Singleton<DataManager>.instance.localizationLibrary);
+
+        ScreenManager.instance.Initialize();
+        HudManager.instance.Initialize();
+        NotificationManager.instance.Initialize();
+        BadgeNotificationService.instance.Setup();
+        ScreenManager.instance.PreloadBusinessPrefabs();
+
+        isInitialized = true;
+
+        onInitialized += OnGameBootstrap;
+
+        InvokeOnInitialized();
+    }
+
+    private void OnGameBootstrap()
+    {
+        onInitialized -= OnGameBootstrap;
+
+        SeasonService.instance.UpdateSeason();
+        UserData.current.UpdateStartingCashOnSeasonChanged();
+
+        GoalService.instance.UpdateGoals(false);
+
+        TradeService.instance.QueueForTrade(false);
+        BossEventService.instance.QueueForBossEvent(false);
+
+        // The scene's intro plays on the first start; a scene without one starts the game at once.
+        _introSequence = FindObjectOfType<IntroSequence>();
+
+        if (UserData.current.isFirstStart && _introSequence != null)
+        {
+            StartCoroutine(PlayIntroSequence());
+        }
+        else
+        {
+            StartGame();
+        }
+    }
+
+    private IEnumerator PlayIntroSequence()
+    {
+        _introSequenceActive = true;
+
+        _introSequence.BeginSequence();
+
+        while (!_introSequence.isFinished)
+        {
+            yield return null;
+        }
+
+        _introSequence.gameObject.SetActive(false);
+        _introSequenceActive = false;
+
+        StartGame();
+    }
+
+    private void StartGame()
+    {
+        ScreenID firstScreen = UserData.current.lastScreenID;
+        if (firstScreen == ScreenID.None || firstScreen == ScreenID.Title)
+        {
+            firstScreen = ScreenID.Map;
+        }
+
+        ScreenManager.instance.ShowScreen(firstScreen);
+
+        if (GenericStore.instance.LastSavedTime != DateTime.MinValue)
+        {
+            ScreenManager.instance.CheckWelcomeBack(TimerService.instance.now - GenericStore.instance.LastSavedTime);
+        }
+
+        UserData.current.isFirstStart = false;
+    }
+    #endregion
+}

@@ -1,0 +1,5 @@
+using System;
+using SoltaVex.Core;
+
+[Serializable]
+public class AssetReferenceCrateData : AssetReference<CrateData> {}

@@ -1,0 +1,6 @@
+using System;
+using SoltaVex.RalleTo.Features.PlotPoints;
+using SoltaVex.Core;
+
+[Serializable]
+public class AssetReferencePlotPointSequenceData : AssetReference<PlotPointSequenceData> {}

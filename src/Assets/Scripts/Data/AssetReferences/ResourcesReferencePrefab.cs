@@ -1,0 +1,6 @@
+using System;
+using SoltaVex.Core;
+using UnityEngine;
+
+[Serializable]
+public class ResourcesReferencePrefab : ResourcesReference<GameObject> {}

@@ -1,0 +1,8 @@
+namespace SoltaVex.Frameworks.Rawhide.SyntaxTree
+{
+	public enum BooleanOperator
+	{
+		And,
+		Or
+	}
+}

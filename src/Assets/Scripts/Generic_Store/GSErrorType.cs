@@ -1,0 +1,8 @@
+namespace SoltaVex.GenericStore
+{
+    public enum GSErrorType
+    {
+        LoadFailed,
+        SaveTampered
+    }
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// The bonus an upgrade perk gives.
+/// </summary>
+public enum UpgradePerkType
+{
+    Payout,
+    TimerReduction,
+    Discount,
+    TapPower
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A dialog that opens a crate.
+/// </summary>
+public interface ICrateDialog : IDialog
+{
+}

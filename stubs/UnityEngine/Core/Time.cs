@@ -1,0 +1,78 @@
+// Stand-in for Unity's Time (UnityEngine): frame time that follows the real clock, scaled by timeScale.
+using System.Diagnostics;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        private static readonly Stopwatch _clock = Stopwatch.StartNew();
+        private static double _lastFrameRealtime;
+        private static double _time;
+        private static double _unscaledTime;
+        private static float _timeScale = 1f;
+
+        // Seconds of real time since the process started.
+        public static float realtimeSinceStartup
+        {
+            get { return (float)realtimeSinceStartupAsDouble; }
+        }
+
+        internal static double realtimeSinceStartupAsDouble
+        {
+            get { return _clock.Elapsed.TotalSeconds; }
+        }
+
+        // Scaled game time at the start of this frame.
+        public static float time
+        {
+            get { return (float)_time; }
+        }
+
+        internal static double timeAsDouble
+        {
+            get { return _time; }
+        }
+
+        public static float deltaTime { get; private set; }
+
+        public static float unscaledTime
+        {
+            get { return (float)_unscaledTime; }
+        }
+
+        public static float unscaledDeltaTime { get; private set; }
+
+        public static float timeScale
+        {
+            get { return _timeScale; }
+            set { _timeScale = value < 0f ? 0f : value; }
+        }
+
+        public static int frameCount { get; private set; }
+
+        internal const float fixedDeltaTime = 0.02f;
+
+        // Called by the loop at the start of each frame.
+        internal static void BeginFrame()
+        {
+            double now = realtimeSinceStartupAsDouble;
+            double unscaled = frameCount == 0 ? 0.0 : now - _lastFrameRealtime;
+            _lastFrameRealtime = now;
+            frameCount++;
+            unscaledDeltaTime = (float)unscaled;
+            deltaTime = (float)(unscaled * _timeScale);
+            _unscaledTime += unscaled;
+            _time += unscaled * _timeScale;
+        }
+
+        internal static void Reset()
+        {
+            frameCount = 0;
+            _time = 0;
+            _unscaledTime = 0;
+            deltaTime = 0f;
+            unscaledDeltaTime = 0f;
+            _timeScale = 1f;
+        }
+    }
+}

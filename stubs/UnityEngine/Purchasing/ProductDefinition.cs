@@ -1,0 +1,17 @@
+// Stand-in for Unity IAP's ProductDefinition (UnityEngine.Purchasing): a product's id, its id in the store, and its type.
+namespace UnityEngine.Purchasing
+{
+    public class ProductDefinition
+    {
+        public ProductDefinition(string id, string storeSpecificId, ProductType type)
+        {
+            this.id = id;
+            this.storeSpecificId = storeSpecificId;
+            this.type = type;
+        }
+
+        public string id { get; private set; }
+        public string storeSpecificId { get; private set; }
+        public ProductType type { get; private set; }
+    }
+}
