@@ -22,16 +22,39 @@ namespace UnityEngine.UI
         // 0 is the left or bottom end, 1 the right or top end. With no layout the position is what was last set.
         private Vector2 _normalizedPosition = new Vector2(0f, 1f);
 
+        // A scroll view always has its viewport and content in a scene; one that was not given them gets the
+        // default pair Unity's "Scroll View" comes with (Viewport, and Content inside it).
         public RectTransform content
         {
-            get { return _content; }
+            get
+            {
+                if (_content == null)
+                {
+                    _content = CreatePart("Content", viewport);
+                }
+                return _content;
+            }
             set { _content = value; }
         }
 
         public RectTransform viewport
         {
-            get { return _viewport; }
+            get
+            {
+                if (_viewport == null)
+                {
+                    _viewport = CreatePart("Viewport", transform);
+                }
+                return _viewport;
+            }
             set { _viewport = value; }
+        }
+
+        private static RectTransform CreatePart(string name, Transform parent)
+        {
+            GameObject part = new GameObject(name, typeof(RectTransform));
+            part.transform.SetParent(parent, false);
+            return (RectTransform)part.transform;
         }
 
         public ScrollRectEvent onValueChanged

@@ -43,10 +43,6 @@ namespace UnityEngine.Networking
             {
                 using (HttpRequestMessage request = new HttpRequestMessage(new HttpMethod(method), target))
                 {
-                    if (target.Authority != uri.Authority)
-                    {
-                        request.Headers.Host = uri.Authority;
-                    }
                     if (body != null)
                     {
                         request.Content = new ByteArrayContent(body);

@@ -42,7 +42,7 @@ namespace SoltaVex.Services.Mentor
         public IMentorUserData user { get; private set; }
 
         /// <summary>
-        /// True once <see cref="Setup"/> has been called: events are then sent with their settings and user.
+        /// True once <see cref="Setup"/> has given Mentor its settings and user.
         /// </summary>
         public bool isSessionStarted { get; private set; }
 

@@ -97,9 +97,15 @@ namespace SoltaVex.Core
 			yield return source.LoadBundle(bundleName,
 				(bundles) =>
 				{
-					if (bundles.Count > 0 && bundles[0] != null)
+					// the dependencies come first, the bundle asked for last
+					for (int i = 0; i < bundles.Count; i++)
 					{
-						_loadedBundles[bundleName] = bundles[0];
+						AssetBundle bundle = bundles[i];
+						string name = (i == bundles.Count - 1) ? bundleName : bundle == null ? null : bundle.name;
+						if (bundle != null && !string.IsNullOrEmpty(name))
+						{
+							_loadedBundles[name] = bundle;
+						}
 					}
 				},
 				(error) => SoltaVex.Services.Debugging.Debug.LogWarning("[AssetManager] " + error.Message));
