@@ -61,6 +61,7 @@ public class EconomyValueWrapper {
     }
             
     #region Constructors
+    EconomyValueWrapper() { }
     public EconomyValueWrapper(int value) {
         SetAsConstant(value);
     }
