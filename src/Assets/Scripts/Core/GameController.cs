@@ -109,7 +109,10 @@ public class GameController : BaseGameController
         onInitialized -= OnGameBootstrap;
 
         SeasonService.instance.UpdateSeason();
-        UserData.current.UpdateStartingCashOnSeasonChanged();
+        if (UserData.current.isFirstStart)
+        {
+            UserData.current.UpdateStartingCashOnSeasonChanged();
+        }
 
         GoalService.instance.UpdateGoals(false);
 
