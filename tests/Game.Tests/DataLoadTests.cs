@@ -12,8 +12,9 @@ public class DataLoadTests
 	public void EveryAssetTheGameLoadsAtBootIsFoundAndTyped()
 	{
 		EngineLoop.Reset();
-		Application.SetPaths(null, null, Directory.CreateTempSubdirectory("save").FullName);
-		Player.Scenes.BuildGameScene();
+		string folder = Directory.CreateTempSubdirectory("save").FullName;
+		Application.SetPaths(null, null, folder);
+		Player.Scenes.BuildSimulatorScene(folder, 1);
 		try
 		{
 			Assert.True(EngineLoop.RunUntil(() => Singleton<DataManager>.instance.isInitialized, 60));

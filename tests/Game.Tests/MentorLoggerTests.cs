@@ -24,9 +24,9 @@ public class MentorLoggerTests
 			var config = new MentorConfig { appId = "idle-test", appSecret = "s3cret", clientVersion = "1.2.0", platform = "android", isDevGame = true };
 			config.cachedEventsFilePath = Path.Combine(folder, "mentorCachedEvents.dat");
 			Mentor.Instance.Setup(config, new MinimalMentorUser());
+			Mentor.Instance.AddLogger<MentorLogger>();
 			Mentor.Instance.SendEvent(new ELRIRAActionEvent("Open shop (x2) ~ 50% off!", "Map*"));
 			Mentor.Instance.SendEvent(new ELRIRAActionEvent("Close", "Back button"));
-			Mentor.Instance.AddLogger<MentorLogger>();
 
 			Assert.True(EngineLoop.RunUntil(() => server.mentorBatches.Count > 0, 8));
 			MentorBatch batch = server.mentorBatches[0];
