@@ -21,6 +21,7 @@ public class SimulatedCrate {
         foreach(CrateItemDataBase item in rewards)
         {
             CrateItemDataBase reward = item.GenerateReward();
+            if (reward == null) { continue; }
             CrateContentType crateContentType = reward.GetCrateContentType();
             double quantityToAdd = reward.GetRewardItemQuantity();
 

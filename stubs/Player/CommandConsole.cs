@@ -94,6 +94,9 @@ namespace Player
                     case "wait":
                         Wait(args);
                         break;
+                    case "key":
+                        Key(args);
+                        break;
                     case "pause":
                         EngineLoop.SendApplicationPause(true);
                         break;
@@ -104,7 +107,7 @@ namespace Player
                         EngineLoop.SendApplicationQuit();
                         return false;
                     default:
-                        _output.WriteLine("unknown command '" + words[0] + "' (list [object], tap <object> <Method> [args...], wait <seconds>, pause, resume, quit)");
+                        _output.WriteLine("unknown command '" + words[0] + "' (list [object], tap <object> <Method> [args...], key <KeyCode>, wait <seconds>, pause, resume, quit)");
                         break;
                 }
             }
@@ -125,6 +128,18 @@ namespace Player
                 return;
             }
             EngineLoop.RunFor(seconds);
+        }
+
+        // Presses a key of the device for the next frame (e.g. "key Escape": Android's back button).
+        private void Key(List<string> args)
+        {
+            KeyCode key;
+            if (args.Count != 1 || !Enum.TryParse(args[0], true, out key))
+            {
+                _output.WriteLine("usage: key <KeyCode>");
+                return;
+            }
+            Input.PressKey(key);
         }
 
         // The active objects (all, or the named one and below) with their components and what they show.
@@ -328,9 +343,21 @@ namespace Player
                 {
                     value = Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
                 }
+                else if (typeof(UnityEngine.EventSystems.BaseEventData).IsAssignableFrom(type) && text == "pointer")
+                {
+                    // The word "pointer": a touch's event data (e.g. for an EventTrigger's OnPointerDown).
+                    value = Activator.CreateInstance(type, new object[] { UnityEngine.Object.FindObjectOfType<UnityEngine.EventSystems.EventSystem>() });
+                }
                 else if (typeof(GameObject) == type)
                 {
                     value = GameObject.Find(text);
+                    return value != null;
+                }
+                else if (typeof(ScriptableObject).IsAssignableFrom(type))
+                {
+                    // A data asset of the game's bundles (e.g. a CharacterData) by its name, as the AssetManager finds it.
+                    MethodInfo getAsset = typeof(SoltaVex.Core.AssetManager).GetMethod("GetAsset").MakeGenericMethod(type);
+                    value = getAsset.Invoke(SoltaVex.Core.AssetManager.Instance, new object[] { text, null });
                     return value != null;
                 }
                 else if (typeof(Component).IsAssignableFrom(type))

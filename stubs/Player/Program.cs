@@ -2,7 +2,10 @@
 using System;
 using System.Diagnostics;
 using System.Globalization;
+using Services;
+using SoltaVex.Services.Mentor;
 using UnityEngine;
+using UnityEngine.Networking;
 
 namespace Player
 {
@@ -13,36 +16,65 @@ namespace Player
         // Typed commands wait for the game to come up (as taps wait for the screen), but not for longer than this.
         private const double BootTimeoutSeconds = 120.0;
 
+        // The hosts the game sends to besides the backend's root: Mentor (staging and production) and the connection check.
+        private static readonly string[] ServerHosts = { "mentor-stage.example", "mentor.example", "google.com" };
+
         private const string Usage =
-            "usage: Player game                          (commands on standard input: list [object], tap <object> <Method> [args...], wait <seconds>, pause, resume, quit)\n" +
-            "       Player simulator [outputFolder] [seed] (reports in <outputFolder>/SimulationRun_<date>; default folder: the current one, seed 0, negative: from the clock)\n" +
+            "usage: Player game [--server [port]]        (commands on standard input: list [object], tap <object> <Method> [args...], key <KeyCode>, wait <seconds>, pause, resume, quit)\n" +
+            "                                            --server: the loopback backend and Mentor server runs with the game (default port 8640, 0: a free one)\n" +
+            "       Player simulator [outputFolder] [seed] [days] (reports in <outputFolder>/SimulationRun_<date>; default folder: the current one, seed 0, negative: from the clock; days: a run's length, the simulator's own setting when left out)\n" +
             "saves go to UNITY_PERSISTENT_DATA_PATH (default <checkout>/.player/persistent); the data is read from UNITY_DATA_PATH (default <checkout>/src/Assets)";
 
         public static int Main(string[] args)
         {
             string mode = args.Length > 0 ? args[0] : null;
-            if (mode == "game" && args.Length == 1)
+            if (mode == "game" && (args.Length == 1 || (args[1] == "--server" && args.Length <= 3)))
             {
-                return RunGame();
+                int port = -1;
+                if (args.Length > 1)
+                {
+                    port = BackendServer.DefaultPort;
+                    if (args.Length == 3 && (!int.TryParse(args[2], NumberStyles.Integer, CultureInfo.InvariantCulture, out port) || port < 0 || port > 65535))
+                    {
+                        Console.Error.WriteLine("port must be a number from 0 to 65535: " + args[2]);
+                        return 2;
+                    }
+                }
+                return RunGame(port);
             }
-            if (mode == "simulator" && args.Length <= 3)
+            if (mode == "simulator" && args.Length <= 4)
             {
                 int seed = 0;
-                if (args.Length == 3 && !int.TryParse(args[2], NumberStyles.Integer, CultureInfo.InvariantCulture, out seed))
+                if (args.Length >= 3 && !int.TryParse(args[2], NumberStyles.Integer, CultureInfo.InvariantCulture, out seed))
                 {
                     Console.Error.WriteLine("seed must be a whole number: " + args[2]);
                     return 2;
                 }
-                return RunSimulator(args.Length > 1 ? args[1] : null, seed);
+                float days = 0f;
+                if (args.Length == 4 && (!float.TryParse(args[3], NumberStyles.Float, CultureInfo.InvariantCulture, out days) || days <= 0f))
+                {
+                    Console.Error.WriteLine("days must be a number above 0: " + args[3]);
+                    return 2;
+                }
+                return RunSimulator(args.Length > 1 ? args[1] : null, seed, days);
             }
             Console.Error.WriteLine(Usage);
             return 2;
         }
 
         // The game at its own pace (about 60 frames a second), the commands run between frames; the end of the input quits.
-        private static int RunGame()
+        // With a server port (not negative) the loopback backend and Mentor server runs with it.
+        private static int RunGame(int serverPort)
         {
+            BackendServer server = serverPort >= 0 ? StartServer(serverPort) : null;
+
             Scenes.BuildGameScene();
+
+            if (server != null)
+            {
+                MentorConfig mentorConfig = BaseGameController.instance.buildSettings.GetConfig();
+                server.AddMentorApp(mentorConfig.appId, mentorConfig.appSecret);
+            }
 
             CommandConsole console = new CommandConsole(Console.In, Console.Out);
             console.StartReading();
@@ -78,13 +110,31 @@ namespace Player
                 EngineLoop.RunFor(FrameSeconds);
             }
             Console.Out.Flush();
+            if (server != null)
+            {
+                server.Stop();
+            }
             return 0;
         }
 
-        // The simulator as fast as frames go, until it quits by itself when its runs are done.
-        private static int RunSimulator(string outputFolder, int seed)
+        // Starts the loopback server and points the game's hosts at it: the backend's root (BACKEND_ROOT_URI), the Mentor
+        // hosts and the connection check's host (NetworkHostMap, as UNITY_HOST_MAP does).
+        private static BackendServer StartServer(int port)
         {
-            Scenes.BuildSimulatorScene(outputFolder, seed);
+            BackendServer server = BackendServer.Start(port);
+            Environment.SetEnvironmentVariable(BackendServiceCallConfiguration.ROOT_URI_VARIABLE, server.rootUri.ToString());
+            foreach (string host in ServerHosts)
+            {
+                NetworkHostMap.Map(host, server.rootUri.Authority);
+            }
+            Console.Out.WriteLine("Player: the backend and Mentor server listens at " + server.rootUri);
+            return server;
+        }
+
+        // The simulator as fast as frames go, until it quits by itself when its runs are done.
+        private static int RunSimulator(string outputFolder, int seed, float days)
+        {
+            Scenes.BuildSimulatorScene(outputFolder, seed, days);
             while (!EngineLoop.quitRequested)
             {
                 EngineLoop.Step();

@@ -56,6 +56,9 @@ namespace Services
         // The root the game's BACKEND_ROOT_URI names; its authority ("127.0.0.1:port") is what the Mentor hosts map to.
         public Uri rootUri { get; private set; }
 
+        // How far the server's clock is from this machine's (the "serverTime" it sends).
+        public TimeSpan clockOffset { get; set; }
+
         // Every batch of Mentor events received, in order, each with whether its signature held.
         public IReadOnlyList<MentorBatch> mentorBatches
         {
@@ -104,9 +107,9 @@ namespace Services
             }
         }
 
-        // A credit for a player, as the offerwall's report of a completed offer makes one: it goes out once, with the
-        // player's next call, as {"message", "source", "creditItems": {"<creditType>": <value>, ...}}. False when a
-        // credit with this id was already granted to the player.
+        // A credit for a player, as the offerwall's report of a completed offer makes one: it goes out with the player's
+        // calls as {"message", "source", "creditItems": {"<creditType>": <value>, ...}} until data the player saves lists
+        // it among its "claimedCreditIDs". False when a credit with this id was already granted to the player.
         public bool GrantCredit(string playerId, string creditId, string message, string source, string creditItemsJson)
         {
             JsonObject credit = new JsonObject
@@ -249,12 +252,11 @@ namespace Services
                 answer = new JsonObject { ["data"] = _savedData.TryGetValue(DataOwner(playerId), out saved) ? JsonNode.Parse(saved) : null };
             }
 
-            JsonObject aux = new JsonObject { ["serverTime"] = DateTime.UtcNow.ToString(ServerTimeFormat, CultureInfo.InvariantCulture) };
+            JsonObject aux = new JsonObject { ["serverTime"] = (DateTime.UtcNow + clockOffset).ToString(ServerTimeFormat, CultureInfo.InvariantCulture) };
             JsonObject credits;
-            if (playerId.Length > 0 && _pendingCredits.TryGetValue(playerId, out credits))
+            if (playerId.Length > 0 && _pendingCredits.TryGetValue(playerId, out credits) && credits.Count > 0)
             {
-                _pendingCredits.Remove(playerId);
-                aux["credits"] = credits;
+                aux["credits"] = credits.DeepClone();
             }
             answer["aux"] = aux;
             return answer;
@@ -274,7 +276,50 @@ namespace Services
                 return new JsonObject { ["error"] = "the data is not JSON: " + e.Message };
             }
             _savedData[DataOwner(playerId)] = data;
+
+            JsonObject credits;
+            if (_pendingCredits.TryGetValue(playerId, out credits))
+            {
+                foreach (string claimed in ClaimedCreditIds(JsonNode.Parse(data)))
+                {
+                    credits.Remove(claimed);
+                }
+            }
             return new JsonObject();
+        }
+
+        // The ids listed under any "claimedCreditIDs" in the saved data.
+        private static List<string> ClaimedCreditIds(JsonNode node)
+        {
+            List<string> ids = new List<string>();
+            if (node is JsonObject obj)
+            {
+                foreach (KeyValuePair<string, JsonNode> field in obj)
+                {
+                    if (field.Key == "claimedCreditIDs" && field.Value is JsonArray list)
+                    {
+                        foreach (JsonNode id in list)
+                        {
+                            if (id is JsonValue)
+                            {
+                                ids.Add(id.ToString());
+                            }
+                        }
+                    }
+                    else
+                    {
+                        ids.AddRange(ClaimedCreditIds(field.Value));
+                    }
+                }
+            }
+            else if (node is JsonArray array)
+            {
+                foreach (JsonNode item in array)
+                {
+                    ids.AddRange(ClaimedCreditIds(item));
+                }
+            }
+            return ids;
         }
 
         // A receipt as the IAP stand-in's store issues them: {"Store": "GooglePlay", "TransactionID", "Payload"}, the

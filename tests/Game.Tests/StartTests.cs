@@ -35,7 +35,7 @@ public class StartTests
 	public void TheSimulatorCompletesARunAndWritesBothReports()
 	{
 		string folder = PlayerRun.NewSaveFolder();
-		PlayerRun.Run(folder, "simulator \"" + folder + "\" 7");
+		PlayerRun.Run(folder, "simulator \"" + folder + "\" 7 2");
 
 		string run = Directory.GetDirectories(folder, "SimulationRun_*").Single();
 		string[] rows = File.ReadAllLines(Directory.GetFiles(run, "Run_*.csv").First());

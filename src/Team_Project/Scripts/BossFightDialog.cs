@@ -97,7 +97,7 @@ public class BossFightDialog : DialogBase
             }
         }
 
-        _bossCurrentHealth -= DataManager.instance.bossConfigurationData.playerTapDamage.Evaluate(null);
+        _bossCurrentHealth -= DataManager.instance.bossConfigurationData.GetPlayerTapPower();
     }
 
     #endregion

@@ -145,7 +145,7 @@ public class BuyAutoCollectDialog : DialogBase, IConfirmPurchaseDialog, IDuplica
 
             var isCharacterUnlocked = UserData.current.IsCharacterUnlocked(characterData);
             var characterUpgradeCardCost = isCharacterUnlocked ? UserData.current.GetCharacterFromCharacterData(characterData).GetUpgradeCosts().cards : int.MaxValue;
-            var canUpgradeCharacter = UserData.current.cards.GetCardAmount(characterData.upgradeCardData.cardType) >= characterUpgradeCardCost;
+            var canUpgradeCharacter = isCharacterUnlocked && UserData.current.cards.GetCardAmount(characterData.upgradeCardData.cardType) >= characterUpgradeCardCost;
 
             if (isCharacterUnlocked && !canUpgradeCharacter)
             {

@@ -205,6 +205,7 @@ public static class CSVUtility
             {
                 // start or end a quote
                 inQuote = !inQuote;
+                currentWord += c;
             }
             else if (c == ',' && !inQuote)
             {

@@ -16,7 +16,7 @@ namespace SoltaVex.Simulator
             bool old = available;
 
             available = false;
-            if(_business.isBuilt && _business.purchased)
+            if(_business.isBuilt && _business.purchased && _business.GetUpgradeCosts() != null)
             {
                 UpgradeCosts cost = _business.GetUpgradeCosts();
 

@@ -16,7 +16,7 @@ namespace SoltaVex.Simulator
             bool old = available;
             
             available = false;
-            if(UserData.current.IsCharacterUnlocked(_characterData))
+            if(UserData.current.IsCharacterUnlocked(_characterData) && UserData.current.GetCharacterFromCharacterData(_characterData).GetUpgradeCosts() != null)
             {
                 Character chr = UserData.current.GetCharacterFromCharacterData(_characterData);
                 UpgradeCosts cost = chr.GetUpgradeCosts();

@@ -1,4 +1,4 @@
-// Stand-in for the ironSource mediation SDK (global namespace): the agent that loads and shows rewarded videos; every video is available once initialised and plays to its end.
+// Stand-in for the ironSource mediation SDK (global namespace): the agent that loads and shows rewarded videos; a video is available once loaded, plays to its end, and the next one loads a few seconds after it.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -9,6 +9,7 @@ public class IronSource
     private const string RewardName = "Virtual Item";
     private const int RewardAmount = 1;
     private const string AdvertiserIdKey = "IronSource.advertiserId";
+    private const float ReloadSeconds = 2f;
 
     private static IronSource _agent;
 
@@ -117,6 +118,13 @@ public class IronSource
         IronSourceEvents.RaiseEnded();
         IronSourceEvents.RaiseRewarded(new IronSourcePlacement(placementName, RewardName, RewardAmount));
         _showingVideo = false;
+        _videoLoaded = false;
+        IronSourceEvents.RaiseAvailabilityChanged(false);
         IronSourceEvents.RaiseClosed();
+
+        // The video shown is used up: the next one takes a while to load.
+        yield return new WaitForSeconds(ReloadSeconds);
+        _videoLoaded = true;
+        IronSourceEvents.RaiseAvailabilityChanged(true);
     }
 }

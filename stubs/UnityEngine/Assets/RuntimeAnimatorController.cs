@@ -1,4 +1,4 @@
-// Stand-in for Unity's RuntimeAnimatorController (UnityEngine): an animator's clips, its state-machine behaviours and which state each trigger plays.
+// Stand-in for Unity's RuntimeAnimatorController (UnityEngine): an animator's clips, its state-machine behaviours, its default state and which state each trigger plays.
 using System;
 using System.Collections.Generic;
 
@@ -21,6 +21,9 @@ namespace UnityEngine
         // The state a trigger (or bool/int parameter) leads to; without an entry the state has the parameter's name.
         [SerializeField]
         internal List<TriggerState> _triggers;
+        // The state the animator enters, and plays to its end, each time it becomes active and enabled; "" for none.
+        [SerializeField]
+        internal string _defaultState;
 
         internal RuntimeAnimatorController()
         {

@@ -1,5 +1,6 @@
-// Stand-in for Unity's Animator (UnityEngine): records its parameters; a played or triggered state plays to its end at the next
-// frame, telling the controller's StateMachineBehaviours (OnStateEnter, then OnStateExit).
+// Stand-in for Unity's Animator (UnityEngine): records its parameters; a played or triggered state, and the controller's default
+// state when the animator becomes active and enabled, plays to its end at the next frame, telling the controller's
+// StateMachineBehaviours (OnStateEnter, then OnStateExit).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -17,6 +18,8 @@ namespace UnityEngine
         // States asked for (by Play, or by a trigger), played in order at the next frame.
         private readonly List<KeyValuePair<string, string>> _queuedStates = new List<KeyValuePair<string, string>>();
         private string _state = string.Empty;
+        // Whether the animator is active and enabled (and so has entered its default state).
+        private bool _entered;
 
         public RuntimeAnimatorController runtimeAnimatorController
         {
@@ -82,6 +85,17 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             return new AnimatorStateInfo(_state, 1f);
+        }
+
+        // Told by the engine when the animator's object or the animator itself may have turned on or off: on, it enters the
+        // controller's default state; off, it is reset and enters it again when next turned on.
+        internal void RefreshEntry(bool activeAndEnabled)
+        {
+            if (activeAndEnabled && !_entered && _controller != null && !string.IsNullOrEmpty(_controller._defaultState))
+            {
+                Queue(_controller._defaultState, null);
+            }
+            _entered = activeAndEnabled;
         }
 
         // A bool or integer leads to a state only when the controller names one for it.

@@ -573,6 +573,11 @@ namespace UnityEngine
 
         private static void RefreshState(Component component, bool objectActive)
         {
+            Animator animator = component as Animator;
+            if (animator != null && !animator._destroyed)
+            {
+                animator.RefreshEntry(objectActive && animator.enabled && animator._gameObject.activeInHierarchy);
+            }
             MonoBehaviour behaviour = component as MonoBehaviour;
             if (behaviour == null || behaviour._destroyed)
             {

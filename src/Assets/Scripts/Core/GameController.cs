@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using SoltaVex;
+using SoltaVex.Core;
 using SoltaVex.GenericStore;
 using SoltaVex.Services.Backend;
 using SoltaVex.Services.Localization;
@@ -35,8 +36,19 @@ public class GameController : BaseGameController
         isInitialized = false;
     }
 
-    private void Start()
+    private IEnumerator Start()
     {
+        // The store loads from the backend only when connected: the first connection check comes before the load.
+        bool connectionChecked = false;
+        ConnectionTester.ConnectionStatusUpdate onConnectionChecked = (connected) => { connectionChecked = true; };
+        ConnectionTester.OnConnectionStatusUpdate += onConnectionChecked;
+        ConnectionTester.StartConnectionPolling();
+        while (!connectionChecked)
+        {
+            yield return null;
+        }
+        ConnectionTester.OnConnectionStatusUpdate -= onConnectionChecked;
+
         GenericStore.instance.Initialize(null);
         GenericStore.instance.LoadAsync(OnGenericStoreLoaded, StoreServiceType.Both);
     }
@@ -74,6 +86,7 @@ public class GameController : BaseGameController
         }
 
         user = GenericStore.instance.Get<User>(() => { return new User(); }, "user");
+        user.SetUid(user.playerId);
 
         Mentor.Instance.Setup(buildSettings.GetConfig(), user);
         Mentor.Instance.AddLogger<MentorLogger>();
@@ -109,6 +122,8 @@ public class GameController : BaseGameController
         onInitialized -= OnGameBootstrap;
 
         SeasonService.instance.UpdateSeason();
+        // The season update clears the automated businesses the map screen read from the save: read them again.
+        CoryManager.Instance.Initialize();
         if (UserData.current.isFirstStart)
         {
             UserData.current.UpdateStartingCashOnSeasonChanged();
@@ -162,6 +177,20 @@ public class GameController : BaseGameController
         if (GenericStore.instance.LastSavedTime != DateTime.MinValue)
         {
             ScreenManager.instance.CheckWelcomeBack(TimerService.instance.now - GenericStore.instance.LastSavedTime);
+        }
+
+        // The first season's intro plot point is the tutorial of a first start (later seasons play theirs after the new season dialog).
+        SeasonData seasonData = SeasonService.instance.currentSeasonData;
+        if (UserData.current.isFirstStart && seasonData != null && seasonData.introPlotPointSequenceData != null)
+        {
+            SequenceService.instance.QueueSequence(delegate(Action onSequenceEnd)
+            {
+                PlotPointDialog.ShowOverlaySequence(seasonData.introPlotPointSequenceData, null, delegate()
+                {
+                    seasonData.UnloadIntroSequence();
+                    onSequenceEnd();
+                });
+            });
         }
 
         UserData.current.isFirstStart = false;

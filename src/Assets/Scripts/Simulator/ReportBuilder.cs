@@ -55,7 +55,7 @@ namespace SoltaVex.Simulator
                 return;
             }
 
-            _outputFolder = _outputFolder + "SimulationRun_" + System.DateTime.Now.ToString("yyyy-MM-dd hh-mm-ss");
+            _outputFolder = _outputFolder + "SimulationRun_" + System.DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss");
             if (Directory.Exists(_outputFolder))
             {
                 Debug.LogError("Folder already exists for current Simulator run");

@@ -648,7 +648,10 @@ public class MapPanelItem : MonoBehaviour, ICameraCrewParent
     //boss
     public void OnShowBossEvent()
     {
-
+        ScreenManager.instance.ShowDialogAsync<BossEventDialog>("BossEventDialog", true, false, dialog =>
+        {
+            dialog.Setup(UserData.current.bossState.currentBoss);
+        });
     }
 
     public void RemoveBossEvent()

@@ -47,6 +47,7 @@ public class BackendServiceCallManager
 	}
 
 	private Dictionary<string, Action<JsonData>> _auxiliaryDataHandlers = new Dictionary<string, Action<JsonData>>();
+	private Dictionary<string, JsonData> _unhandledAuxiliaryData = new Dictionary<string, JsonData>();
 
 	#region Auxiliary Data
 	/// <summary>
@@ -56,6 +57,14 @@ public class BackendServiceCallManager
 	public void AddAuxiliaryDataHandler(string key, Action<JsonData> handler)
 	{
 		_auxiliaryDataHandlers[key] = handler;
+
+		// Data that came for the key before it had a handler (e.g. with the answer to the load at start) is handed over now.
+		JsonData unhandled;
+		if (handler != null && _unhandledAuxiliaryData.TryGetValue(key, out unhandled))
+		{
+			_unhandledAuxiliaryData.Remove(key);
+			handler(unhandled);
+		}
 	}
 
 	public void RemoveAuxiliaryDataHandler(string key)
@@ -219,6 +228,10 @@ public class BackendServiceCallManager
 			if (_auxiliaryDataHandlers.TryGetValue(key, out handler) && handler != null)
 			{
 				handler(auxiliaryData[key]);
+			}
+			else
+			{
+				_unhandledAuxiliaryData[key] = auxiliaryData[key];
 			}
 		}
 	}

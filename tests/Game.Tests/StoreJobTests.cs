@@ -1,0 +1,254 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Newtonsoft.Json.Linq;
+using SoltaVex.GenericStore;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+// The store's jobs as a player taps them: buy cards, trunks, liquor and time skips with hash coins; hash coins and
+// promos for real money (billing answers unpaid); a promo's timer running out.
+public class StoreJobTests
+{
+	static string _playedSave;
+
+	// A save of a game played past its intro, with what a player would have earned put into it (the save signed again).
+	static string SaveWith(Action<GSObject> change)
+	{
+		if (_playedSave == null)
+		{
+			_playedSave = PlayerRun.NewSaveFolder();
+			PlayerRun.Run(_playedSave, "game", PlayerRun.PassIntro.Concat(new[] { "quit" }).ToArray());
+		}
+		string save = PlayerRun.NewSaveFolder();
+		File.Copy(Path.Combine(_playedSave, "localDataStore.json"), Path.Combine(save, "localDataStore.json"));
+		var store = new LocalStoreService(save);
+		GSObject root = null;
+		store.Load((data, error) => root = data);
+		change((GSObject)((GSObject)root.data["user"]).data["userData"]);
+		store.Save(root, error => { });
+		return save;
+	}
+
+	static void AutomateCarWash(GSObject userData)
+	{
+		var carWash = (GSObject)((IList)userData.data["businesses"])[0];
+		carWash.data["hasAutoCollect"] = true;
+		carWash.data["productionStartingTime"] = DateTime.Now;
+	}
+
+	static JToken SavedUserData(string save)
+	{
+		return JObject.Parse(File.ReadAllText(Path.Combine(save, "localDataStore.json")))["user"]["userData"];
+	}
+
+	// The Player against the loopback backend, which also answers the connection check: the store is connected.
+	static string RunConnected(string save, params string[] commands)
+	{
+		var server = Services.BackendServer.Start(0);
+		Environment.SetEnvironmentVariable("BACKEND_ROOT_URI", server.rootUri.ToString());
+		Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "google.com=" + server.rootUri.Authority);
+		try
+		{
+			return PlayerRun.Run(save, "game", commands);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("BACKEND_ROOT_URI", null);
+			Environment.SetEnvironmentVariable("UNITY_HOST_MAP", null);
+			server.Stop();
+		}
+	}
+
+	[Fact]
+	public void TheStoreListsCardsTrunksLiquorHashCoinsAndTimeSkipsWithTheirPrices()
+	{
+		string save = SaveWith(AutomateCarWash);
+		string output = PlayerRun.Run(save, "game", "wait 0.5", "tap WelcomeBackDialog(Clone) HandleCloseButtonPress", "tap StoreButton Press", "wait 0.3", "list ScreenManager/StoreScreen", "quit");
+
+		Assert.DoesNotContain("Exception", output);
+		Assert.Contains("_nameText [TextMeshProUGUI] text=\"JULIAN\"", output);
+		Assert.Contains("_trunkCostText [TextMeshProUGUI] text=\"100\"", output);
+		Assert.Contains("_currencyText [TextMeshProUGUI] text=\"20\"", output);
+		Assert.Contains("_quantityText [TextMeshProUGUI] text=\"x50\"\n", output.Replace("\r", ""));
+		Assert.Contains("_nameText [TextMeshProUGUI] text=\"TRUCKLOAD OF LIQUOR\"", output);
+		Assert.Contains("_nameText [TextMeshProUGUI] text=\"4 HOURS LATER\"", output);
+		// No connection to the store: the hash coin packs have no price.
+		Assert.Contains("_priceText [TextMeshProUGUI] text=\"N/A\"", output);
+		Assert.Matches("_cardTimerText \\[TextMeshProUGUI\\] text=\"[0-9]+m[0-9]+s\"", output);
+	}
+
+	[Fact]
+	public void BuyingACardAndATrunkSpendsTheirPriceAndTooFewHashCoinsShowTheUpsell()
+	{
+		string save = SaveWith(userData => { userData.data["hashCoins"] = 25.0; userData.data["liquors"] = 10.0; });
+		string output = PlayerRun.Run(save, "game", "tap StoreButton Press", "wait 0.3",
+			"list ScreenManager/StoreScreen/TimeSkips",
+			"tap StoreCharacterCard(Clone) HandleCardPressed", "wait 0.3", "tap \"Store Card Dialog(Clone)\" HandleBuyButtonPressed", "wait 0.3",
+			"list \"ScreenManager/Dialogs/Store Card Dialog(Clone)\"", "tap \"Store Card Dialog(Clone)\" HandleCloseButtonPress", "wait 0.3",
+			"tap TrunkCard(Clone) OnCardPressed", "wait 0.3", "tap TrunkConfirmDialog(Clone)/_buyButton Press", "wait 0.5", "list ScreenManager/Dialogs",
+			"tap EpicTrunkCard(Clone) OnCardPressed", "wait 0.3", "tap TrunkConfirmDialog(Clone)/_buyButton Press", "wait 0.5", "list ScreenManager/Dialogs/HashcoinUpsellDialog(Clone)",
+			"quit");
+
+		Assert.DoesNotContain("Exception", output);
+		// No business is automated yet: the time skips stay locked.
+		Assert.DoesNotContain("TimeSkipCard(Clone)", output);
+		// The epic card's price rises with each bought (5 + 3 per card bought).
+		Assert.Contains("_cardCountText [TextMeshProUGUI] text=\"1/3\"", output);
+		Assert.Contains("_buyButtonText [TextMeshProUGUI] text=\"8\"", output);
+		Assert.Contains("BronzeCrateModel(Clone) [Animator, Crate]", output);
+		Assert.Contains("_dialogText [TextMeshProUGUI] text=\"Not enough hash coins\"", output);
+		JToken userData = SavedUserData(save);
+		Assert.Equal(20.0, (double)userData["hashCoins"]);
+		Assert.Equal(0.0, (double)userData["liquors"]);
+		Assert.Contains(userData["storeState"]["cardPurchases"], purchase => (string)purchase["cardType"] == "Julian" && (int)purchase["amount"] == 1);
+	}
+
+	[Fact]
+	public void BuyingLiquorGivesItsQuantityForItsPriceAndTooFewHashCoinsShowTheUpsell()
+	{
+		string save = SaveWith(userData => userData.data["hashCoins"] = 7.0);
+		string output = PlayerRun.Run(save, "game", "tap StoreButton Press", "wait 0.3",
+			"tap StoreLiquorCard(Clone) OnCardPressed", "wait 0.3", "list ScreenManager/Dialogs", "tap SmallCardDialog(Clone) OnBuyButtonPressed", "wait 0.3",
+			"tap StoreLiquorCard(Clone) OnCardPressed", "wait 0.3", "tap SmallCardDialog(Clone) OnBuyButtonPressed", "wait 0.3",
+			"list ScreenManager/Dialogs", "list HudManager/TopHud", "quit");
+
+		Assert.DoesNotContain("Exception", output);
+		Assert.Contains("_rewardQuantity [TextMeshProUGUI] text=\"x10\"", output);
+		Assert.Contains("HashcoinUpsellDialog(Clone)", output);
+		Assert.Equal(new[] { 2.0, 10.0 }, new[] { (double)SavedUserData(save)["hashCoins"], (double)SavedUserData(save)["liquors"] });
+	}
+
+	[Fact]
+	public void BuyingHashCoinsForMoneyIsDeclinedByBillingAndTheErrorShows()
+	{
+		string save = PlayerRun.NewSaveFolder();
+		string output = RunConnected(save, PlayerRun.PassIntro.Concat(new[] { "tap StoreButton Press", "wait 0.3", "list ScreenManager/StoreScreen/HashCoins",
+			"tap HashCoinsCardDisplay(Clone) OnCardPressed", "wait 0.3", "tap SmallCardDialog(Clone) OnBuyButtonPressed", "wait 0.5",
+			"list ScreenManager/Dialogs", "list HudManager/TopHud/HashCoinBar", "quit" }).ToArray());
+
+		Assert.Contains("_priceText [TextMeshProUGUI] text=\"$0.99\"", output);
+		Assert.Contains("Purchase failed: PaymentDeclined", output);
+		Assert.Contains("_content [TextMeshProUGUI] text=\"The purchase could not be completed.\"", output);
+		Assert.Matches("HashCoinBar \\[HashCoinBar\\]\\s+Amount \\[TextMeshProUGUI\\] text=\"0\"", output);
+	}
+
+	[Fact]
+	public void ATimeSkipPaysTheIdleCashMovesProductionOnAndRefreshesTheStoreCards()
+	{
+		string save = SaveWith(userData => { AutomateCarWash(userData); userData.data["hashCoins"] = 12.0; userData.data["cash"] = 1000.0; });
+		string output = PlayerRun.Run(save, "game", "wait 0.5", "tap WelcomeBackDialog(Clone) HandleCloseButtonPress", "tap StoreButton Press", "wait 0.3",
+			"tap StoreCharacterCard(Clone) HandleCardPressed", "wait 0.3", "tap \"Store Card Dialog(Clone)\" HandleBuyButtonPressed", "wait 0.3",
+			"tap \"Store Card Dialog(Clone)\" HandleCloseButtonPress", "wait 0.3",
+			"tap TimeSkipCard(Clone) OnCardPressed", "wait 0.3", "list ScreenManager/Dialogs", "tap TimeSkipConfirmDialog(Clone) OnBuyButtonPressed", "wait 0.5",
+			"list ScreenManager/Dialogs/TimeSkipLaterDialog(Clone)", "tap TimeSkipLaterDialog(Clone) HandleCloseButtonPress", "wait 0.3",
+			"tap TimeSkipCard(Clone) OnCardPressed", "wait 0.3", "tap TimeSkipConfirmDialog(Clone) OnBuyButtonPressed", "wait 0.3",
+			"list ScreenManager/Dialogs/HashcoinUpsellDialog(Clone)", "quit");
+
+		Assert.DoesNotContain("Exception", output);
+		string reward = System.Text.RegularExpressions.Regex.Match(output, "_rewardQuantity \\[TextMeshProUGUI\\] text=\"([^\"]+)\"").Groups[1].Value;
+		Assert.NotEqual("", reward);
+		Assert.Contains("_completeText [TextMeshProUGUI] text=\"You skipped 1 hours.\"", output);
+		Assert.Contains("_rewardText [TextMeshProUGUI] text=\"" + reward + "\"", output);
+		Assert.Contains("_dialogText [TextMeshProUGUI] text=\"Not enough hash coins\"", output);
+		JToken userData = SavedUserData(save);
+		Assert.Equal(2.0, (double)userData["hashCoins"]);
+		Assert.True((double)userData["cash"] > 10000);
+		// An hour is the store's card interval: the skip brought the next refresh, which forgets the cards bought.
+		Assert.Empty(userData["storeState"]["cardPurchases"]);
+		Assert.True(DateTime.Now - new DateTime((long)userData["storeState"]["lastStoreResetTime"]["~dateTicks"]) < TimeSpan.FromMinutes(5));
+	}
+
+	[Fact]
+	public void TheSeasonPromoShowsWithItsTimerAndRemindersAndItsPurchaseIsDeclined()
+	{
+		string save = PlayerRun.NewSaveFolder();
+		string output = RunConnected(save, PlayerRun.PassIntro.Concat(new[] { "wait 1", "list HudManager/BottomHud/PromoAttract",
+			"tap PromoAttract OnButtonPressed", "wait 0.5", "list ScreenManager/Dialogs", "tap SeasonalPromoDialog(Clone) OnBuyButtonPressed", "wait 0.5",
+			"list ScreenManager/Dialogs", "quit" }).ToArray());
+
+		Assert.Contains("Promo is about to become active: SeasonOnePack", output);
+		Assert.Contains("Scheduled [3] Last chance: the season pack ends in an hour!", output);
+		Assert.Matches("_timerText \\[TextMeshProUGUI\\] text=\"4[78]h[0-9]+m[0-9]+s\"", output);
+		Assert.Contains("_hashCoinsText [TextMeshProUGUI] text=\"80\\nHash Coins!\"", output);
+		Assert.Contains("Purchase failed: PaymentDeclined", output);
+		Assert.Contains("_content [TextMeshProUGUI] text=\"The purchase could not be completed.\"", output);
+	}
+
+	[Fact]
+	public void APromoWhoseTimeRunsOutShowsItsLastChance()
+	{
+		string save = SaveWith(userData => ((GSObject)userData.data["promoState"]).data["promoExpirationTime"] = DateTime.Now.AddSeconds(12));
+		string output = RunConnected(save, "wait 0.5", "list HudManager/BottomHud/PromoAttract", "wait 9", "list ScreenManager/Dialogs", "quit");
+
+		Assert.Matches("_timerText \\[TextMeshProUGUI\\] text=\"[0-9]s\"", output);
+		Assert.Contains("Promo is about to expire: SeasonOnePack", output);
+		Assert.Contains("_timerText [TextMeshProUGUI] text=\"Last chance!\"", output);
+	}
+
+	// Stands between the store and StoreService only to hand the test the store's controller (whose InitiatePurchase
+	// StoreService calls once its activity dialog shows, which needs the booted game).
+	class ControllerCapture : IStoreListener
+	{
+		readonly IStoreListener _service;
+		public IStoreController controller;
+
+		public ControllerCapture(IStoreListener service) { _service = service; }
+		public void OnInitialized(IStoreController storeController, IExtensionProvider extensions) { controller = storeController; _service.OnInitialized(storeController, extensions); }
+		public void OnInitializeFailed(InitializationFailureReason error) { _service.OnInitializeFailed(error); }
+		public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args) { return _service.ProcessPurchase(args); }
+		public void OnPurchaseFailed(Product product, PurchaseFailureReason reason) { _service.OnPurchaseFailed(product, reason); }
+	}
+
+	[Fact]
+	public void APurchaseTheTestApprovesHasItsReceiptVerifiedByTheBackendAndCompletes()
+	{
+		const string hashCoins = "com.soltavex.greasymoney.hashcoins_small";
+		EngineLoop.Reset();
+		var server = Services.BackendServer.Start(0);
+		Environment.SetEnvironmentVariable("BACKEND_ROOT_URI", server.rootUri.ToString());
+		FieldInfo configuration = typeof(BackendServiceCallConfiguration).GetField("_main", BindingFlags.NonPublic | BindingFlags.Static);
+		FieldInfo dataReady = typeof(DataManager).GetField("_isInitialized", BindingFlags.NonPublic | BindingFlags.Instance);
+		bool dataWasReady = (bool)dataReady.GetValue(DataManager.instance);
+		try
+		{
+			// What StoreService waits for before it verifies a receipt: the data and the screens are up.
+			configuration.SetValue(null, null);
+			dataReady.SetValue(DataManager.instance, true);
+			ScreenManager screens = new GameObject("ScreenManager").AddComponent<ScreenManager>();
+			typeof(ScreenManager).GetField("_isInitialized", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(screens, true);
+
+			StoreService storeService = new GameObject("ServiceManager").AddComponent<StoreService>();
+			var listener = new ControllerCapture(storeService);
+			UnityPurchasing.Initialize(listener, ConfigurationBuilder.Instance(StandardPurchasingModule.Instance()).AddProduct(hashCoins, ProductType.Consumable));
+			Assert.True(EngineLoop.RunUntil(() => storeService.initialized, 2));
+			Assert.Equal("$0.99", storeService.GetProductByID(hashCoins).metadata.localizedPriceString);
+
+			Product completed = null; PurchaseFailureReason? failed = null;
+			storeService.onPurchaseComplete += product => completed = product;
+			storeService.onPurchaseFailed += (product, error, reason) => failed = reason;
+
+			listener.controller.InitiatePurchase(hashCoins);
+			Assert.True(EngineLoop.RunUntil(() => failed != null, 2));
+			Assert.Equal(PurchaseFailureReason.PaymentDeclined, failed);
+
+			failed = null;
+			StandardPurchasingModule.TestApproveNextPurchase(hashCoins);
+			listener.controller.InitiatePurchase(hashCoins);
+			Assert.True(EngineLoop.RunUntil(() => completed != null || failed != null, 10));
+			Assert.Null(failed);
+				Assert.Contains(completed.transactionID, completed.receipt);
+		}
+		finally
+		{
+			dataReady.SetValue(DataManager.instance, dataWasReady);
+			Environment.SetEnvironmentVariable("BACKEND_ROOT_URI", null);
+			configuration.SetValue(null, null);
+			server.Stop();
+			EngineLoop.Reset();
+		}
+	}
+}
