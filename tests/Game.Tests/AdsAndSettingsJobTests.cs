@@ -86,11 +86,7 @@ public class AdsAndSettingsJobTests
 		Assert.Matches("TimerText \\[TextMeshProUGUI\\] text=\"7h59m", first);
 
 		// The bonus as saved ends a few seconds after the next start.
-		var store = new LocalStoreService(save);
-		GSObject data = null;
-		store.Load((loaded, error) => data = loaded);
-		((GSObject)((GSObject)data.data["user"]).data["userData"]).SetProperty(DateTime.Now.AddSeconds(7), "adBonusEndTime");
-		store.Save(data, error => Assert.Null(error));
+		PlayerRun.ChangeSave(save, userData => userData.SetProperty(DateTime.Now.AddSeconds(7), "adBonusEndTime"));
 
 		string second = PlayerRun.Run(save, "game", "list " + CarWashTimer, "wait 7", "list " + CarWashTimer, "list HudManager/BottomHud/VideoAdButton", "quit");
 
@@ -160,17 +156,13 @@ public class AdsAndSettingsJobTests
 	static string RunWithCredit(string save, string creditId, params string[] commands)
 	{
 		BackendServer server = BackendServer.Start(0);
-		Environment.SetEnvironmentVariable("BACKEND_ROOT_URI", server.rootUri.ToString());
-		Environment.SetEnvironmentVariable("UNITY_HOST_MAP", string.Join(",", new[] { "google.com", "mentor-stage.example", "mentor.example" }.Select(host => host + "=" + server.rootUri.Authority)));
 		try
 		{
 			server.GrantCredit(PlayerIDHelper.GetPlayerID(), creditId, "Offer complete", "trialPay", "{\"hashCoins\": 25.0}");
-			return PlayerRun.Run(save, "game", commands);
+			return PlayerRun.RunWithServer(server, save, commands);
 		}
 		finally
 		{
-			Environment.SetEnvironmentVariable("BACKEND_ROOT_URI", null);
-			Environment.SetEnvironmentVariable("UNITY_HOST_MAP", null);
 			server.Stop();
 		}
 	}

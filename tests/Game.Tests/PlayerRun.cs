@@ -1,7 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
+using Services;
+using SoltaVex.GenericStore;
 
 // Runs the Player (the program that hosts the game) as a player would: commands typed on its standard input.
 public static class PlayerRun
@@ -40,6 +43,34 @@ public static class PlayerRun
 			process.WaitForExit();
 		}
 		return output.ToString();
+	}
+
+	// Runs the Player with its hosts pointed at the server (none: nothing answers).
+	public static string RunWithServer(BackendServer server, string saveFolder, params string[] commands)
+	{
+		string root = server == null ? "http://127.0.0.1:1/" : server.rootUri.ToString();
+		string hosts = server == null ? null : string.Join(",", new[] { "google.com", "mentor-stage.example", "mentor.example" }.Select(host => host + "=" + server.rootUri.Authority));
+		Environment.SetEnvironmentVariable("BACKEND_ROOT_URI", root);
+		Environment.SetEnvironmentVariable("UNITY_HOST_MAP", hosts);
+		try
+		{
+			return Run(saveFolder, "game", commands);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("BACKEND_ROOT_URI", null);
+			Environment.SetEnvironmentVariable("UNITY_HOST_MAP", null);
+		}
+	}
+
+	// Changes the player's data in a save, as if they had earned more or the clock had moved on; the game's own store signs it again.
+	public static void ChangeSave(string saveFolder, Action<GSObject> changeUserData)
+	{
+		var store = new LocalStoreService(saveFolder);
+		GSObject root = null;
+		store.Load((data, error) => root = data);
+		changeUserData((GSObject)((GSObject)root.data["user"]).data["userData"]);
+		store.Save(root, error => { });
 	}
 
 	public static string NewSaveFolder()

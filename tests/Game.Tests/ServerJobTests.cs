@@ -11,24 +11,6 @@ public class ServerJobTests
 {
 	static readonly string[] CollectFirstPayout = { "wait 5", "tap MapPanelItemA(Clone) CollectPayoutTapped", "wait 1" };
 
-	// Runs the Player with its hosts pointed at the server (none: nothing answers).
-	static string RunWith(BackendServer server, string saveFolder, params string[] commands)
-	{
-		string root = server == null ? "http://127.0.0.1:1/" : server.rootUri.ToString();
-		string hosts = server == null ? null : string.Join(",", new[] { "google.com", "mentor-stage.example", "mentor.example" }.Select(host => host + "=" + server.rootUri.Authority));
-		Environment.SetEnvironmentVariable("BACKEND_ROOT_URI", root);
-		Environment.SetEnvironmentVariable("UNITY_HOST_MAP", hosts);
-		try
-		{
-			return PlayerRun.Run(saveFolder, "game", commands);
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("BACKEND_ROOT_URI", null);
-			Environment.SetEnvironmentVariable("UNITY_HOST_MAP", null);
-		}
-	}
-
 	static string[] Commands(params string[][] parts)
 	{
 		return parts.SelectMany(part => part).ToArray();
@@ -42,10 +24,10 @@ public class ServerJobTests
 		try
 		{
 			// The autosave (every 30 s) saves to the backend as well as to the local file.
-			string first = RunWith(server, firstDevice, Commands(PlayerRun.PassIntro, CollectFirstPayout, new[] { "wait 31", "quit" }));
+			string first = PlayerRun.RunWithServer(server, firstDevice, Commands(PlayerRun.PassIntro, CollectFirstPayout, new[] { "wait 31", "quit" }));
 			Assert.Contains("Saving UserData...", first);
 
-			string second = RunWith(server, PlayerRun.NewSaveFolder(), "list HudManager/TopHud/CashBar", "list IntroSequence", "quit");
+			string second = PlayerRun.RunWithServer(server, PlayerRun.NewSaveFolder(), "list HudManager/TopHud/CashBar", "list IntroSequence", "quit");
 			Assert.Contains("Loading Remote", second);
 			Assert.DoesNotContain("NextButton", second);
 			Assert.DoesNotContain("Amount [TextMeshProUGUI] text=\"50 ", second);
@@ -61,7 +43,7 @@ public class ServerJobTests
 		string saved = File.ReadAllText(file);
 		Assert.Matches("\"cash\":[0-9.]+", saved);
 		File.WriteAllText(file, Regex.Replace(saved, "\"cash\":[0-9.]+", "\"cash\":999999"));
-		string altered = RunWith(null, firstDevice, "wait 1.5", "list HudManager/TopHud/CashBar", "list IntroSequence", "quit");
+		string altered = PlayerRun.RunWithServer(null, firstDevice, "wait 1.5", "list HudManager/TopHud/CashBar", "list IntroSequence", "quit");
 		Assert.Contains("NextButton", altered);
 		Assert.Contains("Amount [TextMeshProUGUI] text=\"50 ", altered);
 	}
@@ -75,14 +57,14 @@ public class ServerJobTests
 		{
 			// The backend sends the credit with every answer until a save lists it as claimed; the quit saves only locally.
 			Assert.True(server.GrantCredit(PlayerIDHelper.GetPlayerID(), "apology-1", "Sorry for the downtime!", "support", "{\"cash\": 1000}"));
-			string first = RunWith(server, save, Commands(PlayerRun.PassIntro, new[] { "list HudManager/TopHud/CashBar", "list CreditDialog(Clone)",
+			string first = PlayerRun.RunWithServer(server, save, Commands(PlayerRun.PassIntro, new[] { "list HudManager/TopHud/CashBar", "list CreditDialog(Clone)",
 				"tap CreditDialog(Clone) HandleCloseButtonPress", "wait 1", "list HudManager/TopHud/CashBar" }, CollectFirstPayout, new[] { "quit" }));
 			Assert.Contains("Message [TextMeshProUGUI] text=\"Sorry for the downtime!\"", first);
 			Assert.Contains("Text [TextMeshProUGUI] text=\"1000\"", first);
 			var cash = Regex.Matches(first, "Amount \\[TextMeshProUGUI\\] text=\"([0-9]+) ").Select(m => int.Parse(m.Groups[1].Value)).ToList();
 			Assert.Equal(cash[0] + 1000, cash[1]);
 
-			string second = RunWith(server, save, "wait 1", "list CreditDialog(Clone)", "quit");
+			string second = PlayerRun.RunWithServer(server, save, "wait 1", "list CreditDialog(Clone)", "quit");
 			Assert.Contains("Loading Remote", second);
 			Assert.Contains("no active object 'CreditDialog(Clone)'", second);
 		}
@@ -100,6 +82,8 @@ public class ServerJobTests
 		Environment.SetEnvironmentVariable("BACKEND_ROOT_URI", server.rootUri.ToString());
 		var configuration = typeof(BackendServiceCallConfiguration).GetField("_main", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
 		configuration.SetValue(null, null);
+		// A new game's manager: the server data that earlier tests' calls left unhandled (their server times) is not this game's.
+		typeof(BackendServiceCallManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		try
 		{
 			TimerService timerService = new GameObject("ServiceManager").AddComponent<TimerService>();
@@ -129,7 +113,7 @@ public class ServerJobTests
 	public void MentorEventsCachedWhileOfflineAreSentLaterInBatchesSignedWithTheAppSecret()
 	{
 		string save = PlayerRun.NewSaveFolder();
-		string offline = RunWith(null, save, Commands(PlayerRun.PassIntro, new[] { "wait 6", "quit" }));
+		string offline = PlayerRun.RunWithServer(null, save, Commands(PlayerRun.PassIntro, new[] { "wait 6", "quit" }));
 		string cache = Path.Combine(save, "mentorCachedEvents.dat");
 		Assert.True(File.Exists(cache));
 		Assert.DoesNotContain("auth:", offline);
@@ -139,7 +123,7 @@ public class ServerJobTests
 		try
 		{
 			server.AddMentorApp(Player.Scenes.MentorAppId, Player.Scenes.MentorAppSecret);
-			string online = RunWith(server, save, "wait 7", "quit");
+			string online = PlayerRun.RunWithServer(server, save, "wait 7", "quit");
 
 			Assert.Contains("Event: BatchEvent, auth: True, success: True", online);
 			Assert.NotEmpty(server.mentorBatches);

@@ -25,11 +25,7 @@ public class StoreJobTests
 		}
 		string save = PlayerRun.NewSaveFolder();
 		File.Copy(Path.Combine(_playedSave, "localDataStore.json"), Path.Combine(save, "localDataStore.json"));
-		var store = new LocalStoreService(save);
-		GSObject root = null;
-		store.Load((data, error) => root = data);
-		change((GSObject)((GSObject)root.data["user"]).data["userData"]);
-		store.Save(root, error => { });
+		PlayerRun.ChangeSave(save, change);
 		return save;
 	}
 
@@ -49,16 +45,12 @@ public class StoreJobTests
 	static string RunConnected(string save, params string[] commands)
 	{
 		var server = Services.BackendServer.Start(0);
-		Environment.SetEnvironmentVariable("BACKEND_ROOT_URI", server.rootUri.ToString());
-		Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "google.com=" + server.rootUri.Authority);
 		try
 		{
-			return PlayerRun.Run(save, "game", commands);
+			return PlayerRun.RunWithServer(server, save, commands);
 		}
 		finally
 		{
-			Environment.SetEnvironmentVariable("BACKEND_ROOT_URI", null);
-			Environment.SetEnvironmentVariable("UNITY_HOST_MAP", null);
 			server.Stop();
 		}
 	}
