@@ -9,7 +9,8 @@
 //   - "$type" names the class (short name or full name) and is needed when the loader asks for a base class (or for any
 //     class, as LoadAllAssets does); otherwise the class the caller asks for is used.
 //   - A field not in the file keeps the class's own value; a field left null is filled as Unity never leaves it (strings
-//     "", empty arrays and lists, [Serializable] classes new, references to engine objects a blank placeholder).
+//     "", empty arrays and lists, [Serializable] classes new, references to engine objects a blank placeholder, but a
+//     ScriptableObject's reference to another ScriptableObject stays null, as an unset one does in Unity).
 //   - A reference to another asset is that asset's name (or path), looked up in the same bundle (or Resources folder),
 //     then in the other loaded bundles and Resources. An unknown art name (Sprite, Texture2D, AudioClip, Material,
 //     AnimationClip) gives a blank object of that name; "" or null gives null (then a placeholder, as above).
@@ -159,12 +160,12 @@ namespace UnityEngine
             if (so != null)
             {
                 SerializedFields.Fill(so);
-                AfterDeserialize(so);
+                ObjectCloner.AfterDeserialize(so);
                 so.SendCreated();
             }
             else
             {
-                AfterDeserialize(asset);
+                ObjectCloner.AfterDeserialize(asset);
             }
             return asset;
         }
@@ -192,7 +193,7 @@ namespace UnityEngine
                 }
                 foreach (KeyValuePair<Component, JObject> pair in components)
                 {
-                    AfterDeserialize(pair.Key);
+                    ObjectCloner.AfterDeserialize(pair.Key);
                 }
                 return root;
             }
@@ -381,10 +382,7 @@ namespace UnityEngine
                     }
                     object instance = Activator.CreateInstance(actual, true);
                     Populate(instance, obj, context, depth + 1);
-                    if (instance is ISerializationCallbackReceiver receiver)
-                    {
-                        receiver.OnAfterDeserialize();
-                    }
+                    ObjectCloner.AfterDeserialize(instance);
                     return instance;
                 }
                 return token.ToObject(type);
@@ -468,23 +466,6 @@ namespace UnityEngine
             }
             Debug.LogWarning("Asset reference '" + reference + "' (" + type.Name + ") was not found.");
             return null;
-        }
-
-        private static void AfterDeserialize(object target)
-        {
-            ISerializationCallbackReceiver receiver = target as ISerializationCallbackReceiver;
-            if (receiver == null)
-            {
-                return;
-            }
-            try
-            {
-                receiver.OnAfterDeserialize();
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e, target as Object);
-            }
         }
 
         #endregion

@@ -213,7 +213,7 @@ namespace UnityEngine
             }
         }
 
-        private static void AfterDeserialize(object target)
+        internal static void AfterDeserialize(object target)
         {
             ISerializationCallbackReceiver receiver = target as ISerializationCallbackReceiver;
             if (receiver == null)

@@ -115,7 +115,8 @@ namespace UnityEngine
         }
 
         // Fills what a scene or asset would never leave null: strings, arrays, lists, [Serializable] classes, and
-        // references to engine objects in the game's own classes (a blank placeholder of the field's type).
+        // references to engine objects in the game's own classes (a blank placeholder of the field's type) but for an
+        // asset's references to other assets.
         public static void Fill(Object target)
         {
             bool outermost = _context == null;
@@ -172,8 +173,9 @@ namespace UnityEngine
                 }
                 else if (typeof(Object).IsAssignableFrom(type))
                 {
-                    // The engine's own components leave their optional references empty, as in Unity.
-                    if (field.DeclaringType.Assembly != typeof(Object).Assembly)
+                    // The engine's own components leave their optional references empty, as in Unity, and so does an asset
+                    // whose reference to another asset is unset.
+                    if (field.DeclaringType.Assembly != typeof(Object).Assembly && !(owner is ScriptableObject && typeof(ScriptableObject).IsAssignableFrom(type)))
                     {
                         field.SetValue(target, Placeholder(owner, type, field.Name));
                     }
