@@ -27,7 +27,7 @@ namespace Services
 
         private const string ServerTimeFormat = "dd/MM/yyyy HH:mm:ss";
         private const string LinkCodeCharacters = "ABCDEFGHJKLMNPQRSTUVWXYZ23456789";
-        private static readonly TimeSpan LinkCodeLifetime = TimeSpan.FromMinutes(10);
+        private const int LinkCodeLength = 8;
 
         // The connection check looks for the schema of an ordinary web page.
         private const string ConnectionPage = "<!doctype html><html itemscope=\"\" itemtype=\"http://schema.org/WebPage\"><head><title>127.0.0.1</title></head><body></body></html>";
@@ -44,6 +44,7 @@ namespace Services
         private readonly Dictionary<string, string> _dataOwners = new Dictionary<string, string>();
         private readonly Dictionary<string, string> _pendingLinks = new Dictionary<string, string>();
         private readonly Dictionary<string, KeyValuePair<string, DateTime>> _linkCodes = new Dictionary<string, KeyValuePair<string, DateTime>>();
+        private readonly Dictionary<string, string> _lastDataOwners = new Dictionary<string, string>();
 
         private readonly Dictionary<string, string> _mentorSecrets = new Dictionary<string, string>();
         private readonly List<MentorBatch> _mentorBatches = new List<MentorBatch>();
@@ -58,6 +59,9 @@ namespace Services
 
         // How far the server's clock is from this machine's (the "serverTime" it sends).
         public TimeSpan clockOffset { get; set; }
+
+        // How long a link code (getLinkCode) can be used after it is made.
+        public TimeSpan linkCodeLifetime { get; set; } = TimeSpan.FromMinutes(10);
 
         // Every batch of Mentor events received, in order, each with whether its signature held.
         public IReadOnlyList<MentorBatch> mentorBatches
@@ -248,8 +252,7 @@ namespace Services
             }
             else
             {
-                string saved;
-                answer = new JsonObject { ["data"] = _savedData.TryGetValue(DataOwner(playerId), out saved) ? JsonNode.Parse(saved) : null };
+                answer = LoadData(playerId);
             }
 
             JsonObject aux = new JsonObject { ["serverTime"] = (DateTime.UtcNow + clockOffset).ToString(ServerTimeFormat, CultureInfo.InvariantCulture) };
@@ -276,6 +279,7 @@ namespace Services
                 return new JsonObject { ["error"] = "the data is not JSON: " + e.Message };
             }
             _savedData[DataOwner(playerId)] = data;
+            _lastDataOwners[playerId] = DataOwner(playerId);
 
             JsonObject credits;
             if (_pendingCredits.TryGetValue(playerId, out credits))
@@ -286,6 +290,22 @@ namespace Services
                 }
             }
             return new JsonObject();
+        }
+
+        // A device whose data was replaced by a link since it last loaded or saved gets the new data marked to override
+        // its own ("overrideOnLoad"), as the game needs to use it after the restart the link asks for.
+        private JsonObject LoadData(string playerId)
+        {
+            string owner = DataOwner(playerId);
+            string saved;
+            string lastOwner;
+            JsonNode data = _savedData.TryGetValue(owner, out saved) ? JsonNode.Parse(saved) : null;
+            if (data is JsonObject dataObject && _lastDataOwners.TryGetValue(playerId, out lastOwner) && lastOwner != owner)
+            {
+                dataObject["overrideOnLoad"] = true;
+            }
+            _lastDataOwners[playerId] = owner;
+            return new JsonObject { ["data"] = data };
         }
 
         // The ids listed under any "claimedCreditIDs" in the saved data.
@@ -369,6 +389,7 @@ namespace Services
                 return new JsonObject { ["error"] = "no platformId" };
             }
             string owner = DataOwner(player);
+            _lastDataOwners.TryAdd(player, owner);
             string account = Field(fields, "gameService") + "/" + Field(fields, "gameServiceId");
             string accountOwner;
             if (_accounts.TryGetValue(account, out accountOwner))
@@ -407,6 +428,7 @@ namespace Services
                         }
                         else
                         {
+                            _lastDataOwners.TryAdd(other, other);
                             _dataOwners[other] = owner;
                         }
                     }
@@ -416,10 +438,10 @@ namespace Services
                     string code;
                     do
                     {
-                        code = RandomNumberGenerator.GetString(LinkCodeCharacters, 6);
+                        code = RandomNumberGenerator.GetString(LinkCodeCharacters, LinkCodeLength);
                     }
                     while (_linkCodes.ContainsKey(code));
-                    DateTime expiry = DateTime.UtcNow + LinkCodeLifetime;
+                    DateTime expiry = DateTime.UtcNow + linkCodeLifetime;
                     _linkCodes[code] = new KeyValuePair<string, DateTime>(owner, expiry);
                     return new JsonObject
                     {

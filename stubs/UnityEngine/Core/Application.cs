@@ -1,4 +1,4 @@
-// Stand-in for Unity's Application (UnityEngine): data paths (from settings, with defaults inside the checkout), platform, log event, quit.
+// Stand-in for Unity's Application (UnityEngine): data paths (from settings, with defaults inside the checkout), platform (Android with the device setting UNITY_ANDROID_ID), log event, quit.
 using System;
 using System.IO;
 
@@ -19,9 +19,10 @@ namespace UnityEngine
             get { return false; }
         }
 
+        // An Android device when the device setting UNITY_ANDROID_ID gives it an Android ID.
         public static RuntimePlatform platform
         {
-            get { return RuntimePlatform.LinuxPlayer; }
+            get { return string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_ANDROID_ID")) ? RuntimePlatform.LinuxPlayer : RuntimePlatform.Android; }
         }
 
         public static string version
