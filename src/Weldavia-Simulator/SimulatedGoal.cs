@@ -17,9 +17,14 @@ namespace SoltaVex.Simulator
                 GoalService.instance.CompleteGoal(goalData, true, new Vector2(0f, 0f));
                 //adapted from GoalHUDOverlay.CreateRewardSequence(item)
                 //Sim: ignoring anim stuff
-                if(goalData.rewardCharacter != null)
+                if(goalData.rewardCharacter != null && !UserData.current.IsCharacterUnlocked(goalData.rewardCharacter))
                 {
                     UserData.current.AddCharacter(new Character(goalData.rewardCharacter), true);
+                }
+                else if(goalData.rewardCharacter != null)
+                {
+                    //adapted from GoalClaimedDialog: a character already unlocked is given as cards
+                    UserData.current.cards.AddCards(goalData.rewardCharacter.upgradeCardData.cardType, DataManager.instance.coreConfigurationData.GetCardRewardForUnlockedCharacter(goalData.rewardCharacter), false);
                 }
                 else if(goalData.rewardCrate != null)
                 {
@@ -78,12 +83,16 @@ namespace SoltaVex.Simulator
                     //Sim: Not going to sim misc crates
                     //Sim: Ignoring a lot of stupid cutscene crap
                     
-                    //from AscensionService
-                    UserData.current.ResetOnAscension();
+                    //from AscensionService (not past the last season: the game has no season to reset to)
+                    bool outOfSeasons = UserData.current.seasonIndex + 1 >= System.Linq.Enumerable.Count(DataManager.instance.allSeasonDatas);
+                    if(!outOfSeasons)
+                    {
+                        UserData.current.ResetOnAscension();
+                    }
                     //Sim: Ignoring enable/disabling season stuff, the simulation can handle this.
                     
                     //Abort if out of seasons.
-                    if(SeasonService.instance.currentSeasonData == null)
+                    if(outOfSeasons)
                     {
                         ReportBuilder.instance.AddEntry("♪♫ GAME COMPLETED ♪♫");
                         Simulator.instance.CompletedGame();

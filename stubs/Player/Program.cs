@@ -13,6 +13,10 @@ namespace Player
     {
         private const double FrameSeconds = 1.0 / 60.0;
 
+        // The simulator's fixed frame time: a power of two, so that the clock's float readings are exact and the time
+        // between two readings does not depend on how many frames the boot took.
+        private const double SimulatorFrameSeconds = 1.0 / 64.0;
+
         // Typed commands wait for the game to come up (as taps wait for the screen), but not for longer than this.
         private const double BootTimeoutSeconds = 120.0;
 
@@ -131,9 +135,11 @@ namespace Player
             return server;
         }
 
-        // The simulator as fast as frames go, until it quits by itself when its runs are done.
+        // The simulator as fast as frames go, each frame a fixed frame time long (so that a seed repeats its run), until it
+        // quits by itself when its runs are done.
         private static int RunSimulator(string outputFolder, int seed, float days)
         {
+            EngineLoop.fixedFrameTime = SimulatorFrameSeconds;
             Scenes.BuildSimulatorScene(outputFolder, seed, days);
             while (!EngineLoop.quitRequested)
             {

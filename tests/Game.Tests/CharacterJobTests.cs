@@ -1,5 +1,12 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
+using SoltaVex.GenericStore;
+using UnityEngine;
 using Xunit;
 
 public class CharacterJobTests
@@ -124,15 +131,169 @@ public class CharacterJobTests
 	}
 
 	[Fact]
-	public void PresentationsAreShownOneAfterTheOtherUntilTheQueueIsEmpty()
+	public void AfterTheRevealsOfTheUpgradeAndOfTheNewCharacterTheHudIsBackAndHeIsInTheCharacterList()
 	{
-		string output = Play("tap ServiceManager TriggerManualPresentation \"New card\" \"Ricky card x3\"",
-			"tap ServiceManager TriggerManualPresentation \"New character\" Bubbles",
-			"list HudManager/ItemPresentationController", "wait 0.6", "list HudManager/ItemPresentationController");
+		string save = PlayerRun.StartedSave(userData =>
+		{
+			((IList)((GSObject)userData.data["cards"]).data["collection"]).Add(new CardCollection("Ricky", 3));
+			userData.data["liquors"] = 10.0;
+		});
+		// Each reveal plays its plot point (two lines, a tap each) with the HUD hidden.
+		string output = PlayerRun.Run(save, "game", "tap CharacterButton Press", "wait 0.3",
+			"tap ScreenManager/CharacterScreen/Characters/Container/CharacterCard(Clone) HandleCardPressed", "wait 0.3",
+			"tap UpgradeCharacterCardDialog(Clone) HandleUpgradeButtonPressed", "wait 2", "tap HudManager/TopHud get_alpha",
+			"tap PlotPointDialog(Clone) HandlePlayerTap", "wait 0.3", "tap PlotPointDialog(Clone) HandlePlayerTap", "wait 2", "tap HudManager/TopHud get_alpha",
+			"tap HardGoal HandleClaimButtonPressed", "wait 0.5", "tap GoalClaimedDialog(Clone) HandleCloseButtonPress", "wait 2",
+			"tap NewCharacterDialog(Clone) HandleTap", "wait 1", "tap PlotPointDialog(Clone) HandlePlayerTap", "wait 0.3", "tap PlotPointDialog(Clone) HandlePlayerTap", "wait 3",
+			"tap HudManager/TopHud get_alpha", "tap HudManager/BottomHud get_alpha", "tap CharacterButton Press", "wait 0.5", "list ScreenManager/CharacterScreen/Characters", "quit");
 
-		string first = Listing(output, "list HudManager/ItemPresentationController");
-		Assert.Contains("_unlockItemTtext [TextMeshProUGUI] text=\"New card\"", first);
-		Assert.Contains("_lockItemTtext [TextMeshProUGUI] text=\"Ricky card x3\"", first);
-		Assert.DoesNotContain("Item [Animator, ItemPresentation]", Listing(After(output, "wait 0.6"), "list HudManager/ItemPresentationController"));
+		Assert.DoesNotContain("Exception", output);
+		Assert.Equal(new[] { "0", "1", "1", "1" }, Regex.Matches(output, "CanvasGroup.get_alpha returned ([0-9.]+)").Select(match => match.Groups[1].Value));
+		Assert.Contains("Button.Press returned True", After(output, "tap HudManager/BottomHud get_alpha"));
+		string list = Listing(output, "list ScreenManager/CharacterScreen/Characters");
+		Assert.Contains("_nameText [TextMeshProUGUI] text=\"BUBBLES\"", list);
+		Assert.Contains("_levelText [TextMeshProUGUI] text=\"2\"", list);
+	}
+
+	[Fact]
+	public void TheLegendaryTrunksCharacterJoinsItsRewardsLandAndHeIsMarkedNewUntilTheCharacterScreenIsSeen()
+	{
+		// After its guaranteed epic, two of its three other items are drawn, and all but one of those are characters: Trevor is the one the season allows.
+		string save = PlayerRun.StartedSave(userData => userData.data["hashCoins"] = 100.0);
+		string output = PlayerRun.Run(save, "game", "tap StoreButton Press", "wait 0.3", "tap EpicTrunkCard(Clone) OnCardPressed", "wait 0.5",
+			"tap TrunkConfirmDialog(Clone)/_buyButton Press", "wait 0.5", "tap CrateDialog(Clone)/_crowBarEventTrigger OnPointerDown pointer", "wait 0.5",
+			"tap CrateDialog(Clone) HandleButtonTapped", "wait 0.5", "tap CrateDialog(Clone) HandleButtonTapped", "wait 0.5",
+			"tap CrateDialog(Clone) HandleButtonTapped", "wait 0.5", "list CrateDialog(Clone)", "tap CrateDialog(Clone) HandleButtonTapped", "wait 0.5",
+			"tap NewCharacterDialog(Clone) HandleTap", "wait 1", "tap PlotPointDialog(Clone) HandlePlayerTap", "wait 0.3", "tap PlotPointDialog(Clone) HandlePlayerTap", "wait 2",
+			"list HudManager/BottomHud/CharacterButton", "tap CharacterButton Press", "wait 0.5", "list ScreenManager/CharacterScreen/Characters",
+			"tap MapButton Press", "wait 0.5", "list HudManager/BottomHud/CharacterButton", "quit");
+
+		Assert.DoesNotContain("Exception", output);
+		string crate = Listing(output, "list CrateDialog(Clone)");
+		Assert.Contains("_nameText [TextMeshProUGUI] text=\"TREVOR\"", crate);
+		Assert.Contains("_rarityText [TextMeshProUGUI] text=\"Epic\"", crate);
+		// What the crate showed is what the save holds: Trevor, and the hash coins it drew (the 100 paid; shown whole).
+		string saved = File.ReadAllText(Path.Combine(save, "localDataStore.json"));
+		Assert.Contains("\"characterDataName\":\"Trevor\"", saved);
+		int drawn = Regex.Matches(crate, "_cardHeader \\[TextMeshProUGUI\\] text=\"HASHCOINS\"\\s+_cardFooter \\[TextMeshProUGUI\\] text=\"x([0-9]+)\"").Sum(match => int.Parse(match.Groups[1].Value));
+		Assert.Equal(drawn, (int)double.Parse(Regex.Match(saved, "\"hashCoins\":([0-9.]+)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture));
+		// The character button's badge and the card's new mark, until the screen has been seen.
+		Assert.Contains("_notificationImage [Image]", Listing(output, "list HudManager/BottomHud/CharacterButton"));
+		string list = Listing(output, "list ScreenManager/CharacterScreen/Characters");
+		Assert.Contains("_newBadge", list.Substring(list.IndexOf("text=\"TREVOR\"")));
+		Assert.DoesNotContain("_newBadge", list.Substring(0, list.IndexOf("text=\"TREVOR\"")));
+		Assert.DoesNotContain("_notificationImage", Listing(After(output, "tap MapButton Press"), "list HudManager/BottomHud/CharacterButton"));
+	}
+
+	[Fact]
+	public void TheTimerTrunkIsFreeAgainAfterItsIntervalAndTheStoreBadgeAndTheMapAttractShowItUntouched()
+	{
+		// The free trunk was taken 44 s ago; the data's interval is 60 s. A look at the store clears its new-cards badge.
+		string save = PlayerRun.StartedSave(userData => userData.data["lastCrateCollectTime"] = DateTime.Now.AddSeconds(-44));
+		string output = PlayerRun.Run(save, "game", "tap StoreButton Press", "wait 0.3", "tap MapButton Press", "wait 0.3",
+			"list HudManager/BottomHud/StoreButton", "list ScreenManager/MapScreen/TimerTrunkAttract",
+			"wait 16", "list HudManager/BottomHud/StoreButton", "list ScreenManager/MapScreen/TimerTrunkAttract",
+			"tap TimerTrunkAttract OnButtonClicked", "wait 0.5", "tap TimerTrunkCard(Clone) OnCardPressed", "wait 0.5", "list CrateDialog(Clone)", "quit");
+
+		Assert.DoesNotContain("Exception", output);
+		string before = After(output, "tap MapButton Press");
+		Assert.DoesNotContain("_notificationImage", Listing(before, "list HudManager/BottomHud/StoreButton"));
+		Assert.DoesNotContain("Container", Listing(before, "list ScreenManager/MapScreen/TimerTrunkAttract"));
+		string after = After(output, "wait 16");
+		Assert.Contains("_notificationImage [Image]", Listing(after, "list HudManager/BottomHud/StoreButton"));
+		Assert.Contains("Container", Listing(after, "list ScreenManager/MapScreen/TimerTrunkAttract"));
+		Assert.Contains("CrateDialog(Clone) [", After(output, "tap TimerTrunkAttract OnButtonClicked"));
+	}
+
+	private static string Equation(string source)
+	{
+		return "{ \"_equation\": { \"_currentEquationSource\": \"" + source + "\" } }";
+	}
+
+	private static string Item(string type, string rarity, string weight, string min, string max)
+	{
+		return "{ \"_weight\": " + Equation(weight) + ", \"_item\": { \"$type\": \"" + type + "\", \"_rarity\": \"" + rarity + "\", \"_rewardQuantityMin\": "
+			+ Equation(min) + ", \"_rewardQuantityMax\": " + Equation(max) + " } }";
+	}
+
+	// Crates as the data writes them, loaded as the game loads assets; their equations bound to an economy service as at boot.
+	private static CrateData[] LoadCrates(params string[] crates)
+	{
+		EngineLoop.Reset();
+		string data = Directory.CreateTempSubdirectory().FullName;
+		Directory.CreateDirectory(Path.Combine(data, "Resources"));
+		for (int i = 0; i < crates.Length; i++)
+		{
+			File.WriteAllText(Path.Combine(data, "Resources", "Crate" + i + ".asset.json"), "{ \"$type\": \"CrateData\", " + crates[i] + " }");
+		}
+		Application.SetPaths(data, null, Path.Combine(data, "persistent"));
+		var economy = new GameObject("Economy");
+		economy.SetActive(false);
+		typeof(EconomyService).GetField("_main", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, economy.AddComponent<EconomyService>());
+		return crates.Select((crate, i) => Resources.Load<CrateData>("Crate" + i)).ToArray();
+	}
+
+	[Fact]
+	public void CrateContentsAreDrawnByWeightWithTheGuaranteedRarityFirstAndAmountsWithinTheirRange()
+	{
+		CrateData[] crates = LoadCrates(
+			"\"_numberOfRewards\": 1, \"_contents\": [ " + Item("HashCoinsCrateItemData", "Epic", "0", "1", "3") + ", " + Item("LiquorsCrateItemData", "Common", "1", "2", "5")
+				+ ", " + Item("HashCoinsCrateItemData", "Common", "3", "4", "8") + " ]",
+			"\"_numberOfRewards\": 2, \"_guaranteedRarity\": \"Rare\", \"_numberOfGuaranteedRarityRewards\": 1, \"_contents\": [ "
+				+ Item("LiquorsCrateItemData", "Common", "100", "1", "1") + ", " + Item("HashCoinsCrateItemData", "Rare", "1", "1", "1") + " ]",
+			"\"_numberOfRewards\": 3, \"_contents\": [ " + Item("LiquorsCrateItemData", "Common", "1", "1", "1") + ", " + Item("HashCoinsCrateItemData", "Rare", "1", "1", "1") + " ]");
+		CrateItemDataBase zeroWeight = crates[0].contents[0].item, liquor = crates[0].contents[1].item;
+
+		// Weights 0 : 1 : 3, one reward a crate: the weightless item never comes, the others about a quarter and three quarters.
+		var drawn = new List<CrateItemDataBase>();
+		for (int i = 0; i < 400; i++)
+		{
+			drawn.AddRange(crates[0].GetCrateContents());
+		}
+		Assert.Equal(400, drawn.Count);
+		Assert.DoesNotContain(zeroWeight, drawn);
+		Assert.InRange(drawn.Count(item => item == liquor), 60, 140);
+		// Amounts fall anywhere in the item's range.
+		double[] liquors = Enumerable.Range(0, 200).Select(i => liquor.GetRewardItemQuantity()).ToArray();
+		Assert.True(liquors.All(amount => amount >= 2 && amount <= 5) && liquors.Max() - liquors.Min() > 2);
+
+		// The guaranteed rare comes first however light its weight, then the rest.
+		for (int i = 0; i < 50; i++)
+		{
+			Assert.Equal(new[] { crates[1].contents[1].item, crates[1].contents[0].item }, crates[1].GetCrateContents());
+		}
+		// More rewards than items and no cash to make up for them: the crate gives nothing.
+		Assert.Empty(crates[2].GetCrateContents());
+		typeof(EconomyService).GetField("_main", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		EngineLoop.Reset();
+	}
+
+	[Fact]
+	public void CharacterUpgradesCostTheirRaritysCardsAndLiquorPerLevelAndNothingPastTheLastLevel()
+	{
+		EngineLoop.Reset();
+		Application.SetPaths(null, null, null);
+		string game = Application.dataPath;
+		string data = Directory.CreateTempSubdirectory().FullName;
+		Directory.CreateDirectory(Path.Combine(data, "Resources"));
+		File.Copy(Path.Combine(game, "StreamingAssets", "AssetBundles", "Android", "Local", "data", "Settings", "CoreSettings.asset.json"), Path.Combine(data, "Resources", "CoreSettings.asset.json"));
+		Application.SetPaths(data, null, Path.Combine(data, "persistent"));
+		CoreConfigurationData settings = Resources.Load<CoreConfigurationData>("CoreSettings");
+
+		// The data's tables: common and rare 2 cards and 5 liquor a level more, epic 3 and 10, legendary 4 and 20; no cash.
+		var expected = new Dictionary<ItemRarity, (int cards, double liquor)> { { ItemRarity.Common, (2, 5) }, { ItemRarity.Rare, (2, 5) }, { ItemRarity.Epic, (3, 10) }, { ItemRarity.Legendary, (4, 20) } };
+		foreach (var rarity in expected)
+		{
+			for (int level = 0; level < 4; level++)
+			{
+				UpgradeCosts costs = settings.GetUpgradeCostsByRarity(rarity.Key, level, true);
+				Assert.Equal((rarity.Value.cards * (level + 1), rarity.Value.liquor * (level + 1), 0.0), (costs.cards, costs.liquor, costs.cash));
+			}
+			Assert.Null(settings.GetUpgradeCostsByRarity(rarity.Key, 4, true));
+		}
+		// A business of the same rarity pays cash as well, from its own table.
+		Assert.Equal(500, settings.GetUpgradeCostsByRarity(ItemRarity.Common, 0).cash);
+		Assert.Null(settings.GetUpgradeCostsByRarity(ItemRarity.None, 0, true));
+		EngineLoop.Reset();
 	}
 }

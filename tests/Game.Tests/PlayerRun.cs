@@ -73,6 +73,22 @@ public static class PlayerRun
 		store.Save(root, error => { });
 	}
 
+	private static string _startedSave;
+
+	// A copy of a save played past the intro and the first-start tutorial, changed as a player's progress would have (the save signed again).
+	public static string StartedSave(Action<GSObject> change)
+	{
+		if (_startedSave == null)
+		{
+			_startedSave = NewSaveFolder();
+			Run(_startedSave, "game", PassIntro.Concat(new[] { "wait 2.5", "tap MapPanelItemA(Clone) CollectPayoutTapped", "wait 0.3", "quit" }).ToArray());
+		}
+		string save = NewSaveFolder();
+		File.Copy(Path.Combine(_startedSave, "localDataStore.json"), Path.Combine(save, "localDataStore.json"));
+		ChangeSave(save, change);
+		return save;
+	}
+
 	public static string NewSaveFolder()
 	{
 		return Directory.CreateTempSubdirectory("save").FullName;

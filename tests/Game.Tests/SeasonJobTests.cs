@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class SeasonJobTests
@@ -32,8 +33,15 @@ public class SeasonJobTests
 	[Fact]
 	public void AGoalMetByPlayIsClaimedForItsRewardAndTheNextGoalOfItsKindAppears()
 	{
+		const string easyGoal = "list ScreenManager/MapScreen/GoalDisplay/EasyGoal";
+		// Two collects from the Car Wash at 4 customers buy the Scrap Yard (150): the easy goal is met and gives 250 cash;
+		// the next easy goal counts the cash collected from then on.
 		string output = Play(new[] { "list ScreenManager/MapScreen/GoalDisplay" }.Concat(ClaimCarWashGoal)
-			.Concat(new[] { "list ScreenManager/MapScreen/GoalDisplay", "tap StoreButton Press", "wait 0.3", "list ScreenManager/StoreScreen/Cards" }).ToArray());
+			.Concat(new[] { "list ScreenManager/MapScreen/GoalDisplay", "tap MapPanelItemA(Clone) CollectPayoutTapped", "wait 3.2",
+			"tap MapPanelItemA(Clone) CollectPayoutTapped", "wait 1", "tap MapPanelItemB(Clone) BuyButtonTapped", "wait 1", easyGoal,
+			"tap EasyGoal HandleClaimButtonPressed", "wait 1", "list GoalClaimedDialog(Clone)", "tap GoalClaimedDialog(Clone) HandleCloseButtonPress", "wait 1.5", easyGoal,
+			"wait 2", "tap MapPanelItemA(Clone) CollectPayoutTapped", "wait 1", easyGoal,
+			"tap StoreButton Press", "wait 0.3", "list ScreenManager/StoreScreen/Cards" }).ToArray());
 
 		Assert.DoesNotContain("Exception", output);
 		string before = output.Substring(0, output.IndexOf("> tap MapPanelItemA(Clone) UpgradeButtonTapped"));
@@ -51,6 +59,13 @@ public class SeasonJobTests
 		Assert.Contains("GoalCheckBox(Clone) [Toggle] isOn=true", after);
 		Assert.Contains("_bossFightButton [Button] interactable=true", after);
 		Assert.Contains("_cardCountText [TextMeshProUGUI] text=\"3/2\"", After(output, "list ScreenManager/StoreScreen/Cards"));
+		string bought = After(output, easyGoal);
+		Assert.Contains("ClaimButton [Image, Button] interactable=true", bought.Substring(0, bought.IndexOf("> tap")));
+		Assert.Contains("_footerText [TextMeshProUGUI] text=\"You got 250 Cash!\"", output);
+		int[] collected = Regex.Matches(output, "_progressText \\[TextMeshProUGUI\\] text=\"([0-9]+)/500\"").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+		Assert.Equal(2, collected.Length);
+		Assert.True(collected[1] > collected[0]);
+		Assert.True(collected[1] < 500);
 	}
 
 	[Fact]
@@ -66,7 +81,11 @@ public class SeasonJobTests
 			"tap FinaleCrateDialog(Clone)/_crowBarEventTrigger OnPointerDown pointer", "wait 0.5" });
 		commands.AddRange(Repeat(4, "tap FinaleCrateDialog(Clone) HandleButtonTapped", "wait 0.5"));
 		commands.AddRange(new[] { "wait 2", "tap FinaleCrateDialog(Clone) HandleButtonTapped", "wait 2",
-			"list ScreenManager/Dialogs", "list HudManager/TopHud/CashBar", "list ScreenManager/MapScreen/GoalDisplay" });
+			"list ScreenManager/Dialogs", "list HudManager/TopHud/CashBar", "list ScreenManager/MapScreen/GoalDisplay",
+			"list ScreenManager/MapScreen/BusinessList/Businesses", "list ScreenManager/MapScreen/MainCharacterPanel",
+			"tap NewSeasonDialog(Clone) HandleCloseButtonPress", "wait 1", "tap MapPanelItemA(Clone) BuyButtonTapped", "wait 0.5",
+			"tap MapPanelItemA(Clone) UpgradeButtonTapped", "wait 0.5", "list ScreenManager/MapScreen/GoalDisplay/EasyGoal",
+			"tap CharacterButton Press", "wait 0.5", "list ScreenManager/CharacterScreen/Characters" });
 		string output = Play(commands.ToArray());
 
 		Assert.DoesNotContain("Exception", output);
@@ -78,6 +97,18 @@ public class SeasonJobTests
 		Assert.Contains("Amount [TextMeshProUGUI] text=\"500 ", end);
 		Assert.Contains("_topGoalSeasonText [TextMeshProUGUI] text=\"Season 2\"", end);
 		Assert.Contains("_titleText [TextMeshProUGUI] text=\"Upgrade the Scrap Yard to level 2\"", end);
+		// The new season's map has its own businesses, none bought yet: the starting cash buys the Scrap Yard (150), not the Oil Refinery (2500).
+		string map = After(output, "list ScreenManager/MapScreen/BusinessList/Businesses");
+		map = map.Substring(0, map.IndexOf("> ", 2));
+		Assert.DoesNotContain("CarWashBusiness", map);
+		Assert.Matches("OilRefineryBusiness\\(Clone\\)[^>]*?BuyButton \\[Image, Button\\] interactable=false[^>]*?_buyingCostText \\[TextMeshProUGUI\\] text=\"2500\"", map);
+		Assert.Matches("ScrapYardBusiness\\(Clone\\)[^>]*?BuyButton \\[Image, Button\\] interactable=true[^>]*?_buyingCostText \\[TextMeshProUGUI\\] text=\"150\"", map);
+		// The new season's goals count from its own play: the bought Scrap Yard and one more customer.
+		Assert.Contains("_progressText [TextMeshProUGUI] text=\"0/40\"", end);
+		Assert.Contains("_progressText [TextMeshProUGUI] text=\"2/40\"", After(output, "list ScreenManager/MapScreen/GoalDisplay/EasyGoal"));
+		// The crew and their cards carry over: Ricky keeps the goal's three cards.
+		Assert.Contains("  Ricky [MapMainCharacter]", After(output, "list ScreenManager/MapScreen/MainCharacterPanel"));
+		Assert.Matches("_nameText \\[TextMeshProUGUI\\] text=\"RICKY\"[^>]*?_cardCountText \\[TextMeshProUGUI\\] text=\"3/2\"", After(output, "list ScreenManager/CharacterScreen/Characters"));
 	}
 
 	// The boss event's interval timer (two to five minutes) fires at once: its handler is what the timer calls.
@@ -87,10 +118,14 @@ public class SeasonJobTests
 	[Fact]
 	public void ABossEventIsBeatenByEnoughTapsInTimeAndOtherwiseGetsAway()
 	{
-		var commands = new List<string>(BossArrives) { "list ScreenManager/MapScreen/BusinessList/Businesses/MapPanelItemA(Clone)" };
+		const string carWash = "list ScreenManager/MapScreen/BusinessList/Businesses/MapPanelItemA(Clone)";
+		// The Car Wash's next cycle ends while the boss is on it.
+		var commands = new List<string> { carWash + "/Timer", "tap ServiceManager HandleBossEventAvailable", "wait 3.5", carWash };
+		commands.AddRange(BossArrives.Skip(2));
 		// The boss has 30 health and each tap does 10.
 		commands.AddRange(Repeat(3, "tap BossFightDialog(Clone) OnScreenTapped", "wait 0.05"));
-		commands.AddRange(new[] { "wait 1.5", "list ScreenManager/Dialogs/BossWinDialog(Clone)", "tap BossWinDialog(Clone) OnClaimButtonPressed", "wait 1" });
+		commands.AddRange(new[] { "wait 1.5", "list ScreenManager/Dialogs/BossWinDialog(Clone)", "tap BossWinDialog(Clone) OnClaimButtonPressed", "wait 1",
+			"tap MapPanelItemA(Clone) CollectPayoutTapped", "wait 0.5", carWash + "/Timer" });
 		commands.AddRange(BossArrives);
 		commands.AddRange(Repeat(2, "tap BossFightDialog(Clone) OnScreenTapped", "wait 0.05"));
 		commands.AddRange(new[] { "wait 2.5", "list ScreenManager/Dialogs/BossFightDialog(Clone)", "wait 6", "list ScreenManager/Dialogs" });
@@ -99,9 +134,14 @@ public class SeasonJobTests
 		Assert.DoesNotContain("Exception", output);
 		Assert.Contains("_title [TextMeshProUGUI] text=\"RANDY IS HERE!\"", output);
 		Assert.Contains("_stealingText [TextMeshProUGUI] text=\"Randy is stealing your cash!\"", output);
-		// While the boss is on the Car Wash its payout cannot be collected.
-		string during = After(output, "list ScreenManager/MapScreen/BusinessList/Businesses/MapPanelItemA(Clone)");
-		Assert.DoesNotMatch("\\n +CollectButton \\[", during.Substring(0, during.IndexOf("> tap BossFightDialog")));
+		// While the boss is on the Car Wash its payout is halved and cannot be collected; beaten, he leaves it whole.
+		string during = After(output, carWash + "\n");
+		Assert.DoesNotMatch("\\n +CollectButton \\[", during.Substring(0, during.IndexOf("> list ScreenManager/Dialogs/BossEventDialog")));
+		int[] payouts = Regex.Matches(output.Substring(0, output.LastIndexOf("> tap ServiceManager HandleBossEventAvailable")), "_payoutText \\[TextMeshProUGUI\\] text=\"([0-9]+)\"")
+			.Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+		Assert.Equal(3, payouts.Length);
+		Assert.InRange(payouts[1], payouts[0] / 2, payouts[0] / 2 + 1);
+		Assert.Equal(payouts[0], payouts[2]);
 		Assert.Contains("BossWinDialog(Clone) [BossWinDialog, Animator]", output);
 		Assert.Matches("_description \\[TextMeshProUGUI\\] text=\"(Ricky chased him off|Julian talked him down|Bubbles scared him away)\\.\"", output);
 		// Two taps leave the second boss standing: the timer runs down and he gets away.
@@ -110,6 +150,31 @@ public class SeasonJobTests
 		Assert.DoesNotContain("BossWinDialog", second);
 		Assert.Contains("BossLoseDialog(Clone) [BossLoseDialog, Animator]", second);
 		Assert.Contains("_lossingDescription [TextMeshProUGUI] text=\"He got away with the cash.\"", second);
+	}
+
+	[Fact]
+	public void ABossOnAnAutomatedCarWashHalvesItsBoostedPayoutAndTheWinnerGetsTheWithheldCash()
+	{
+		const string timer = "list ScreenManager/MapScreen/BusinessList/Businesses/MapPanelItemA(Clone)/Timer";
+		string save = PlayerRun.NewSaveFolder();
+		PlayerRun.Run(save, "game", PlayerRun.PassIntro.Concat(PassTutorial).Concat(new[] { "quit" }).ToArray());
+		PlayerRun.ChangeSave(save, userData => userData.SetProperty(100000.0, "cash"));
+		// Level 10's breakpoint doubles the Car Wash's payout bonus; automated, it collects by itself while the boss is on it.
+		var commands = new List<string> { "tap MultiBuyButton OnButtonPressed", "tap MapPanelItemA(Clone) UpgradeButtonTapped", "wait 1",
+			"tap MapPanelItemA(Clone) BuyAutoCollectTapped", "wait 0.5", "tap BuyAutoCollectDialog(Clone) HandleActionButtonPressed", "wait 0.5", timer,
+			"tap ServiceManager HandleBossEventAvailable", "wait 3.5", timer, "tap BossEventDialog(Clone) StartBossFight", "wait 0.5" };
+		commands.AddRange(Repeat(3, "tap BossFightDialog(Clone) OnScreenTapped", "wait 0.05"));
+		commands.AddRange(new[] { "wait 1", "list ScreenManager/Dialogs/BossWinDialog(Clone)", "quit" });
+		string output = PlayerRun.Run(save, "game", commands.ToArray());
+
+		Assert.DoesNotContain("Exception", output);
+		// Halved, not set to half: the boosted payout (twice the plain one) drops to the plain one.
+		int[] payouts = Regex.Matches(output, "_payoutText \\[TextMeshProUGUI\\] text=\"([0-9]+)\"").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+		Assert.Equal(2, payouts.Length);
+		Assert.InRange(payouts[1], payouts[0] / 2, payouts[0] / 2 + 1);
+		// The half he kept from each collect is the winner's prize.
+		int withheld = int.Parse(Regex.Match(output, "_cashAmount \\[TextMeshProUGUI\\] text=\"([0-9]+)\"").Groups[1].Value);
+		Assert.True(withheld >= payouts[1]);
 	}
 
 	[Fact]

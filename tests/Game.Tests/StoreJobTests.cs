@@ -155,6 +155,34 @@ public class StoreJobTests
 	}
 
 	[Fact]
+	public void ACardCostsMoreForEachBoughtUntilTheStoreDealsNewCardsOnSchedule()
+	{
+		// The store's cards were dealt 59m50s ago (they last an hour) and Julian's card has been bought twice since.
+		string save = SaveWith(userData =>
+		{
+			var storeState = (GSObject)userData.data["storeState"];
+			storeState.data["lastStoreResetTime"] = DateTime.Now.AddSeconds(-3590);
+			storeState.data["slot1CardData"] = "Julian"; storeState.data["slot2CardData"] = "Ricky"; storeState.data["slot3CardData"] = "Business01";
+			storeState.AddItemToListProperty(new StoreState.CardPurchaseData("Julian", 2), "cardPurchases");
+		});
+		string output = PlayerRun.Run(save, "game", "tap StoreButton Press", "wait 0.3", "tap StoreCharacterCard(Clone) HandleCardPressed", "wait 0.3",
+			"list ScreenManager/StoreScreen/_cardTimerText", "list \"ScreenManager/Dialogs/Store Card Dialog(Clone)\"", "wait 11",
+			"list ScreenManager/StoreScreen/_cardTimerText", "list \"ScreenManager/Dialogs/Store Card Dialog(Clone)\"", "quit");
+
+		Assert.DoesNotContain("Exception", output);
+		string before = output.Substring(0, output.IndexOf("> wait 11")), dealt = output.Substring(before.Length);
+		// An epic card costs 5 hash coins and 3 more for each bought since the cards were dealt.
+		Assert.Matches("_cardTimerText \\[TextMeshProUGUI\\] text=\"[0-9]+s\"", before);
+		Assert.Contains("_buyButtonText [TextMeshProUGUI] text=\"11\"", before);
+		Assert.Contains("Scheduled [2] New cards are in the store.", dealt);
+		Assert.Matches("_cardTimerText \\[TextMeshProUGUI\\] text=\"59m[0-9]+s\"", dealt);
+		Assert.Contains("_buyButtonText [TextMeshProUGUI] text=\"5\"", dealt);
+		JToken storeState = SavedUserData(save)["storeState"];
+		Assert.Empty(storeState["cardPurchases"]);
+		Assert.True(DateTime.Now - new DateTime((long)storeState["lastStoreResetTime"]["~dateTicks"]) < TimeSpan.FromMinutes(1));
+	}
+
+	[Fact]
 	public void TheSeasonPromoShowsWithItsTimerAndRemindersAndItsPurchaseIsDeclined()
 	{
 		string save = PlayerRun.NewSaveFolder();
@@ -181,8 +209,51 @@ public class StoreJobTests
 		Assert.Contains("_timerText [TextMeshProUGUI] text=\"Last chance!\"", output);
 	}
 
-	// Stands between the store and StoreService only to hand the test the store's controller (whose InitiatePurchase
-	// StoreService calls once its activity dialog shows, which needs the booted game).
+	[Fact]
+	public void TheNextSeasonOffersItsStarterPackWithItsTimerAndItsPurchaseIsDeclined()
+	{
+		// The first season's one goal is met: ending it beats the finale boss, and the next season's promo check finds its starter pack.
+		string save = SaveWith(userData => ((IList)((GSObject)userData.data["mediumGoalState"]).data["completedGoalIndexes"]).Add(0L));
+		var commands = new[] { "wait 0.5", "tap GoalDisplay HandleEndSeasonPressed", "wait 0.3", "tap EndSeasonDialog(Clone) HandleOKButtonPressed", "wait 4.8" }
+			.Concat(Enumerable.Repeat(new[] { "tap FinaleBossFightDialog(Clone) OnScreenTapped", "wait 0.05" }, 16).SelectMany(tap => tap))
+			.Concat(new[] { "wait 1", "tap FinaleBossWinDialog(Clone) OnClaimButtonPressed", "wait 5.5", "tap FinaleCrateDialog(Clone)/_crowBarEventTrigger OnPointerDown pointer" })
+			.Concat(Enumerable.Repeat(new[] { "wait 0.5", "tap FinaleCrateDialog(Clone) HandleButtonTapped" }, 5).SelectMany(tap => tap))
+			.Concat(new[] { "wait 1.5", "list ScreenManager/Dialogs/StarterPackPromoDialog(Clone)", "tap StarterPackPromoDialog(Clone) OnBuyButtonPressed", "wait 0.5",
+				"list ScreenManager/Dialogs", "quit" });
+		string output = RunConnected(save, commands.ToArray());
+
+		Assert.DoesNotContain("Exception", output);
+		Assert.DoesNotContain("StarterPack", output.Substring(0, output.IndexOf("> tap GoalDisplay HandleEndSeasonPressed")));
+		Assert.Contains("Promo is about to become active: StarterPack", output);
+		Assert.Matches("Scheduled \\[[0-9]+\\] Last chance: the starter pack ends in an hour!", output);
+		Assert.Matches("_timerText \\[TextMeshProUGUI\\] text=\"4[78]h[0-9]+m[0-9]+s\"", output);
+		Assert.Contains("Purchase failed: PaymentDeclined", output);
+		Assert.Contains("_content [TextMeshProUGUI] text=\"The purchase could not be completed.\"", output);
+		JToken userData = SavedUserData(save);
+		Assert.Equal(1, (int)userData["season"]);
+		Assert.Equal("StarterPack", (string)userData["promoState"]["currentPromoReferenceName"]);
+	}
+
+	[Fact]
+	public void AStarterPackFoundExpiredAtStartShowsItsLastChanceAndClosingItEndsThePromo()
+	{
+		// The starter pack's time ran out while the game was closed.
+		string save = SaveWith(userData => { var promoState = ((GSObject)userData.data["promoState"]).data;
+			promoState["currentPromoReferenceName"] = "StarterPack"; promoState["promoExpirationTime"] = DateTime.Now.AddHours(-1); });
+		string output = RunConnected(save, "wait 2", "list ScreenManager/Dialogs", "tap StarterPackPromoDialog(Clone) HandleCloseButtonPress", "wait 0.5",
+			"list ScreenManager/Dialogs/BasicDialog(Clone)", "tap BasicDialog(Clone) HandleOkButtonPress", "wait 0.5", "list ScreenManager/Dialogs", "quit");
+
+		Assert.DoesNotContain("Exception", output);
+		Assert.Contains("Promo is about to expire: StarterPack", output);
+		Assert.Contains("_timerText [TextMeshProUGUI] text=\"Last chance!\"", output);
+		// Closed after its time, the pack asks once more; confirmed, the promo ends.
+		Assert.Contains("_content [TextMeshProUGUI] text=\"This offer ends soon.\"", output);
+		Assert.Contains("Promo is about to become inactive: StarterPack", output);
+		Assert.DoesNotContain("PromoDialog(Clone)", output.Substring(output.LastIndexOf("> list ScreenManager/Dialogs")));
+		Assert.Equal("", (string)SavedUserData(save)["promoState"]["currentPromoReferenceName"]);
+	}
+
+	// Hands the test the store's controller, whose InitiatePurchase StoreService calls once its activity dialog shows.
 	class ControllerCapture : IStoreListener
 	{
 		readonly IStoreListener _service;
@@ -196,22 +267,43 @@ public class StoreJobTests
 	}
 
 	[Fact]
-	public void APurchaseTheTestApprovesHasItsReceiptVerifiedByTheBackendAndCompletes()
+	public void APurchaseTheTestApprovesIsVerifiedByTheBackendAndAddsItsHashCoinsWithTheSuccessDialog()
 	{
 		const string hashCoins = "com.soltavex.greasymoney.hashcoins_small";
 		EngineLoop.Reset();
+		Application.SetPaths(null, null, PlayerRun.NewSaveFolder());
 		var server = Services.BackendServer.Start(0);
 		Environment.SetEnvironmentVariable("BACKEND_ROOT_URI", server.rootUri.ToString());
 		FieldInfo configuration = typeof(BackendServiceCallConfiguration).GetField("_main", BindingFlags.NonPublic | BindingFlags.Static);
 		FieldInfo dataReady = typeof(DataManager).GetField("_isInitialized", BindingFlags.NonPublic | BindingFlags.Instance);
 		bool dataWasReady = (bool)dataReady.GetValue(DataManager.instance);
+		var dataBefore = new[] { "purchaseConfigurationData", "storeConfigurationData", "coreConfigurationData", "uiLocalizationSettings", "localizationMetaData", "localizationLibrary" }
+			.Select(name => typeof(DataManager).GetProperty(name)).ToDictionary(property => property, property => property.GetValue(DataManager.instance));
+		FieldInfo dialogs = typeof(DataManager).GetField("_dialogPrefabMap", BindingFlags.NonPublic | BindingFlags.Instance);
+		object dialogsBefore = dialogs.GetValue(DataManager.instance);
 		try
 		{
-			// What StoreService waits for before it verifies a receipt: the data and the screens are up.
+			// What StoreService waits for before it verifies a receipt: the data and the screens are up. What the store
+			// screen then reads: the user's data, the store's and the dialogs' settings and the english strings.
 			configuration.SetValue(null, null);
+			BaseGameController game = new GameObject("GameController").AddComponent<BaseGameController>();
+			typeof(BaseGameController).GetProperty("user").SetValue(game, new User());
+			Assert.True(EngineLoop.RunUntil(() => SoltaVex.Core.AssetManager.Instance.IsBundleLoaded("data"), 10));
+			foreach (var loaded in dataBefore)
+			{
+				string asset = loaded.Key.Name == "localizationLibrary" ? "english.asset" : loaded.Key.PropertyType.Name.Replace("ConfigurationData", "Settings") + ".asset";
+				loaded.Key.SetValue(DataManager.instance, typeof(SoltaVex.Core.AssetManager).GetMethod("GetAsset").MakeGenericMethod(loaded.Key.PropertyType).Invoke(SoltaVex.Core.AssetManager.Instance, new object[] { asset, "data" }));
+			}
+			SoltaVex.Services.Localization.LocalizationManager.Init(DataManager.instance.localizationMetaData);
+			SoltaVex.Services.Localization.LocalizationManager.Instance.SetLibrary(DataManager.instance.localizationLibrary);
+			dialogs.SetValue(DataManager.instance, DataManager.instance.coreConfigurationData.assetReferenceDialogs.ToDictionary(dialog => Path.GetFileNameWithoutExtension(dialog.path)));
 			dataReady.SetValue(DataManager.instance, true);
 			ScreenManager screens = new GameObject("ScreenManager").AddComponent<ScreenManager>();
 			typeof(ScreenManager).GetField("_isInitialized", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(screens, true);
+			typeof(ScreenManager).GetField("_overlay", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(screens, new GameObject("Overlay").AddComponent<UnityEngine.UI.Image>());
+			typeof(ScreenManager).GetField("_dialogContainer", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(screens, new GameObject("Dialogs").transform);
+			// The store screen listens to purchases while it shows (OnScreenEnter).
+			StoreScreen storeScreen = new GameObject("StoreScreen").AddComponent<StoreScreen>();
 
 			StoreService storeService = new GameObject("ServiceManager").AddComponent<StoreService>();
 			var listener = new ControllerCapture(storeService);
@@ -220,6 +312,7 @@ public class StoreJobTests
 			Assert.Equal("$0.99", storeService.GetProductByID(hashCoins).metadata.localizedPriceString);
 
 			Product completed = null; PurchaseFailureReason? failed = null;
+			storeService.onPurchaseComplete += (Action<Product>)Delegate.CreateDelegate(typeof(Action<Product>), storeScreen, "OnPurchaseComplete");
 			storeService.onPurchaseComplete += product => completed = product;
 			storeService.onPurchaseFailed += (product, error, reason) => failed = reason;
 
@@ -232,10 +325,17 @@ public class StoreJobTests
 			listener.controller.InitiatePurchase(hashCoins);
 			Assert.True(EngineLoop.RunUntil(() => completed != null || failed != null, 10));
 			Assert.Null(failed);
-				Assert.Contains(completed.transactionID, completed.receipt);
+			Assert.Contains(completed.transactionID, completed.receipt);
+			Assert.Equal(50.0, UserData.current.hashCoins);
+			PurchaseSuccessfulDialog dialog = null;
+			Assert.True(EngineLoop.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<PurchaseSuccessfulDialog>()) != null, 2));
+			Assert.Equal("Purchase successful", ((TMPro.TextMeshProUGUI)typeof(PurchaseSuccessfulDialog).GetField("_titleText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog)).text);
+			Assert.Equal("You got Hash Coins!", ((TMPro.TextMeshProUGUI)typeof(PurchaseSuccessfulDialog).GetField("_contentText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog)).text);
 		}
 		finally
 		{
+			foreach (var loaded in dataBefore) loaded.Key.SetValue(DataManager.instance, loaded.Value);
+			dialogs.SetValue(DataManager.instance, dialogsBefore);
 			dataReady.SetValue(DataManager.instance, dataWasReady);
 			Environment.SetEnvironmentVariable("BACKEND_ROOT_URI", null);
 			configuration.SetValue(null, null);

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -5,6 +6,7 @@ using System.Text;
 using SoltaVex.RalleTo.Features.PlotPoints;
 using SoltaVex.RalleTo.Features.PlotPoints.Actions;
 using SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay;
+using SoltaVex.GenericStore;
 using UnityEngine;
 using Xunit;
 
@@ -52,7 +54,8 @@ public class TutorialJobTests
 			"tap MapPanelItemA(Clone) UpgradeButtonTapped", "wait 2", "list HudManager/Effects",
 			"tap MapPanelItemA(Clone) CollectPayoutTapped", "wait 0.5", "list HudManager/Effects", "list ScreenManager/Dialogs", "quit" }).ToArray()));
 
-		// The car wash's collect bubble is lifted above the dim (a blank stands in its place), with the finger on the car wash.
+		// The car wash's collect bubble is lifted above the dim (a blank stands in its place), with the finger on the car wash; while a plot point
+		// plays the map shows only a highlighted bubble, so this one stays hidden and the collect is tapped on the car wash itself.
 		string dimmed = Answer(answers, "list HudManager/Effects", 0);
 		Assert.Contains("DimScreen(Clone) [DimScreen]", dimmed);
 		Assert.Contains("FloatingFinger(Clone) [FloatingFinger", dimmed);
@@ -112,6 +115,145 @@ public class TutorialJobTests
 		Assert.Contains("dialogEvent", mentor);
 		Assert.Contains("BusinessUnlockPlotPoint", mentor);
 		Assert.Equal(2, File.ReadAllText(Path.Combine(save, "localDataStore.json")).Split("\"purchased\":true").Length - 1);
+	}
+
+	static readonly string[] ClaimCarWashGoal = { "tap MapPanelItemA(Clone) UpgradeButtonTapped", "tap MapPanelItemA(Clone) UpgradeButtonTapped",
+		"tap MapPanelItemA(Clone) UpgradeButtonTapped", "wait 0.3", "tap MediumGoal HandleClaimButtonPressed", "wait 0.5",
+		"tap GoalClaimedDialog(Clone) HandleCloseButtonPress", "wait 1.5", "tap PlotPointDialog(Clone) HandlePlayerTap", "wait 0.3", "tap PlotPointDialog(Clone) HandlePlayerTap", "wait 0.5" };
+
+	[Fact]
+	public void AfterTheFirstGoalTheTutorialLeadsToTheFreeTrunkAndEachWaitHoldsUntilItsOwnEvent()
+	{
+		string[] answers = Answers(PlayerRun.Run(PlayerRun.NewSaveFolder(), "game", PlayerRun.PassIntro.Concat(new[] { "wait 2.5", "tap MapPanelItemA(Clone) CollectPayoutTapped" })
+			.Concat(ClaimCarWashGoal).Concat(new[] { "list ScreenManager/Dialogs", "tap NewGoalDialog(Clone) HandleCloseButtonPress", "wait 0.3", "list HudManager/Effects",
+			"tap StoreButton Press", "wait 1.5", "list HudManager/Effects", "tap TimerTrunkCard(Clone) OnCardPressed", "wait 0.5",
+			"tap CrateDialog(Clone)/_crowBarEventTrigger OnPointerDown pointer", "wait 0.5", "list HudManager/Effects",
+			"tap CrateDialog(Clone) HandleButtonTapped", "wait 0.5", "tap CrateDialog(Clone) HandleButtonTapped", "wait 0.5", "tap CrateDialog(Clone) HandleButtonTapped", "wait 0.5",
+			"list HudManager/Effects", "list ScreenManager/Dialogs", "tap CrateDialog(Clone) HandleButtonTapped", "wait 0.5", "list ScreenManager/Dialogs",
+			"tap FTUEDialog(Clone) HandleCloseButtonPress", "wait 0.5", "list ScreenManager/Dialogs", "tap MapButton Press", "wait 0.5", "list ScreenManager/Dialogs", "quit" }).ToArray()));
+
+		// After the lines, the new goal; then the store button is lifted above the dim, with the finger on it.
+		Assert.Contains("NewGoalDialog(Clone)", Answer(answers, "list ScreenManager/Dialogs", 0));
+		string store = Answer(answers, "list HudManager/Effects", 0);
+		Assert.Contains("StoreButton [Image, Button, ScreenButton]", store);
+		Assert.Contains("FloatingFinger(Clone)", store);
+		// In the store the free trunk joins it and the finger goes; the dim stays until the trunk is opened, not when the crowbar is used.
+		string trunk = Answer(answers, "list HudManager/Effects", 1);
+		Assert.Contains("TimerTrunkCard(Clone) [TimerTrunkCard]", trunk);
+		Assert.DoesNotContain("FloatingFinger", trunk);
+		Assert.Contains("TimerTrunkCard(Clone) [TimerTrunkCard]", Answer(answers, "list HudManager/Effects", 2));
+		Assert.DoesNotContain("DimScreen", Answer(answers, "list HudManager/Effects", 3));
+		// Opened is not closed: the popup waits for the trunk's dialog to close. Then the plot point waits for a goal check to find its goal done: back on the map.
+		Assert.DoesNotContain("FTUEDialog", Answer(answers, "list ScreenManager/Dialogs", 1));
+		Assert.Contains("PlotPointDialog(Clone)", Answer(answers, "list ScreenManager/Dialogs", 1));
+		Assert.Contains("_title [TextMeshProUGUI] text=\"Free trunks\"", Answer(answers, "list ScreenManager/Dialogs", 2));
+		Assert.Contains("PlotPointDialog(Clone)", Answer(answers, "list ScreenManager/Dialogs", 3));
+		Assert.DoesNotContain("PlotPointDialog", Answer(answers, "list ScreenManager/Dialogs", 4));
+	}
+
+	[Fact]
+	public void AfterTheSecondGoalTheCollectBubbleIsLitAboveTheDimAndEachWaitHoldsUntilItsOwnEvent()
+	{
+		string save = PlayerRun.StartedSave(userData =>
+		{
+			var easyGoal = (GSObject)userData.data["easyGoalState"];
+			((IList)easyGoal.data["completedGoalIndexes"]).Add(0);
+			easyGoal.data["currentGoalIndex"] = 1;
+			userData.data["cash"] = 1000.0;
+		});
+		string[] answers = Answers(PlayerRun.Run(save, "game", new[] { "wait 0.5", "list ScreenManager/Dialogs" }.Concat(ClaimCarWashGoal).Concat(new[] {
+			"wait 3", "list HudManager/Effects", "tap CollectButton Press", "wait 0.3", "list HudManager/Effects",
+			"tap MapPanelItemA(Clone) CollectPayoutTapped", "wait 0.3", "list HudManager/Effects", "tap MapPanelItemA(Clone) UpgradeButtonTapped", "wait 0.3", "list HudManager/Effects",
+			"tap MapPanelItemA(Clone) BuyAutoCollectTapped", "wait 0.5", "list ScreenManager/Dialogs", "tap BuyAutoCollectDialog(Clone) HandleCloseButtonPress", "wait 2",
+			"list HudManager/Effects", "tap MapPanelItemB(Clone) BuyButtonTapped", "wait 0.5", "list HudManager/Effects", "list ScreenManager/Dialogs",
+			"tap FTUEDialog(Clone) HandleCloseButtonPress", "wait 0.5", "list ScreenManager/Dialogs", "quit" }).ToArray()));
+
+		// The car wash's collect bubble is lifted above the dim and shown (the first-start tutorial only dims it); tapping it goes on.
+		string collect = Answer(answers, "list HudManager/Effects", 0);
+		Assert.Contains("CollectButton [Image, Button, Animator] interactable=true", collect);
+		Assert.Contains("FloatingFinger(Clone)", collect);
+		// Then the add-customers button; collecting is not what this waits for, adding a customer is.
+		Assert.Contains("LevelBubble [Image, Button]", Answer(answers, "list HudManager/Effects", 1));
+		Assert.Contains("LevelBubble [Image, Button]", Answer(answers, "list HudManager/Effects", 2));
+		Assert.Contains("AutoCollectButton [Image, Button]", Answer(answers, "list HudManager/Effects", 3));
+		// Opening the automate dialog is not closing it; closing it leads on to the scrap yard's buy button, and buying it to the popup.
+		Assert.Contains("BuyAutoCollectDialog(Clone)", Answer(answers, "list ScreenManager/Dialogs", 1));
+		Assert.Contains("PlotPointDialog(Clone)", Answer(answers, "list ScreenManager/Dialogs", 1));
+		string buy = Answer(answers, "list HudManager/Effects", 4);
+		Assert.Contains("BuyButton [Image, Button]", buy);
+		Assert.Contains("FloatingFinger(Clone)", buy);
+		Assert.DoesNotContain("DimScreen", Answer(answers, "list HudManager/Effects", 5));
+		Assert.Contains("_content [TextMeshProUGUI] text=\"More customers, more cash. An automated business collects by itself; a new one brings its own crew.\"",
+			Answer(answers, "list ScreenManager/Dialogs", 2));
+		// Closing the popup ends the plot point.
+		Assert.DoesNotContain("PlotPointDialog", Answer(answers, "list ScreenManager/Dialogs", 3));
+	}
+
+	[Fact]
+	public void TrevorJoiningPlaysHisIntroLineByLineAfterTheNewCharacterDialog()
+	{
+		// Season 2, the oil refinery automated: its hard goal, whose reward is Trevor, is done.
+		string save = PlayerRun.StartedSave(userData =>
+		{
+			userData.data["season"] = 1;
+			var refinery = (GSObject)((IList)userData.data["businesses"])[2];
+			refinery.data["purchased"] = true;
+			refinery.data["isBuilt"] = true;
+			refinery.data["hasAutoCollect"] = true;
+		});
+		string[] answers = Answers(PlayerRun.Run(save, "game", "wait 0.5", "list ScreenManager/Dialogs", "tap HardGoal HandleClaimButtonPressed", "wait 0.5",
+			"tap GoalClaimedDialog(Clone) HandleCloseButtonPress", "wait 2", "list ScreenManager/Dialogs", "tap NewCharacterDialog(Clone) HandleTap", "wait 1.5",
+			"list ScreenManager/Dialogs", "tap PlotPointDialog(Clone) HandlePlayerTap", "wait 0.3", "list ScreenManager/Dialogs",
+			"tap PlotPointDialog(Clone) HandlePlayerTap", "wait 0.5", "list ScreenManager/Dialogs", "quit"));
+
+		// The intro comes once the new character dialog is closed: Trevor (left slot) says the first line, Julian the second.
+		Assert.DoesNotContain("PlotPointDialog", Answer(answers, "list ScreenManager/Dialogs", 1));
+		string first = Answer(answers, "list ScreenManager/Dialogs", 2).Replace("\r", "");
+		Assert.Contains("LeftSlot\n            TrevorCharacter(Clone)", first);
+		Assert.Contains("LeftBubble\n            Text [TextMeshProUGUI] text=\"I heard you boys need a hand with the oil.\"", first);
+		Assert.Contains("RightBubble\n            Text [TextMeshProUGUI] text=\"Trevor! Welcome to the crew. Do not blow anything up.\"", Answer(answers, "list ScreenManager/Dialogs", 3).Replace("\r", ""));
+		Assert.DoesNotContain("TrevorCharacter", Answer(answers, "list ScreenManager/Dialogs", 4));
+		string mentor = Encoding.Latin1.GetString(File.ReadAllBytes(Path.Combine(save, "mentorCachedEvents.dat")));
+		Assert.Contains("TrevorUnlockPlotPoint", mentor);
+	}
+
+	[Fact]
+	public void TheSecondFinaleHoldsItsCountdownForTheLinesAndPausesTheFightForItsPopup()
+	{
+		// Season 2 with its four goals done: its end can be fought.
+		string save = PlayerRun.StartedSave(userData =>
+		{
+			userData.data["season"] = 1;
+			foreach (string goals in new[] { "easyGoalState", "mediumGoalState" })
+			{
+				var state = (GSObject)userData.data[goals];
+				((IList)state.data["completedGoalIndexes"]).Add(0);
+				((IList)state.data["completedGoalIndexes"]).Add(1);
+				state.data["currentGoalIndex"] = 2;
+			}
+		});
+		const string fight = "list ScreenManager/Dialogs/FinaleBossFightDialog(Clone)";
+		string output = PlayerRun.Run(save, "game", "wait 0.5", "tap GoalDisplay HandleEndSeasonPressed", "wait 0.3",
+			"tap EndSeasonDialog(Clone) HandleOKButtonPressed", "wait 1", fight, "list ScreenManager/Dialogs/PlotPointDialog(Clone)", "wait 4", fight,
+			"tap PlotPointDialog(Clone) HandlePlayerTap", "wait 0.3", "tap PlotPointDialog(Clone) HandlePlayerTap", "wait 4.5", fight, "list ScreenManager/Dialogs/FTUEDialog(Clone)",
+			"wait 1", fight, "tap FTUEDialog(Clone) HandleCloseButtonPress", "wait 1.5", fight, "quit");
+		string[] answers = Answers(output);
+
+		// Lahey's line holds the countdown; after the lines it goes on to the fight.
+		Assert.Contains("LeftBubble\n          Text [TextMeshProUGUI] text=\"This is the end of the road, boys.\"", Answer(answers, "list ScreenManager/Dialogs/PlotPointDialog(Clone)").Replace("\r", ""));
+		Assert.Contains("_countdownText [TextMeshProUGUI] text=\"3\"", Answer(answers, fight, 0));
+		Assert.Contains("_countdownText [TextMeshProUGUI] text=\"3\"", Answer(answers, fight, 1));
+		// Once it starts, the fight is paused (dimmed, its clock held) while the popup is up, and goes on when it is closed.
+		Assert.Contains("_content [TextMeshProUGUI] text=\"Every tap hits him. Fill the bars before the time runs out.\"", Answer(answers, "list ScreenManager/Dialogs/FTUEDialog(Clone)"));
+		foreach (int paused in new[] { 2, 3 })
+		{
+			Assert.Contains("_timerText [TextMeshProUGUI] text=\"30s\"", Answer(answers, fight, paused));
+			Assert.Contains("  _dimScreen", Answer(answers, fight, paused));
+		}
+		string resumed = Answer(answers, fight, 4);
+		Assert.DoesNotContain("_dimScreen", resumed);
+		Assert.DoesNotContain("text=\"30s\"", resumed);
+		Assert.DoesNotContain("Exception", output);
 	}
 
 	const string Sequence = @"{ ""_actions"": [

@@ -29,6 +29,14 @@ namespace UnityEngine
         // Raised once a frame, after LateUpdate.
         public static event Action onFrame;
 
+        // The host's clock: 0 (the default) lets frames follow the real clock; above 0, each frame lasts exactly this many
+        // seconds and Time (realtimeSinceStartup too) follows the frames, so that a run repeats whatever the machine's speed.
+        public static double fixedFrameTime
+        {
+            get { return Time.fixedFrameSeconds; }
+            set { Time.fixedFrameSeconds = value; }
+        }
+
         // Set by Application.Quit (and SendApplicationQuit): the host should stop running frames.
         public static bool quitRequested { get; private set; }
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Time (UnityEngine): frame time that follows the real clock, scaled by timeScale.
+// Stand-in for Unity's Time (UnityEngine): frame time that follows the real clock (or a fixed frame time the host sets), scaled by timeScale.
 using System.Diagnostics;
 
 namespace UnityEngine
@@ -10,6 +10,8 @@ namespace UnityEngine
         private static double _time;
         private static double _unscaledTime;
         private static float _timeScale = 1f;
+        private static double _fixedFrameSeconds;
+        private static double _fixedRealtime;
 
         // Seconds of real time since the process started.
         public static float realtimeSinceStartup
@@ -19,7 +21,7 @@ namespace UnityEngine
 
         internal static double realtimeSinceStartupAsDouble
         {
-            get { return _clock.Elapsed.TotalSeconds; }
+            get { return _fixedFrameSeconds > 0 ? _fixedRealtime : _clock.Elapsed.TotalSeconds; }
         }
 
         // Scaled game time at the start of this frame.
@@ -52,9 +54,25 @@ namespace UnityEngine
 
         internal const float fixedDeltaTime = 0.02f;
 
+        // 0: frames follow the real clock. Above 0: each frame lasts exactly this long and the real-time clock follows the
+        // frames from 0, whatever the machine's speed (a batch run with a fixed frame time).
+        internal static double fixedFrameSeconds
+        {
+            get { return _fixedFrameSeconds; }
+            set
+            {
+                _fixedFrameSeconds = value > 0 ? value : 0;
+                _fixedRealtime = 0;
+            }
+        }
+
         // Called by the loop at the start of each frame.
         internal static void BeginFrame()
         {
+            if (_fixedFrameSeconds > 0 && frameCount > 0)
+            {
+                _fixedRealtime += _fixedFrameSeconds;
+            }
             double now = realtimeSinceStartupAsDouble;
             double unscaled = frameCount == 0 ? 0.0 : now - _lastFrameRealtime;
             _lastFrameRealtime = now;
@@ -73,6 +91,7 @@ namespace UnityEngine
             deltaTime = 0f;
             unscaledDeltaTime = 0f;
             _timeScale = 1f;
+            fixedFrameSeconds = 0;
         }
     }
 }

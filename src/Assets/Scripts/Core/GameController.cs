@@ -100,9 +100,17 @@ public class GameController : BaseGameController
         {
             yield return null;
         }
+        // One frame with the data ready before the screens are set up and hidden: what waits on the data in the screens goes on.
+        yield return null;
 
         LocalizationManager.Init(Singleton<DataManager>.instance.localizationMetaData);
         LocalizationManager.Instance.SetLibrary(Singleton<DataManager>.instance.localizationLibrary);
+
+        // A save with no boss event scheduled (a first start) queues one before the map screen resumes the saved one.
+        if (UserData.current.bossState.bossSpawnTime == DateTime.MinValue)
+        {
+            BossEventService.instance.QueueForBossEvent(false);
+        }
 
         ScreenManager.instance.Initialize();
         HudManager.instance.Initialize();
@@ -132,7 +140,6 @@ public class GameController : BaseGameController
         GoalService.instance.UpdateGoals(false);
 
         TradeService.instance.QueueForTrade(false);
-        BossEventService.instance.QueueForBossEvent(false);
 
         // The scene's intro plays on the first start; a scene without one starts the game at once.
         _introSequence = FindObjectOfType<IntroSequence>();

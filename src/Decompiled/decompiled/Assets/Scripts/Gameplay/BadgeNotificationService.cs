@@ -210,6 +210,7 @@ public class BadgeNotificationService : ServiceBase
             _hasAffordableNonTimedTrunks = SeasonService.instance.currentSeasonData.HasAffordableCrates();
         }
         _hasAffordableTrunks = _hasTimedTrunks || _hasAffordableNonTimedTrunks;
+        RaiseAffordableItemChanged();
     }
     public bool CanAffordStoreCard(CardData cardData)
     {

@@ -21,7 +21,7 @@ public class BossEventService : ServiceBase
     }
     public override void Initialize()
     {
-        rnd = new System.Random();
+        rnd = new System.Random(UnityEngine.Random.Range(0, int.MaxValue));
         base.Initialize();
     }
     protected override void OnDestroy()

@@ -169,13 +169,13 @@ namespace SoltaVex.Core
 		{
             var bundles = new List<AssetBundle>();
 
-			foreach (var depBundle in manifest.GetAllDependencies(bundleName))
+			foreach (var depBundle in new List<string>(manifest.GetAllDependencies(bundleName)) { bundleName }) //the bundle itself loads even when it has no dependencies
 			{
-				if (bundles.Find(assetBundle => assetBundle.name == bundleName) == false) //if the bundle is not already loaded...
+				if (bundles.Find(assetBundle => assetBundle.name == depBundle) == false) //if the bundle is not already loaded...
 				{
-					var path = _pathToBundles + bundleName;
+					var path = _pathToBundles + depBundle;
 
-					using (var www = WWW.LoadFromCacheOrDownload(path, this.manifest.GetAssetBundleHash(bundleName)))
+					using (var www = WWW.LoadFromCacheOrDownload(path, this.manifest.GetAssetBundleHash(depBundle)))
 					{
 						yield return www;
 

@@ -226,10 +226,11 @@ public class CrateDialog : DialogBase, ICrateDialog
         base.OnClosed(dialog);
         if((null != _charInCrate) && (null != _crateData) && _crateData.showSwagScreenOnCharacterUnlocked)
         {
-            PlotPointDialog.ShowCharacterUnlockIntroSequence(_charInCrate.characterData, () =>
+            CharacterData unlockedCharacter = _charInCrate.characterData;
+            PlotPointDialog.ShowCharacterUnlockIntroSequence(unlockedCharacter, () =>
             {
                 ScreenManager.instance.ShowScreen(ScreenID.Swag);
-                ScreenManager.instance.swagScreen.ShowCharacterUnlock(_charInCrate.characterData);
+                ScreenManager.instance.swagScreen.ShowCharacterUnlock(unlockedCharacter);
             });
         }
 
@@ -462,7 +463,7 @@ public class CrateDialog : DialogBase, ICrateDialog
                     case CrateContentType.HashCoins:
                     case CrateContentType.Liquors:
                     {
-                        _currencyGroup.Setup(item);
+                        _currencyGroup.Setup(contentType, item.GetRarity(), quantity);
                         _animator.SetTrigger("Currency");
 						SoltaVex.Singleton<AudioController>.instance.PlayOneShot(SoltaVex.Singleton<DataManager>.instance.audioConfigurationData.cardPresent.asset, 1);
 						break;
