@@ -220,13 +220,7 @@ public class CharacterJobTests
 	private static CrateData[] LoadCrates(params string[] crates)
 	{
 		EngineLoop.Reset();
-		string data = Directory.CreateTempSubdirectory().FullName;
-		Directory.CreateDirectory(Path.Combine(data, "Resources"));
-		for (int i = 0; i < crates.Length; i++)
-		{
-			File.WriteAllText(Path.Combine(data, "Resources", "Crate" + i + ".asset.json"), "{ \"$type\": \"CrateData\", " + crates[i] + " }");
-		}
-		Application.SetPaths(data, null, Path.Combine(data, "persistent"));
+		TestResources.Use(crates.Select((crate, i) => ("Crate" + i, "{ \"$type\": \"CrateData\", " + crate + " }")).ToArray());
 		var economy = new GameObject("Economy");
 		economy.SetActive(false);
 		typeof(EconomyService).GetField("_main", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, economy.AddComponent<EconomyService>());
@@ -274,10 +268,7 @@ public class CharacterJobTests
 		EngineLoop.Reset();
 		Application.SetPaths(null, null, null);
 		string game = Application.dataPath;
-		string data = Directory.CreateTempSubdirectory().FullName;
-		Directory.CreateDirectory(Path.Combine(data, "Resources"));
-		File.Copy(Path.Combine(game, "StreamingAssets", "AssetBundles", "Android", "Local", "data", "Settings", "CoreSettings.asset.json"), Path.Combine(data, "Resources", "CoreSettings.asset.json"));
-		Application.SetPaths(data, null, Path.Combine(data, "persistent"));
+		TestResources.Use(("CoreSettings", File.ReadAllText(Path.Combine(game, "StreamingAssets", "AssetBundles", "Android", "Local", "data", "Settings", "CoreSettings.asset.json"))));
 		CoreConfigurationData settings = Resources.Load<CoreConfigurationData>("CoreSettings");
 
 		// The data's tables: common and rare 2 cards and 5 liquor a level more, epic 3 and 10, legendary 4 and 20; no cash.

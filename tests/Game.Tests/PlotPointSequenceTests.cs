@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using SoltaVex.RalleTo.Features.PlotPoints;
 using SoltaVex.RalleTo.Features.PlotPoints.Actions;
 using SoltaVex.Services.Localization;
@@ -48,11 +47,7 @@ public class PlotPointSequenceTests
 	public void DialogueLinesWaitForTapsInOrderThenTheFingerIsHidden()
 	{
 		EngineLoop.Reset();
-		string data = Directory.CreateTempSubdirectory().FullName;
-		Directory.CreateDirectory(Path.Combine(data, "Resources"));
-		File.WriteAllText(Path.Combine(data, "Resources", "Intro.asset.json"), Sequence);
-		File.WriteAllText(Path.Combine(data, "Resources", "English.asset.json"), Library);
-		Application.SetPaths(data, null, Path.Combine(data, "persistent"));
+		TestResources.Use(("Intro", Sequence), ("English", Library));
 		LocalizationManager.Init(null);
 		LocalizationManager.Instance.SetLibrary(Resources.Load<LocalizationLibrary>("English"));
 		var finger = new GameObject("FloatingFinger");

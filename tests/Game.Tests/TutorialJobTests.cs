@@ -267,10 +267,7 @@ public class TutorialJobTests
 	public void GroupActionsFlattenInOrderAndDialogueLinesAreNumberedAcrossSets()
 	{
 		EngineLoop.Reset();
-		string data = Directory.CreateTempSubdirectory().FullName;
-		Directory.CreateDirectory(Path.Combine(data, "Resources"));
-		File.WriteAllText(Path.Combine(data, "Resources", "Tutorial.asset.json"), Sequence);
-		Application.SetPaths(data, null, Path.Combine(data, "persistent"));
+		TestResources.Use(("Tutorial", Sequence));
 		PlotPointSequenceData sequence = Resources.Load<PlotPointSequenceData>("Tutorial");
 
 		PlotPointAction[] flat = sequence.actions.GetFlatActionList().ToArray();
