@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -74,6 +76,7 @@ public static class PlayerRun
 	}
 
 	private static string _startedSave;
+	private static DateTime _startedSaveTime;
 
 	// A copy of a save played past the intro and the first-start tutorial, changed as a player's progress would have (the save signed again).
 	public static string StartedSave(Action<GSObject> change)
@@ -82,11 +85,41 @@ public static class PlayerRun
 		{
 			_startedSave = NewSaveFolder();
 			Run(_startedSave, "game", PassIntro.Concat(new[] { "wait 2.5", "tap MapPanelItemA(Clone) CollectPayoutTapped", "wait 0.3", "quit" }).ToArray());
+			_startedSaveTime = DateTime.Now;
 		}
 		string save = NewSaveFolder();
 		File.Copy(Path.Combine(_startedSave, "localDataStore.json"), Path.Combine(save, "localDataStore.json"));
-		ChangeSave(save, change);
+		// The copy starts as if saved just now: its times move on by its age, so that a boss or a trade due minutes after the save is not yet there.
+		TimeSpan age = DateTime.Now - _startedSaveTime;
+		ChangeSave(save, userData =>
+		{
+			MoveTimes(userData, age, new HashSet<object>(ReferenceEqualityComparer.Instance));
+			change(userData);
+		});
 		return save;
+	}
+
+	private static object MoveTimes(object value, TimeSpan age, HashSet<object> moved)
+	{
+		if (value is DateTime time)
+		{
+			return time == DateTime.MinValue ? time : time + age;
+		}
+		if (value is GSObject gsObject && moved.Add(gsObject))
+		{
+			foreach (string key in gsObject.data.Keys.ToList())
+			{
+				gsObject.data[key] = MoveTimes(gsObject.data[key], age, moved);
+			}
+		}
+		else if (value is IList list && moved.Add(list))
+		{
+			for (int i = 0; i < list.Count; i++)
+			{
+				list[i] = MoveTimes(list[i], age, moved);
+			}
+		}
+		return value;
 	}
 
 	public static string NewSaveFolder()
