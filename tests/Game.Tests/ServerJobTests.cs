@@ -139,7 +139,8 @@ public class ServerJobTests
 			server.clockOffset = TimeSpan.FromMinutes(-10);
 			Assert.NotNull(BackendServiceCallManager.instance.CallSync("loadData", fields, out error));
 			EngineLoop.RunFor(0.2);
-			Assert.InRange((timerService.now - DateTime.Now).TotalSeconds, -571, -569);
+			// The server's time comes in whole seconds: up to a second less than ten minutes less thirty seconds.
+			Assert.InRange((timerService.now - DateTime.Now).TotalSeconds, -572, -569);
 		}
 		finally
 		{
