@@ -204,7 +204,7 @@ public class StoreJobTests
 		string save = SaveWith(userData => ((GSObject)userData.data["promoState"]).data["promoExpirationTime"] = DateTime.Now.AddSeconds(12));
 		string output = RunConnected(save, "wait 0.5", "list HudManager/BottomHud/PromoAttract", "wait 9", "list ScreenManager/Dialogs", "quit");
 
-		Assert.Matches("_timerText \\[TextMeshProUGUI\\] text=\"[0-9]s\"", output);
+		Assert.Matches("_timerText \\[TextMeshProUGUI\\] text=\"[0-9]+s\"", output);
 		Assert.Contains("Promo is about to expire: SeasonOnePack", output);
 		Assert.Contains("_timerText [TextMeshProUGUI] text=\"Last chance!\"", output);
 	}
