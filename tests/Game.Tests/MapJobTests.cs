@@ -141,6 +141,13 @@ public class MapJobTests
 		double payout = double.Parse(Texts(output, "_payoutText")[0]);
 		Assert.InRange(Cash(output).Last() - 50, payout - 1, payout + 1);
 		Assert.Equal(1, Business(save, "CarWash").GetProperty("numberOfCollect").GetInt32());
+
+		// The scrap yard's 120 is one sprite of 100 and twenty of 1, more than one explosion shows: all of it is still added.
+		EditSave(save, ("(\"ScrapYard\"[^}]*\"purchased\":)false,\"isBuilt\":false,\"isCashWaiting\":false", m => m.Groups[1].Value + "true,\"isBuilt\":true,\"isCashWaiting\":true"));
+		string yard = Play(save, new[] { "wait 0.5", "list " + ScrapYard + "/Timer", "list HudManager/TopHud/CashBar", "tap MapPanelItemB(Clone) CollectPayoutTapped", "wait 1",
+			"list HudManager/TopHud/CashBar" });
+		payout = double.Parse(Texts(yard, "_payoutText")[0]);
+		Assert.InRange(Cash(yard)[1] - Cash(yard)[0], payout - 1, payout + 1);
 	}
 
 	[Fact]

@@ -92,9 +92,11 @@ public abstract class SpriteRankLootType : LootType
             }
         }
 
+        // an amount left over before any sprite exists goes with the next rank's sprites
+        var amountCarried = 0.0;
         foreach (var divvyInfo in divviedRanks)
         {
-            var amountRemainingForRank = divvyInfo.amountForRank;
+            var amountRemainingForRank = divvyInfo.amountForRank + amountCarried;
             var amountPerSprite = Math.Floor(divvyInfo.amountForRank / divvyInfo.count);
             for (var i = 0; i < divvyInfo.count; i++)
             {
@@ -108,6 +110,7 @@ public abstract class SpriteRankLootType : LootType
                 {
                     lastSprite.amountOrData = (double) lastSprite.amountOrData + amountRemainingForRank;
                 }
+                amountCarried = lastSprite == null ? amountRemainingForRank : 0;
             }
         }
         
