@@ -92,14 +92,20 @@ public class MapJobTests
 			"tap NewBusinessDialog(Clone) HandleTap", "wait 0.5", "list ScreenManager/Dialogs",
 			"tap PlotPointDialog(Clone) HandlePlayerTap", "wait 0.5", "tap PlotPointDialog(Clone) HandlePlayerTap", "wait 0.5",
 			"tap PlotPointDialog(Clone) HandlePlayerTap", "wait 0.5", "tap FTUEDialog(Clone) HandleCloseButtonPress", "wait 6.5",
-			"tap MapPanelItemB(Clone) CollectPayoutTapped", "wait 1", "list HudManager/TopHud/CashBar" });
+			"tap MapPanelItemA(Clone) UpgradeButtonTapped", "tap MapPanelItemB(Clone) UpgradeButtonTapped", "wait 0.5", "list " + CarWash, "list " + ScrapYard, "list HudManager/TopHud/CashBar",
+			"tap MapPanelItemA(Clone) CollectPayoutTapped", "wait 1", "list HudManager/TopHud/CashBar", "tap MapPanelItemB(Clone) CollectPayoutTapped", "wait 1", "list HudManager/TopHud/CashBar" });
 
 		Assert.DoesNotContain("Exception", output);
 		Assert.Contains("_businessName [TextMeshProUGUI] text=\"Scrap Yard\"", output);
 		Assert.Contains("The scrap yard is ours now.", output);
+		// After the purchase both businesses take a customer and show their cash waiting; each collect adds its shown payout.
 		double[] cash = Cash(output);
 		Assert.Equal(850, cash[0]);
-		Assert.True(cash[1] > 850);
+		Assert.Equal(new[] { "2", "2" }, Texts(output, "_levelText").TakeLast(2));
+		Assert.Equal(2, Regex.Matches(output, "CollectButton \\[Image, Button, Animator\\]").Count);
+		double[] payout = Texts(output, "_payoutText").TakeLast(2).Select(double.Parse).ToArray();
+		Assert.InRange(cash[2] - cash[1], payout[0] - 1, payout[0] + 1);
+		Assert.InRange(cash[3] - cash[2], payout[1] - 1, payout[1] + 1);
 		Assert.True(Business(save, "ScrapYard").GetProperty("purchased").GetBoolean());
 		Assert.True(Business(save, "ScrapYard").GetProperty("isBuilt").GetBoolean());
 	}
