@@ -127,14 +127,17 @@ public class MapJobTests
 
 		// With more cash, max stops at the breakpoint of level 10, which gives its crate (50 to 100 cash and an item); x1 comes next.
 		EditSave(save, Set("cash", "100000.0"));
-		string rich = Play(save, MaxCarWash, new[] { "wait 1", "list " + CarWash, "tap MultiBuyButton OnButtonPressed", "wait 0.2", "list " + CarWash,
-			"tap MapPanelItemA(Clone) UpgradeButtonTapped", "wait 0.5", "list " + CarWash });
+		string rich = Play(save, MaxCarWash.Take(2).ToArray(), new[] { "wait 0.8", "list " + CarWash + "/_breakpointRewardParent", "wait 1.2", "list " + CarWash,
+			"tap MultiBuyButton OnButtonPressed", "wait 0.2", "list " + CarWash, "tap MapPanelItemA(Clone) UpgradeButtonTapped", "wait 2.5", "list " + CarWash, "list HudManager/TopHud/CashBar" });
 
 		Assert.DoesNotContain("Exception", rich);
 		Assert.Equal(new[] { "10", "10", "11" }, Texts(rich, "_levelText"));
 		Assert.Equal(new[] { "15", "1" }, Texts(rich, "_updgradeMultiplierText").Take(2));
 		Assert.Equal("S1_CarWash_10", Business(save, "CarWash").GetProperty("unlockedBreakpointIDs")[0].GetString());
 		Assert.InRange(UserData(save).GetProperty("cash").GetDouble() - (100000 - CarWashCost(1 + count, 10 - count)), 50, 100);
+		// The crate's rewards show beside the car wash; once they have reached the HUD its cash bar shows what the save holds.
+		Assert.Matches("_breakpointRewardParent\\s+\\w+Breakpoint\\(Clone\\)", rich);
+		Assert.InRange(Cash(rich).Last() - UserData(save).GetProperty("cash").GetDouble(), -10, 10);
 	}
 
 	[Fact]
