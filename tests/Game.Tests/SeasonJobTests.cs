@@ -33,15 +33,17 @@ public class SeasonJobTests
 	[Fact]
 	public void AGoalMetByPlayIsClaimedForItsRewardAndTheNextGoalOfItsKindAppears()
 	{
-		const string easyGoal = "list ScreenManager/MapScreen/GoalDisplay/EasyGoal";
+		const string easyGoal = "list ScreenManager/MapScreen/GoalDisplay/EasyGoal", cashAmount = "list HudManager/TopHud/CashBar/Amount", hashCoinAmount = "list HudManager/TopHud/HashCoinBar/Amount";
 		// Two collects from the Car Wash at 4 customers buy the Scrap Yard (150): the easy goal is met and gives 250 cash;
 		// the next easy goal counts the cash collected from then on.
 		string output = Play(new[] { "list ScreenManager/MapScreen/GoalDisplay" }.Concat(ClaimCarWashGoal)
 			.Concat(new[] { "list ScreenManager/MapScreen/GoalDisplay", "tap MapPanelItemA(Clone) CollectPayoutTapped", "wait 3.2",
-			"tap MapPanelItemA(Clone) CollectPayoutTapped", "wait 1", "tap MapPanelItemB(Clone) BuyButtonTapped", "wait 1", easyGoal,
-			"tap EasyGoal HandleClaimButtonPressed", "wait 1", "list GoalClaimedDialog(Clone)", "tap GoalClaimedDialog(Clone) HandleCloseButtonPress", "wait 1.5", easyGoal,
+			"tap MapPanelItemA(Clone) CollectPayoutTapped", "wait 1", "tap MapPanelItemB(Clone) BuyButtonTapped", "wait 1", easyGoal, cashAmount,
+			"tap EasyGoal HandleClaimButtonPressed", "wait 1", "list GoalClaimedDialog(Clone)", "tap GoalClaimedDialog(Clone) HandleCloseButtonPress", "wait 1.5", easyGoal, cashAmount,
 			"wait 2", "tap MapPanelItemA(Clone) CollectPayoutTapped", "wait 1", easyGoal,
-			"tap StoreButton Press", "wait 0.3", "list ScreenManager/StoreScreen/Cards" }).ToArray());
+			"tap StoreButton Press", "wait 0.3", "list ScreenManager/StoreScreen/Cards", "tap TimerTrunkCard(Clone) OnCardPressed", "wait 0.5",
+			"tap CrateDialog(Clone)/_crowBarEventTrigger OnPointerDown pointer", "wait 0.5" }).Concat(Repeat(4, "tap CrateDialog(Clone) HandleButtonTapped", "wait 0.5"))
+			.Concat(new[] { "tap MapButton Press", "wait 1", hashCoinAmount, "tap MediumGoal HandleClaimButtonPressed", "wait 1", "tap GoalClaimedDialog(Clone) HandleCloseButtonPress", "wait 1.5", hashCoinAmount }).ToArray());
 
 		Assert.DoesNotContain("Exception", output);
 		string before = output.Substring(0, output.IndexOf("> tap MapPanelItemA(Clone) UpgradeButtonTapped"));
@@ -66,6 +68,9 @@ public class SeasonJobTests
 		Assert.Equal(2, collected.Length);
 		Assert.True(collected[1] > collected[0]);
 		Assert.True(collected[1] < 500);
+		// The HUD gains exactly the 250 cash and, for opening the free trunk, the 5 hash coins the goals name.
+		int[] amounts = Regex.Matches(output, "\\nAmount \\[TextMeshProUGUI\\] text=\"([0-9]+)").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+		Assert.Equal(new[] { 250, 5 }, new[] { amounts[1] - amounts[0], amounts[3] - amounts[2] });
 	}
 
 	[Fact]

@@ -625,17 +625,19 @@ public class GoalService : ServiceBase {
 
             if (goalTargetData.rewardCurrency == UserData.Currency.Cash) {
                 UserData.current.AddCurrency(UserData.Currency.Cash, goalTargetData.rewardAmount.Evaluate(), false);
+                UserData.current.AddCurrencyOffset(UserData.Currency.Cash, -goalTargetData.rewardAmount.Evaluate());
                 LootExplosion.ExplodeCash(goalTargetData.rewardAmount.Evaluate(), lootExplosionPosition, true, "Goal Reward", goalTargetData.name, null, () => {
                     complete = true;
                     UserData.current.ClearCurrencyOffset(UserData.Currency.Cash);
-                });
+                }, true);
             }
             else if (goalTargetData.rewardCurrency == UserData.Currency.HashCoins) {
                 UserData.current.AddCurrency(UserData.Currency.HashCoins, goalTargetData.rewardAmount.Evaluate(), false);
+                UserData.current.AddCurrencyOffset(UserData.Currency.HashCoins, -goalTargetData.rewardAmount.Evaluate());
                 LootExplosion.ExplodeHashcoins(goalTargetData.rewardAmount.Evaluate(), lootExplosionPosition, true, "Goal Reward", goalTargetData.name, null, () => {
                     complete = true;
                     UserData.current.ClearCurrencyOffset(UserData.Currency.HashCoins);
-                });
+                }, true);
             }
             else if (goalTargetData.rewardCurrency == UserData.Currency.Liquor) {
                 UserData.current.AddCurrency(UserData.Currency.Liquor, goalTargetData.rewardAmount.Evaluate(), true, "Goal Reward", goalTargetData.name);
