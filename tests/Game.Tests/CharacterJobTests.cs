@@ -145,7 +145,8 @@ public class CharacterJobTests
 			"tap PlotPointDialog(Clone) HandlePlayerTap", "wait 0.3", "tap PlotPointDialog(Clone) HandlePlayerTap", "wait 2", "tap HudManager/TopHud get_alpha",
 			"tap HardGoal HandleClaimButtonPressed", "wait 0.5", "tap GoalClaimedDialog(Clone) HandleCloseButtonPress", "wait 2",
 			"tap NewCharacterDialog(Clone) HandleTap", "wait 1", "tap PlotPointDialog(Clone) HandlePlayerTap", "wait 0.3", "tap PlotPointDialog(Clone) HandlePlayerTap", "wait 3",
-			"tap HudManager/TopHud get_alpha", "tap HudManager/BottomHud get_alpha", "tap CharacterButton Press", "wait 0.5", "list ScreenManager/CharacterScreen/Characters", "quit");
+			"tap HudManager/TopHud get_alpha", "tap HudManager/BottomHud get_alpha", "tap CharacterButton Press", "wait 0.5", "list ScreenManager/CharacterScreen/Characters",
+			"tap CharacterScreen HandleGalleryPressed", "wait 0.5", "list ScreenManager/SwagScreen", "quit");
 
 		Assert.DoesNotContain("Exception", output);
 		Assert.Equal(new[] { "0", "1", "1", "1" }, Regex.Matches(output, "CanvasGroup.get_alpha returned ([0-9.]+)").Select(match => match.Groups[1].Value));
@@ -153,6 +154,11 @@ public class CharacterJobTests
 		string list = Listing(output, "list ScreenManager/CharacterScreen/Characters");
 		Assert.Contains("_nameText [TextMeshProUGUI] text=\"BUBBLES\"", list);
 		Assert.Contains("_levelText [TextMeshProUGUI] text=\"2\"", list);
+		// The gallery has a slot for each of the data's five characters; the three owned show.
+		string gallery = Listing(output, "list ScreenManager/SwagScreen");
+		Assert.Contains("_progressText [TextMeshProUGUI] text=\"Characters Owned: 3/5\"", gallery);
+		Assert.Equal(3, Regex.Matches(gallery, "\\[CharacterSlot\\]\n +_image \\[Image\\]\n").Count);
+		Assert.Contains("Bubbles [CharacterSlot]\n    _image [Image]\n", gallery);
 	}
 
 	[Fact]

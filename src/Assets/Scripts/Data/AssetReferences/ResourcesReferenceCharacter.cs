@@ -2,4 +2,4 @@ using System;
 using SoltaVex.Core;
 
 [Serializable]
-public class ResourcesReferenceCharacter : ResourcesReference<CharacterData> {}
+public class ResourcesReferenceCharacter : AssetReference<CharacterData> {}
