@@ -1,8 +1,10 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using SoltaVex.GenericStore;
 using UnityEngine;
@@ -136,15 +138,20 @@ public class StoreJobTests
 			"tap StoreCharacterCard(Clone) HandleCardPressed", "wait 0.3", "tap \"Store Card Dialog(Clone)\" HandleBuyButtonPressed", "wait 0.3",
 			"tap \"Store Card Dialog(Clone)\" HandleCloseButtonPress", "wait 0.3",
 			"tap TimeSkipCard(Clone) OnCardPressed", "wait 0.3", "list ScreenManager/Dialogs", "tap TimeSkipConfirmDialog(Clone) OnBuyButtonPressed", "wait 0.5",
-			"list ScreenManager/Dialogs/TimeSkipLaterDialog(Clone)", "tap TimeSkipLaterDialog(Clone) HandleCloseButtonPress", "wait 0.3",
+			"list ScreenManager/Dialogs/TimeSkipLaterDialog(Clone)", "list HudManager/TopHud/CashBar", "tap TimeSkipLaterDialog(Clone) HandleCloseButtonPress", "wait 2",
+			"list HudManager/TopHud/CashBar",
 			"tap TimeSkipCard(Clone) OnCardPressed", "wait 0.3", "tap TimeSkipConfirmDialog(Clone) OnBuyButtonPressed", "wait 0.3",
 			"list ScreenManager/Dialogs/HashcoinUpsellDialog(Clone)", "quit");
 
 		Assert.DoesNotContain("Exception", output);
-		string reward = System.Text.RegularExpressions.Regex.Match(output, "_rewardQuantity \\[TextMeshProUGUI\\] text=\"([^\"]+)\"").Groups[1].Value;
+		string reward = Regex.Match(output, "_rewardQuantity \\[TextMeshProUGUI\\] text=\"([^\"]+)\"").Groups[1].Value;
 		Assert.NotEqual("", reward);
 		Assert.Contains("_completeText [TextMeshProUGUI] text=\"You skipped 1 hours.\"", output);
 		Assert.Contains("_rewardText [TextMeshProUGUI] text=\"" + reward + "\"", output);
+		// The cash bar leaves out the skipped time's cash until the dialog's close hands it over (more than the idle income of those seconds).
+		double[] shown = Regex.Matches(output, "Amount \\[TextMeshProUGUI\\] text=\"([0-9.]+) <size=60%>(K?)<")
+			.Select(match => double.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture) * (match.Groups[2].Value == "K" ? 1000 : 1)).ToArray();
+		Assert.InRange(shown[1] - shown[0], 1000, double.Parse(reward.TrimEnd('K'), CultureInfo.InvariantCulture) * 1000 + 100);
 		Assert.Contains("_dialogText [TextMeshProUGUI] text=\"Not enough hash coins\"", output);
 		JToken userData = SavedUserData(save);
 		Assert.Equal(2.0, (double)userData["hashCoins"]);

@@ -1,3 +1,4 @@
+using SoltaVex.Core;
 using TMPro;
 using UnityEngine;
 
@@ -12,6 +13,8 @@ public class TimeSkipLaterDialog : DialogBase
     [SerializeField] private TextMeshProUGUI _completeText;
     [SerializeField] private TextMeshProUGUI _rewardText;
     [SerializeField] private TextMeshProUGUI _buttonText;
+
+    private double _reward;
 
     public void Setup(TimeSkipCardData timeSkipData, double reward)
     {
@@ -30,7 +33,14 @@ public class TimeSkipLaterDialog : DialogBase
             _completeText.text = UILocalizationSettings.main.timeSkipCompleteHoursDialogText.FormatLocalized(amount);
         }
 
+        _reward = reward;
         _rewardText.text = FormattingUtilities.GetFormattedNumber(reward, true);
         _buttonText.text = UILocalizationSettings.main.timeSkipCompleteButtonText.GetLocalized();
+    }
+
+    public override void HandleCloseButtonPress()
+    {
+        LootExplosion.ExplodeCash(_reward, (transform as RectTransform).GetWorldRect().center, false, isOffset: true);
+        base.HandleCloseButtonPress();
     }
 }
