@@ -105,12 +105,14 @@ public class StoreJobTests
 	public void BuyingLiquorGivesItsQuantityForItsPriceAndTooFewHashCoinsShowTheUpsell()
 	{
 		string save = SaveWith(userData => userData.data["hashCoins"] = 7.0);
-		string output = PlayerRun.Run(save, "game", "tap StoreButton Press", "wait 0.3",
+		string output = PlayerRun.Run(save, "game", "tap HudManager HandleAddLiquorsButtonPressed", "wait 0.3",
 			"tap StoreLiquorCard(Clone) OnCardPressed", "wait 0.3", "list ScreenManager/Dialogs", "tap SmallCardDialog(Clone) OnBuyButtonPressed", "wait 0.3",
 			"tap StoreLiquorCard(Clone) OnCardPressed", "wait 0.3", "tap SmallCardDialog(Clone) OnBuyButtonPressed", "wait 0.3",
 			"list ScreenManager/Dialogs", "list HudManager/TopHud", "quit");
 
 		Assert.DoesNotContain("Exception", output);
+		// The HUD's add button opens the store at its liquor cards.
+		Assert.DoesNotContain("No Liquor Card Found", output);
 		Assert.Contains("_rewardQuantity [TextMeshProUGUI] text=\"x10\"", output);
 		Assert.Contains("HashcoinUpsellDialog(Clone)", output);
 		Assert.Equal(new[] { 2.0, 10.0 }, new[] { (double)SavedUserData(save)["hashCoins"], (double)SavedUserData(save)["liquors"] });
@@ -120,10 +122,11 @@ public class StoreJobTests
 	public void BuyingHashCoinsForMoneyIsDeclinedByBillingAndTheErrorShows()
 	{
 		string save = PlayerRun.NewSaveFolder();
-		string output = RunConnected(save, PlayerRun.PassIntro.Concat(new[] { "tap StoreButton Press", "wait 0.3", "list ScreenManager/StoreScreen/HashCoins",
+		string output = RunConnected(save, PlayerRun.PassIntro.Concat(new[] { "tap HudManager HandleAddHashCoinsButtonPressed", "wait 0.3", "list ScreenManager/StoreScreen/HashCoins",
 			"tap HashCoinsCardDisplay(Clone) OnCardPressed", "wait 0.3", "tap SmallCardDialog(Clone) OnBuyButtonPressed", "wait 0.5",
 			"list ScreenManager/Dialogs", "list HudManager/TopHud/HashCoinBar", "quit" }).ToArray());
 
+		Assert.DoesNotContain("No HashCoins Card Found", output);
 		Assert.Contains("_priceText [TextMeshProUGUI] text=\"$0.99\"", output);
 		Assert.Contains("Purchase failed: PaymentDeclined", output);
 		Assert.Contains("_content [TextMeshProUGUI] text=\"The purchase could not be completed.\"", output);
