@@ -139,7 +139,7 @@ public class CharacterJobTests
 			userData.data["liquors"] = 10.0;
 		});
 		// Each reveal plays its plot point (two lines, a tap each) with the HUD hidden.
-		string output = PlayerRun.Run(save, "game", "tap CharacterButton Press", "wait 0.3",
+		string output = PlayerRun.Run(save, "game", "wait 0.3", "list HudManager/BottomHud/CharacterButton", "tap CharacterButton Press", "wait 0.3",
 			"tap ScreenManager/CharacterScreen/Characters/Container/CharacterCard(Clone) HandleCardPressed", "wait 0.3",
 			"tap UpgradeCharacterCardDialog(Clone) HandleUpgradeButtonPressed", "wait 2", "tap HudManager/TopHud get_alpha",
 			"tap PlotPointDialog(Clone) HandlePlayerTap", "wait 0.3", "tap PlotPointDialog(Clone) HandlePlayerTap", "wait 2", "tap HudManager/TopHud get_alpha",
@@ -149,6 +149,8 @@ public class CharacterJobTests
 			"tap CharacterScreen HandleGalleryPressed", "wait 0.5", "list ScreenManager/SwagScreen", "quit");
 
 		Assert.DoesNotContain("Exception", output);
+		// The upgrade the save affords has the character screen's badge from the start.
+		Assert.Contains("_notificationImage [Image]", Listing(output, "list HudManager/BottomHud/CharacterButton"));
 		Assert.Equal(new[] { "0", "1", "1", "1" }, Regex.Matches(output, "CanvasGroup.get_alpha returned ([0-9.]+)").Select(match => match.Groups[1].Value));
 		Assert.Contains("Button.Press returned True", After(output, "tap HudManager/BottomHud get_alpha"));
 		string list = Listing(output, "list ScreenManager/CharacterScreen/Characters");

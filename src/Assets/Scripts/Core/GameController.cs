@@ -112,13 +112,15 @@ public class GameController : BaseGameController
             BossEventService.instance.QueueForBossEvent(false);
         }
 
+        // The screen buttons take their state once the game is initialized, before the HUD subscribes them to the badges.
+        isInitialized = true;
+        yield return new WaitForEndOfFrame();
+
         ScreenManager.instance.Initialize();
         HudManager.instance.Initialize();
         NotificationManager.instance.Initialize();
         BadgeNotificationService.instance.Setup();
         ScreenManager.instance.PreloadBusinessPrefabs();
-
-        isInitialized = true;
 
         onInitialized += OnGameBootstrap;
 
