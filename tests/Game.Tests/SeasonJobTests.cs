@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using SoltaVex.GenericStore;
 using Xunit;
 
 public class SeasonJobTests
@@ -163,7 +166,9 @@ public class SeasonJobTests
 		const string timer = "list ScreenManager/MapScreen/BusinessList/Businesses/MapPanelItemA(Clone)/Timer";
 		string save = PlayerRun.NewSaveFolder();
 		PlayerRun.Run(save, "game", PlayerRun.PassIntro.Concat(PassTutorial).Concat(new[] { "quit" }).ToArray());
-		PlayerRun.ChangeSave(save, userData => userData.SetProperty(100000.0, "cash"));
+		// The next trade is due in ten minutes: the restart keeps it.
+		DateTime trade = DateTime.Now.AddMinutes(10);
+		PlayerRun.ChangeSave(save, userData => { userData.SetProperty(100000.0, "cash"); ((GSObject)userData.data["tradeState"]).SetProperty(trade, "tradeSpawnTime"); });
 		// Level 10's breakpoint doubles the Car Wash's payout bonus; automated, it collects by itself while the boss is on it.
 		var commands = new List<string> { "tap MultiBuyButton OnButtonPressed", "tap MapPanelItemA(Clone) UpgradeButtonTapped", "wait 1",
 			"tap MapPanelItemA(Clone) BuyAutoCollectTapped", "wait 0.5", "tap BuyAutoCollectDialog(Clone) HandleActionButtonPressed", "wait 0.5", timer,
@@ -180,6 +185,7 @@ public class SeasonJobTests
 		// The half he kept from each collect is the winner's prize.
 		int withheld = int.Parse(Regex.Match(output, "_cashAmount \\[TextMeshProUGUI\\] text=\"([0-9]+)\"").Groups[1].Value);
 		Assert.True(withheld >= payouts[1]);
+		Assert.Contains("\"tradeSpawnTime\":{\"~dateTicks\":" + trade.Ticks + "}", File.ReadAllText(Path.Combine(save, "localDataStore.json")));
 	}
 
 	[Fact]

@@ -141,7 +141,11 @@ public class GameController : BaseGameController
 
         GoalService.instance.UpdateGoals(false);
 
-        TradeService.instance.QueueForTrade(false);
+        // A save with no trade scheduled queues one; a scheduled one the map screen resumed.
+        if (UserData.current.tradeState.tradeSpawnTime == DateTime.MinValue)
+        {
+            TradeService.instance.QueueForTrade(false);
+        }
 
         // The scene's intro plays on the first start; a scene without one starts the game at once.
         _introSequence = FindObjectOfType<IntroSequence>();
