@@ -20,13 +20,13 @@ public class SimulatorAndEconomyJobTests
 		return folder;
 	}
 
-	// Runs the simulator with the seed until it ends by itself; gives its run's report and its high-level report.
+	// Runs the simulator with the seed until it ends by itself; gives its run's report, its high-level report and what it printed.
 	static string[] Simulate(int seed)
 	{
 		string folder = PlayerRun.NewSaveFolder();
-		PlayerRun.Run(folder, "simulator \"" + folder + "\" " + seed);
+		string output = PlayerRun.Run(folder, "simulator \"" + folder + "\" " + seed);
 		string run = Directory.GetDirectories(folder, "SimulationRun_*").Single();
-		return new[] { File.ReadAllText(Path.Combine(run, "Run_001.csv")), File.ReadAllText(Path.Combine(run, "HighLevelReport.csv")) };
+		return new[] { File.ReadAllText(Path.Combine(run, "Run_001.csv")), File.ReadAllText(Path.Combine(run, "HighLevelReport.csv")), output };
 	}
 
 	[Fact]
@@ -42,8 +42,11 @@ public class SimulatorAndEconomyJobTests
 		Assert.StartsWith("Run1,2,7,", first[1].Split('\n')[1]);
 
 		// The same seed plays the same run, whatever the machine's speed; another seed opens other trunk contents.
-		Assert.Equal(first, Simulate(5));
-		Assert.NotEqual(first[0], Simulate(6)[0]);
+		Assert.Equal(first.Take(2), Simulate(5).Take(2));
+		string[] other = Simulate(6);
+		Assert.NotEqual(first[0], other[0]);
+		// Each random card in a trunk is drawn: no card weighs less than nothing, however far its level stands above the others'.
+		Assert.DoesNotContain("Dieroll was not matched", first[2] + other[2]);
 	}
 
 	// A private serialized field as the data sets it (declared on the object's class or a base class).
