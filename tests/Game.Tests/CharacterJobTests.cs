@@ -168,7 +168,7 @@ public class CharacterJobTests
 	{
 		// After its guaranteed epic, two of its three other items are drawn, and all but one of those are characters: Trevor is the one the season allows.
 		string save = PlayerRun.StartedSave(userData => userData.data["hashCoins"] = 100.0);
-		string output = PlayerRun.Run(save, "game", "tap StoreButton Press", "wait 0.3", "tap EpicTrunkCard(Clone) OnCardPressed", "wait 0.5",
+		string output = PlayerRun.Run(save, "game", "wait 0.1", "tap StoreButton Press", "wait 0.3", "tap EpicTrunkCard(Clone) OnCardPressed", "wait 0.5",
 			"tap TrunkConfirmDialog(Clone)/_buyButton Press", "wait 0.5", "tap CrateDialog(Clone)/_crowBarEventTrigger OnPointerDown pointer", "wait 0.5",
 			"tap CrateDialog(Clone) HandleButtonTapped", "wait 0.5", "tap CrateDialog(Clone) HandleButtonTapped", "wait 0.5",
 			"tap CrateDialog(Clone) HandleButtonTapped", "wait 0.5", "list CrateDialog(Clone)", "tap CrateDialog(Clone) HandleButtonTapped", "wait 0.5",
