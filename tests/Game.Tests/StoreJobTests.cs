@@ -151,10 +151,11 @@ public class StoreJobTests
 		Assert.NotEqual("", reward);
 		Assert.Contains("_completeText [TextMeshProUGUI] text=\"You skipped 1 hours.\"", output);
 		Assert.Contains("_rewardText [TextMeshProUGUI] text=\"" + reward + "\"", output);
-		// The cash bar leaves out the skipped time's cash until the dialog's close hands it over (more than the idle income of those seconds).
+		// The cash bar leaves out the skipped time's cash until the dialog's close hands it over, all of it.
 		double[] shown = Regex.Matches(output, "Amount \\[TextMeshProUGUI\\] text=\"([0-9.]+) <size=60%>(K?)<")
 			.Select(match => double.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture) * (match.Groups[2].Value == "K" ? 1000 : 1)).ToArray();
-		Assert.InRange(shown[1] - shown[0], 1000, double.Parse(reward.TrimEnd('K'), CultureInfo.InvariantCulture) * 1000 + 100);
+		double skipped = double.Parse(reward.TrimEnd('K'), CultureInfo.InvariantCulture) * 1000;
+		Assert.InRange(shown[1] - shown[0], skipped - 20, skipped + 100);
 		Assert.Contains("_dialogText [TextMeshProUGUI] text=\"Not enough hash coins\"", output);
 		JToken userData = SavedUserData(save);
 		Assert.Equal(2.0, (double)userData["hashCoins"]);
