@@ -108,11 +108,12 @@ namespace Player
                 }
                 if (ready && console.isFinished)
                 {
-                    EngineLoop.SendApplicationQuit();
                     break;
                 }
                 EngineLoop.RunFor(FrameSeconds);
             }
+            // However the game ends (quit typed, the input's end, or Application.Quit), OnApplicationQuit goes out once.
+            EngineLoop.SendApplicationQuit();
             Console.Out.Flush();
             if (server != null)
             {

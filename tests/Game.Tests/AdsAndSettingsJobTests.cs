@@ -206,9 +206,9 @@ public class AdsAndSettingsJobTests
 			"tap SettingsDialog(Clone) HandleHelpButtonPressed", "wait 0.3",
 			"tap HelpDialog(Clone) HandleSupportButtonPressed", "tap HelpDialog(Clone) HandleAdTrackingButtonPressed", "list ScreenManager/Dialogs/HelpDialog(Clone)");
 
-		// The back button over a dialog does nothing; on the map it asks whether to leave, and "Yup" quits.
+		// The back button over a dialog does nothing; on the map it asks whether to leave, and "Yup" quits, saving the customer bought.
 		string exit = PlayerRun.Run(save, "game", "tap HudManager OnSettingsButtonPressed", "wait 0.3", "key Escape", "wait 0.3",
-			"tap SettingsDialog(Clone) HandleCloseButtonPress", "wait 0.3", "key Escape", "wait 0.3", "list ScreenManager/Effects",
+			"tap SettingsDialog(Clone) HandleCloseButtonPress", "wait 0.3", "tap MapPanelItemA(Clone) UpgradeButtonTapped", "key Escape", "wait 0.3", "list ScreenManager/Effects",
 			"tap ExitConfirmDialog(Clone) HandleExitConfirmPress", "list HudManager", "quit");
 
 		Assert.DoesNotContain("Exception", output);
@@ -226,6 +226,7 @@ public class AdsAndSettingsJobTests
 		Assert.Contains("\"musicOn\":false", saved);
 		Assert.Contains("\"sfxOn\":true", saved);
 		Assert.Contains("\"limitAppEventUsage\":true", saved);
+		Assert.Matches("\"dataName\":\"CarWash\",[^}]*\"level\":2,", saved);
 	}
 
 	[Fact]
