@@ -189,7 +189,8 @@ public class MapJobTests
 		double before = UserData(save).GetProperty("cash").GetDouble();
 
 		EditSave(save, ("\"(lastModified|productionStartingTime)\":{\"~dateTicks\":([0-9]+)", m => "\"" + m.Groups[1].Value + "\":{\"~dateTicks\":" + (long.Parse(m.Groups[2].Value) - TimeSpan.TicksPerHour)));
-		string output = Play(save, new[] { "wait 0.5", "list ScreenManager/Dialogs", "list " + CarWash + "/Timer", "list HudManager/TopHud/CashBar" });
+		string output = Play(save, new[] { "wait 0.5", "list ScreenManager/Dialogs", "list " + CarWash + "/Timer", "list HudManager/TopHud/CashBar",
+			"pause", "wait 62", "resume", "wait 0.5", "list ScreenManager/Dialogs" });
 
 		Assert.Contains("_titleText [TextMeshProUGUI] text=\"Welcome back!\"", output);
 		Assert.Contains("_awayTimeText [TextMeshProUGUI] text=\"1H : 0M\"", output);
@@ -198,6 +199,10 @@ public class MapJobTests
 		double payout = double.Parse(Texts(output, "_payoutText")[0]);
 		Assert.InRange(earned / payout, 1195, 1210);
 		Assert.InRange(Cash(output).Last() - before, earned - 20, earned + 2000);
+		// A minute in the background: the dialog again, for that minute.
+		Assert.Equal("1M", Texts(output, "_awayTimeText").Last());
+		shown = Regex.Match(Texts(output, "_cashEarnedText").Last(), "^([0-9.]+)(\\w?)$");
+		Assert.InRange(Amount(shown.Groups[1].Value, shown.Groups[2].Value) / payout, 19, 22);
 	}
 
 	[Fact]

@@ -23,6 +23,7 @@ namespace UnityEngine
         private static int _suspendActivation;
         private static double _fixedTimeAccumulator;
         private static bool _quitSent;
+        private static bool _paused;
         private static bool _initializeMethodsRun;
         private static int _mainThreadId = Thread.CurrentThread.ManagedThreadId;
 
@@ -117,10 +118,14 @@ namespace UnityEngine
             }
         }
 
+        // While the app is in the background no frame runs: the time passes all the same.
         private static void PacedStep(Stopwatch clock)
         {
             double start = clock.Elapsed.TotalSeconds;
-            Step();
+            if (!_paused)
+            {
+                Step();
+            }
             double rest = FrameSeconds - (clock.Elapsed.TotalSeconds - start);
             if (rest > 0)
             {
@@ -128,9 +133,15 @@ namespace UnityEngine
             }
         }
 
-        // The app goes to the background (true) or comes back (false): OnApplicationPause on every active behaviour.
+        // The app goes to the background (true: no frames run until it comes back) or comes back (false: at the end of the
+        // first frame after, as Unity sends it at the end of the frame that sees the change): OnApplicationPause on every active behaviour.
         public static void SendApplicationPause(bool paused)
         {
+            if (_paused && !paused)
+            {
+                Step();
+            }
+            _paused = paused;
             foreach (MonoBehaviour behaviour in _behaviours.ToArray())
             {
                 if (behaviour._awakeCalled && !behaviour._destroyed && behaviour._gameObject.activeInHierarchy)
@@ -191,6 +202,7 @@ namespace UnityEngine
             _suspendActivation = 0;
             _fixedTimeAccumulator = 0;
             _quitSent = false;
+            _paused = false;
             _initializeMethodsRun = false;
             quitRequested = false;
             onFrame = null;

@@ -1,4 +1,5 @@
 // Stand-in for Unity's Time (UnityEngine): frame time that follows the real clock (or a fixed frame time the host sets), scaled by timeScale.
+using System;
 using System.Diagnostics;
 
 namespace UnityEngine
@@ -12,6 +13,9 @@ namespace UnityEngine
         private static float _timeScale = 1f;
         private static double _fixedFrameSeconds;
         private static double _fixedRealtime;
+
+        // Unity's Time.maximumDeltaTime: a frame moves the game time on by no more than this (after a long frame, or the app's time in the background).
+        private const double MaximumDeltaTime = 1.0 / 3.0;
 
         // Seconds of real time since the process started.
         public static float realtimeSinceStartup
@@ -78,9 +82,9 @@ namespace UnityEngine
             _lastFrameRealtime = now;
             frameCount++;
             unscaledDeltaTime = (float)unscaled;
-            deltaTime = (float)(unscaled * _timeScale);
+            deltaTime = (float)(Math.Min(unscaled, MaximumDeltaTime) * _timeScale);
             _unscaledTime += unscaled;
-            _time += unscaled * _timeScale;
+            _time += Math.Min(unscaled, MaximumDeltaTime) * _timeScale;
         }
 
         internal static void Reset()
