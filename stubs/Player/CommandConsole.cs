@@ -251,7 +251,7 @@ namespace Player
                 return;
             }
 
-            GameObject go = GameObject.Find(args[0]);
+            GameObject go = FindNth(args[0]);
             if (go == null)
             {
                 _output.WriteLine("no active object '" + args[0] + "'");
@@ -289,6 +289,51 @@ namespace Player
                 }
             }
             _output.WriteLine("no public method " + methodName + " taking " + values.Count + " argument(s) on the components of '" + args[0] + "'");
+        }
+
+        // The named active object; "name#2" is the second active object of that name or path, in the order list shows them.
+        private static GameObject FindNth(string name)
+        {
+            int hash = name.LastIndexOf('#');
+            int n;
+            if (hash < 0 || !int.TryParse(name.Substring(hash + 1), NumberStyles.None, CultureInfo.InvariantCulture, out n) || n < 1)
+            {
+                return GameObject.Find(name);
+            }
+            List<GameObject> found = new List<GameObject>();
+            foreach (Transform transform in UnityEngine.Object.FindObjectsOfType<Transform>())
+            {
+                if (transform.parent == null)
+                {
+                    CollectByPath(transform, name.Substring(0, hash).Split('/'), found);
+                }
+            }
+            return n <= found.Count ? found[n - 1] : null;
+        }
+
+        // The active objects from this one down whose name and those above it end with the path's names (a path that starts
+        // with "/" from a root).
+        private static void CollectByPath(Transform transform, string[] names, List<GameObject> found)
+        {
+            if (!transform.gameObject.activeInHierarchy)
+            {
+                return;
+            }
+            Transform above = transform;
+            int i = names.Length - 1;
+            while (i >= 0 && above != null && above.name == names[i])
+            {
+                above = above.parent;
+                i--;
+            }
+            if (i < 0 || (i == 0 && names[0].Length == 0 && above == null))
+            {
+                found.Add(transform.gameObject);
+            }
+            for (int child = 0; child < transform.childCount; child++)
+            {
+                CollectByPath(transform.GetChild(child), names, found);
+            }
         }
 
         // The words as the method's parameters; optional parameters left out take their defaults.

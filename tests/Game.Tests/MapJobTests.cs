@@ -222,14 +222,18 @@ public class MapJobTests
 		Assert.DoesNotContain("UpgradeBusinessDialog(Clone)", few);
 		Assert.Equal(1, Business(save, "CarWash").GetProperty("cardUpgradeLevel").GetInt32());
 
-		EditSave(save, ("\"cardId\":\"Business01\",\"amount\":1\\b", m => "\"cardId\":\"Business01\",\"amount\":5"));
-		string output = Play(save, renovate, new[] { "tap UpgradeBusinessDialog(Clone) HandleUpgradePressed", "wait 2" });
+		EditSave(save, ("\"cardId\":\"Business01\",\"amount\":1\\b", m => "\"cardId\":\"Business01\",\"amount\":5"), ("\"collection\":\\[", m => "\"collection\":[" + Card.Replace("01", "02").Replace(":1}", ":3}") + ","),
+			("(\"dataName\":\"ScrapYard\",[^}]*)\"purchased\":false,\"isBuilt\":false", m => m.Groups[1].Value + "\"purchased\":true,\"isBuilt\":true"));
+		// Then the scrap yard's, the second RenovateButton of the list.
+		string output = Play(save, renovate, new[] { "tap UpgradeBusinessDialog(Clone) HandleUpgradePressed", "wait 5", "tap BusinessUpgradeButton Press", "wait 0.5",
+			"tap RenovateButton#2 HandleUpgradeButtonPressed", "wait 0.5", "tap UpgradeBusinessDialog(Clone) HandleUpgradePressed", "wait 2" });
 
 		Assert.DoesNotContain("Exception", output);
 		Assert.Contains("_nextLevel [TextMeshProUGUI] text=\"Lvl 2\"", output);
 		Assert.Equal(2, Business(save, "CarWash").GetProperty("cardUpgradeLevel").GetInt32());
-		Assert.Equal(3, UserData(save).GetProperty("cards").GetProperty("collection")[0].GetProperty("amount").GetInt32());
-		Assert.Equal(95, UserData(save).GetProperty("liquors").GetDouble());
+		Assert.Equal(2, Business(save, "ScrapYard").GetProperty("cardUpgradeLevel").GetInt32());
+		Assert.Equal(new[] { 0, 3 }, UserData(save).GetProperty("cards").GetProperty("collection").EnumerateArray().Select(card => card.GetProperty("amount").GetInt32()));
+		Assert.Equal(85, UserData(save).GetProperty("liquors").GetDouble());
 		Assert.True(UserData(save).GetProperty("cash").GetDouble() < 100000);
 	}
 }
