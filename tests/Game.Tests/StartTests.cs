@@ -1,19 +1,33 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class StartTests
 {
+	static readonly string[] OpenFreeTrunk = { "tap StoreButton Press", "wait 0.3", "tap TimerTrunkCard(Clone) OnCardPressed", "wait 0.5",
+		"tap CrateDialog(Clone)/_crowBarEventTrigger OnPointerDown pointer", "wait 0.5", "list CrateDialog(Clone)", "tap CrateDialog(Clone) HandleButtonTapped", "wait 0.5",
+		"tap CrateDialog(Clone) HandleButtonTapped", "wait 0.5", "tap CrateDialog(Clone) HandleButtonTapped", "wait 0.5" };
+
 	[Fact]
 	public void AFreshGameShowsTheMapWithTheSeasonsBusinessesAndTheStartingCash()
 	{
-		string output = PlayerRun.Run(PlayerRun.NewSaveFolder(), "game",
-			PlayerRun.PassIntro.Concat(new[] { "list ScreenManager/MapScreen/BusinessList/Businesses", "list HudManager/TopHud/CashBar", "quit" }).ToArray());
+		// Two fresh starts, each opening the free trunk.
+		string[] saves = { PlayerRun.NewSaveFolder(), PlayerRun.NewSaveFolder() };
+		string[] outputs = saves.Select(save => PlayerRun.Run(save, "game", PlayerRun.PassIntro.Concat(new[] { "list ScreenManager/MapScreen/BusinessList/Businesses",
+			"list HudManager/TopHud/CashBar" }).Concat(OpenFreeTrunk).Concat(new[] { "quit" }).ToArray())).ToArray();
+		string output = outputs[0];
 
 		Assert.DoesNotContain("Exception", output);
 		Assert.Contains("MapPanelItemA(Clone) [MapPanelItem]", output);
 		Assert.Contains("MapPanelItemB(Clone) [MapPanelItem]", output);
 		Assert.Contains("Amount [TextMeshProUGUI] text=\"50 ", output);
+		// The trunk's cash lands in each save, drawn anew: not the same amount twice.
+		Assert.All(outputs, run => Assert.Contains("_cardHeader [TextMeshProUGUI] text=\"CASH\"", run));
+		string[] cash = saves.Select(save => Regex.Match(File.ReadAllText(Path.Combine(save, "localDataStore.json")), "\"cash\":([0-9.E+]+)").Groups[1].Value).ToArray();
+		Assert.True(double.Parse(cash[0], CultureInfo.InvariantCulture) > 100);
+		Assert.NotEqual(cash[0], cash[1]);
 	}
 
 	[Fact]

@@ -1,15 +1,13 @@
-// Stand-in for Unity's Random (UnityEngine): one seeded, deterministic generator (a System.Random) shared by the game.
+// Stand-in for Unity's Random (UnityEngine): one seeded generator (a System.Random) shared by the game.
 using System;
 
 namespace UnityEngine
 {
     public static class Random
     {
-        // Unity seeds from the clock at start; here a fixed seed keeps every run repeatable until InitState is called.
-        private const int DefaultSeed = 0;
-
-        private static int _seed = DefaultSeed;
-        private static System.Random _generator = new System.Random(DefaultSeed);
+        // Seeded from the clock at start, as Unity does, unless UNITY_RANDOM_SEED gives the seed (for a run that repeats its draws).
+        private static int _seed = int.TryParse(Environment.GetEnvironmentVariable("UNITY_RANDOM_SEED"), out int setting) ? setting : Environment.TickCount;
+        private static System.Random _generator = new System.Random(_seed);
 
         public static int seed
         {
