@@ -37,9 +37,14 @@ public class StartTests
 		PlayerRun.Run(save, "game", PlayerRun.PassIntro.Concat(new[] { "wait 5", "tap MapPanelItemA(Clone) CollectPayoutTapped", "wait 1", "quit" }).ToArray());
 		string first = File.ReadAllText(Path.Combine(save, "localDataStore.json"));
 
-		string output = PlayerRun.Run(save, "game", "list HudManager/TopHud/CashBar", "list IntroSequence", "quit");
+		string output = PlayerRun.Run(save, "game", new[] { "list HudManager/TopHud/CashBar", "list IntroSequence" }.Concat(OpenFreeTrunk).Concat(new[] { "quit" }).ToArray());
 
 		Assert.Contains("\"cash\":", first);
+		// The notifications scheduled in either start (the free trunk's in the second) each keep an id of their own.
+		string second = File.ReadAllText(Path.Combine(save, "localDataStore.json"));
+		string[] ids = Regex.Matches(second, "\"notificationId\":\"([^\"]*)\"").Select(m => m.Groups[1].Value).ToArray();
+		Assert.Contains("\"TimerTrunk\"", second);
+		Assert.Equal(ids.Distinct(), ids);
 		Assert.DoesNotContain("Amount [TextMeshProUGUI] text=\"50 ", output);
 		Assert.Matches("Amount \\[TextMeshProUGUI\\] text=\"[0-9]+ ", output);
 		Assert.DoesNotContain("NextButton", output);

@@ -7,9 +7,11 @@ namespace VoxelBusters.NativePlugins
 {
     public class NotificationService
     {
+        // The next id, kept on the device (in PlayerPrefs here), so that ids are unique across runs as the plugin's are.
+        private const string NextIDKey = "VoxelBusters.NextNotificationID";
+
         private readonly List<CrossPlatformNotification> _scheduled = new List<CrossPlatformNotification>();
         private readonly List<CrossPlatformNotification> _delivered = new List<CrossPlatformNotification>();
-        private int _nextID = 1;
         private bool _watching;
 
         /// <summary>Raised when the app was opened from a notification.</summary>
@@ -27,7 +29,9 @@ namespace VoxelBusters.NativePlugins
         /// <summary>Schedules the notification and returns the id it is known by.</summary>
         public string ScheduleLocalNotification(CrossPlatformNotification notification)
         {
-            string id = (_nextID++).ToString();
+            int next = PlayerPrefs.GetInt(NextIDKey, 1);
+            PlayerPrefs.SetInt(NextIDKey, next + 1);
+            string id = next.ToString();
             notification.SetNotificationID(id);
             _scheduled.Add(notification);
             Debug.Log("[NotificationService] Scheduled " + notification);
