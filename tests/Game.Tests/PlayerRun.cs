@@ -13,6 +13,9 @@ public static class PlayerRun
 {
 	public static readonly string[] PassIntro = { "wait 1.5", "tap NextButton Press", "wait 1.5", "tap NextButton Press", "wait 0.5" };
 
+	// The seed the Player's random draws start from (UNITY_RANDOM_SEED), so that its crates, cards and trades are those the tests expect; null: from the clock, as on a device.
+	public static string RandomSeed = "0";
+
 	// Starts "Player <arguments>" with its saves in saveFolder, types the commands, and returns everything it printed.
 	public static string Run(string saveFolder, string arguments, params string[] commands)
 	{
@@ -25,6 +28,10 @@ public static class PlayerRun
 			UseShellExecute = false,
 		};
 		start.Environment["UNITY_PERSISTENT_DATA_PATH"] = saveFolder;
+		if (RandomSeed != null)
+		{
+			start.Environment["UNITY_RANDOM_SEED"] = RandomSeed;
+		}
 		var output = new StringBuilder();
 		using (Process process = Process.Start(start))
 		{

@@ -13,10 +13,19 @@ public class StartTests
 	[Fact]
 	public void AFreshGameShowsTheMapWithTheSeasonsBusinessesAndTheStartingCash()
 	{
-		// Two fresh starts, each opening the free trunk.
+		// Two fresh starts, each opening the free trunk, their draws seeded from the clock as on a device.
 		string[] saves = { PlayerRun.NewSaveFolder(), PlayerRun.NewSaveFolder() };
-		string[] outputs = saves.Select(save => PlayerRun.Run(save, "game", PlayerRun.PassIntro.Concat(new[] { "list ScreenManager/MapScreen/BusinessList/Businesses",
-			"list HudManager/TopHud/CashBar" }).Concat(OpenFreeTrunk).Concat(new[] { "quit" }).ToArray())).ToArray();
+		string[] outputs;
+		PlayerRun.RandomSeed = null;
+		try
+		{
+			outputs = saves.Select(save => PlayerRun.Run(save, "game", PlayerRun.PassIntro.Concat(new[] { "list ScreenManager/MapScreen/BusinessList/Businesses",
+				"list HudManager/TopHud/CashBar" }).Concat(OpenFreeTrunk).Concat(new[] { "quit" }).ToArray())).ToArray();
+		}
+		finally
+		{
+			PlayerRun.RandomSeed = "0";
+		}
 		string output = outputs[0];
 
 		Assert.DoesNotContain("Exception", output);
