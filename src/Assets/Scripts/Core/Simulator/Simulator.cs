@@ -86,10 +86,6 @@ namespace SoltaVex.Simulator
         /// When the current idle period ends.
         /// </summary>
         public DateTime idleEndTime { get { return _idleEndTime; } }
-
-        public bool isRunning { get { return _isRunning; } }
-
-        public int runsCompleted { get { return _runsCompleted; } }
         #endregion
 
         #region Unity Messages

@@ -15,15 +15,8 @@ public class WelcomeBackDialog : DialogBase
     [SerializeField] private TextMeshProUGUI _cashEarnedText;
     [SerializeField] private TextMeshProUGUI _whileYouWereAwayText;
 
-    public TimeSpan awayTime { get; private set; }
-
-    public double cashEarned { get; private set; }
-
     public void Show(TimeSpan awayTime, double cashEarned)
     {
-        this.awayTime = awayTime;
-        this.cashEarned = cashEarned;
-
         _titleText.text = UILocalizationSettings.main.welcomeBackTitle.GetLocalized();
         _youWereGoneText.text = UILocalizationSettings.main.welcomeBackYouWereGone.GetLocalized();
         _awayTimeText.text = FormattingUtilities.GetFormattedAwayTime(awayTime);
