@@ -6,16 +6,16 @@ using UnityEngine.UI;
 /// </summary>
 public interface IConfirmPurchaseDialog
 {
-    Button buyButton { get; }
-    GameObject buyButtonObject { get; }
+	Button buyButton { get; }
+	GameObject buyButtonObject { get; }
 
-    /// <summary>
-    /// What is being bought.
-    /// </summary>
-    object data { get; }
+	/// <summary>
+	/// What is being bought.
+	/// </summary>
+	object data { get; }
 
-    /// <summary>
-    /// Whether this dialog is buying the given data.
-    /// </summary>
-    bool CompareData(object data);
+	/// <summary>
+	/// Whether this dialog is buying the given data.
+	/// </summary>
+	bool CompareData(object data);
 }

@@ -5,8 +5,8 @@ using UnityEngine;
 /// </summary>
 public interface IStoreCurrencyCardData
 {
-    string dataName { get; }
-    Sprite displaySprite { get; }
-    UserData.Currency rewardCurrency { get; }
-    double rewardQuantity { get; }
+	string dataName { get; }
+	Sprite displaySprite { get; }
+	UserData.Currency rewardCurrency { get; }
+	double rewardQuantity { get; }
 }

@@ -3,7 +3,7 @@
 /// </summary>
 public enum LiquorImageType
 {
-    Small,
-    Medium,
-    Large
+	Small,
+	Medium,
+	Large
 }

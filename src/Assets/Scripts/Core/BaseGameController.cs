@@ -93,8 +93,8 @@ public class BaseGameController : MonoBehaviour
         instance = this;
         DontDestroyOnLoad(gameObject);
 
-        // Starts the asset manager, which loads the asset bundles; DataManager waits for the "data" bundle among them.
-        _ = AssetManager.Instance;
+        // Starts the asset manager, which loads the asset bundles (DataManager waits for the "data" bundle among them); it stays across scenes, as this controller does.
+        DontDestroyOnLoad(AssetManager.Instance.gameObject);
     }
 
     protected virtual void OnDestroy()

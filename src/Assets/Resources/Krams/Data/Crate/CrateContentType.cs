@@ -3,9 +3,9 @@
 /// </summary>
 public enum CrateContentType
 {
-    Cash,
-    HashCoins,
-    Liquors,
-    Card,
-    Character
+	Cash,
+	HashCoins,
+	Liquors,
+	Card,
+	Character
 }

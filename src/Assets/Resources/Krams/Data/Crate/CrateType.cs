@@ -4,17 +4,17 @@
 /// </summary>
 public enum CrateType
 {
-    None,
-    BaseCrateType,
-    Breakpoint,
-    Cash,
-    Timer,
-    StoreBronze,
-    StoreSilver,
-    StoreGold,
-    StoreLegendary,
-    GoalBronze,
-    GoalSilver,
-    GoalGold,
-    GoalLegendary
+	None,
+	BaseCrateType,
+	Breakpoint,
+	Cash,
+	Timer,
+	StoreBronze,
+	StoreSilver,
+	StoreGold,
+	StoreLegendary,
+	GoalBronze,
+	GoalSilver,
+	GoalGold,
+	GoalLegendary
 }
