@@ -208,7 +208,7 @@ public class MapJobTests
 	[Fact]
 	public void RenovatingSpendsTheCardsLiquorAndCashAndRaisesTheLevelButNotWithTooFewCards()
 	{
-		const string Card = "{\"~type\":\"CardCollection, Assembly-CSharp, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null\",\"~guid\":\"00000000-0000-0000-0000-000000000001\",\"cardId\":\"Business01\",\"amount\":1}";
+		const string Card = "{\"~type\":\"CardCollection, Assembly-CSharp, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null\",\"~guid\":\"00000000-0000-0000-0000-000000000001\",\"cardId\":\"CarWash\",\"amount\":1}";
 		string[] renovate = { "tap BusinessUpgradeButton Press", "wait 0.5", "list ScreenManager/BusinessUpgradeScreen/ActiveBusinesses", "tap RenovateButton HandleUpgradeButtonPressed", "wait 0.5", "list ScreenManager/Dialogs" };
 		string[] backToMap = { "tap MapButton Press", "wait 0.3" };
 		string save = PlayerRun.NewSaveFolder();
@@ -222,7 +222,7 @@ public class MapJobTests
 		Assert.DoesNotContain("UpgradeBusinessDialog(Clone)", few);
 		Assert.Equal(1, Business(save, "CarWash").GetProperty("cardUpgradeLevel").GetInt32());
 
-		EditSave(save, ("\"cardId\":\"Business01\",\"amount\":1\\b", m => "\"cardId\":\"Business01\",\"amount\":5"), ("\"collection\":\\[", m => "\"collection\":[" + Card.Replace("01", "02").Replace(":1}", ":3}") + ","),
+		EditSave(save, ("\"cardId\":\"CarWash\",\"amount\":1\\b", m => "\"cardId\":\"CarWash\",\"amount\":5"), ("\"collection\":\\[", m => "\"collection\":[" + Card.Replace("CarWash", "ScrapYard").Replace("1\",", "2\",").Replace(":1}", ":3}") + ","),
 			("(\"dataName\":\"ScrapYard\",[^}]*)\"purchased\":false,\"isBuilt\":false", m => m.Groups[1].Value + "\"purchased\":true,\"isBuilt\":true"));
 		// Then the scrap yard's, the second RenovateButton of the list.
 		string output = Play(save, renovate, new[] { "tap UpgradeBusinessDialog(Clone) HandleUpgradePressed", "wait 5", "tap BusinessUpgradeButton Press", "wait 0.5",

@@ -173,7 +173,7 @@ public class StoreJobTests
 		{
 			var storeState = (GSObject)userData.data["storeState"];
 			storeState.data["lastStoreResetTime"] = DateTime.Now.AddSeconds(-3590);
-			storeState.data["slot1CardData"] = "Julian"; storeState.data["slot2CardData"] = "Ricky"; storeState.data["slot3CardData"] = "Business01";
+			storeState.data["slot1CardData"] = "Julian"; storeState.data["slot2CardData"] = "Ricky"; storeState.data["slot3CardData"] = "CarWash";
 			storeState.AddItemToListProperty(new StoreState.CardPurchaseData("Julian", 2), "cardPurchases");
 		});
 		string output = PlayerRun.Run(save, "game", "tap StoreButton Press", "wait 0.3", "tap StoreCharacterCard(Clone) HandleCardPressed", "wait 0.3",

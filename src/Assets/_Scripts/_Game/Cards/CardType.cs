@@ -8,9 +8,9 @@ public enum CardType
     Ricky,
     Julian,
     Bubbles,
-    Character04,
-    Character05,
-    Business01,
-    Business02,
-    Business03
+    Cory,
+    Trevor,
+    CarWash,
+    ScrapYard,
+    OilRefinery
 }
