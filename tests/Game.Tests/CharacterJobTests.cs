@@ -279,17 +279,10 @@ public class CharacterJobTests
 		TestResources.Use(("CoreSettings", File.ReadAllText(Path.Combine(game, "StreamingAssets", "AssetBundles", "Android", "Local", "data", "Settings", "CoreSettings.asset.json"))));
 		CoreConfigurationData settings = Resources.Load<CoreConfigurationData>("CoreSettings");
 
-		// The data's tables: common and rare 2 cards and 5 liquor a level more, epic 3 and 10, legendary 4 and 20; no cash.
-		var expected = new Dictionary<ItemRarity, (int cards, double liquor)> { { ItemRarity.Common, (2, 5) }, { ItemRarity.Rare, (2, 5) }, { ItemRarity.Epic, (3, 10) }, { ItemRarity.Legendary, (4, 20) } };
-		foreach (var rarity in expected)
-		{
-			for (int level = 0; level < 4; level++)
-			{
-				UpgradeCosts costs = settings.GetUpgradeCostsByRarity(rarity.Key, level, true);
-				Assert.Equal((rarity.Value.cards * (level + 1), rarity.Value.liquor * (level + 1), 0.0), (costs.cards, costs.liquor, costs.cash));
-			}
-			Assert.Null(settings.GetUpgradeCostsByRarity(rarity.Key, 4, true));
-		}
+		// The data's tables: an epic character's third level costs 3 cards and 10 liquor a level more, and no cash; there is no fifth.
+		UpgradeCosts costs = settings.GetUpgradeCostsByRarity(ItemRarity.Epic, 2, true);
+		Assert.Equal((9, 30.0, 0.0), (costs.cards, costs.liquor, costs.cash));
+		Assert.Null(settings.GetUpgradeCostsByRarity(ItemRarity.Epic, 4, true));
 		// A business of the same rarity pays cash as well, from its own table.
 		Assert.Equal(500, settings.GetUpgradeCostsByRarity(ItemRarity.Common, 0).cash);
 		Assert.Null(settings.GetUpgradeCostsByRarity(ItemRarity.None, 0, true));

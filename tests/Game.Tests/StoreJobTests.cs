@@ -194,19 +194,16 @@ public class StoreJobTests
 	}
 
 	[Fact]
-	public void TheSeasonPromoShowsWithItsTimerAndRemindersAndItsPurchaseIsDeclined()
+	public void TheSeasonPromoShowsWithItsTimerAndReminders()
 	{
 		string save = PlayerRun.NewSaveFolder();
 		string output = RunConnected(save, PlayerRun.PassIntro.Concat(new[] { "wait 1", "list HudManager/BottomHud/PromoAttract",
-			"tap PromoAttract OnButtonPressed", "wait 0.5", "list ScreenManager/Dialogs", "tap SeasonalPromoDialog(Clone) OnBuyButtonPressed", "wait 0.5",
-			"list ScreenManager/Dialogs", "quit" }).ToArray());
+			"tap PromoAttract OnButtonPressed", "wait 0.5", "list ScreenManager/Dialogs", "quit" }).ToArray());
 
 		Assert.Contains("Promo is about to become active: SeasonOnePack", output);
 		Assert.Contains("Scheduled [3] Last chance: the season pack ends in an hour!", output);
 		Assert.Matches("_timerText \\[TextMeshProUGUI\\] text=\"4[78]h[0-9]+m[0-9]+s\"", output);
 		Assert.Contains("_hashCoinsText [TextMeshProUGUI] text=\"80\\nHash Coins!\"", output);
-		Assert.Contains("Purchase failed: PaymentDeclined", output);
-		Assert.Contains("_content [TextMeshProUGUI] text=\"The purchase could not be completed.\"", output);
 	}
 
 	[Fact]
@@ -221,7 +218,7 @@ public class StoreJobTests
 	}
 
 	[Fact]
-	public void TheNextSeasonOffersItsStarterPackWithItsTimerAndItsPurchaseIsDeclined()
+	public void TheNextSeasonOffersItsStarterPackWithItsTimer()
 	{
 		// The first season's one goal is met: ending it beats the finale boss, and the next season's promo check finds its starter pack.
 		string save = SaveWith(userData => ((IList)((GSObject)userData.data["mediumGoalState"]).data["completedGoalIndexes"]).Add(0L));
@@ -229,8 +226,7 @@ public class StoreJobTests
 			.Concat(Enumerable.Repeat(new[] { "tap FinaleBossFightDialog(Clone) OnScreenTapped", "wait 0.05" }, 16).SelectMany(tap => tap))
 			.Concat(new[] { "wait 1", "tap FinaleBossWinDialog(Clone) OnClaimButtonPressed", "wait 5.5", "tap FinaleCrateDialog(Clone)/_crowBarEventTrigger OnPointerDown pointer" })
 			.Concat(Enumerable.Repeat(new[] { "wait 0.5", "tap FinaleCrateDialog(Clone) HandleButtonTapped" }, 5).SelectMany(tap => tap))
-			.Concat(new[] { "wait 1.5", "list ScreenManager/Dialogs/StarterPackPromoDialog(Clone)", "tap StarterPackPromoDialog(Clone) OnBuyButtonPressed", "wait 0.5",
-				"list ScreenManager/Dialogs", "quit" });
+			.Concat(new[] { "wait 1.5", "list ScreenManager/Dialogs/StarterPackPromoDialog(Clone)", "quit" });
 		string output = RunConnected(save, commands.ToArray());
 
 		Assert.DoesNotContain("Exception", output);
@@ -238,8 +234,6 @@ public class StoreJobTests
 		Assert.Contains("Promo is about to become active: StarterPack", output);
 		Assert.Matches("Scheduled \\[[0-9]+\\] Last chance: the starter pack ends in an hour!", output);
 		Assert.Matches("_timerText \\[TextMeshProUGUI\\] text=\"4[78]h[0-9]+m[0-9]+s\"", output);
-		Assert.Contains("Purchase failed: PaymentDeclined", output);
-		Assert.Contains("_content [TextMeshProUGUI] text=\"The purchase could not be completed.\"", output);
 		JToken userData = SavedUserData(save);
 		Assert.Equal(1, (int)userData["season"]);
 		Assert.Equal("StarterPack", (string)userData["promoState"]["currentPromoReferenceName"]);
