@@ -9,6 +9,7 @@ using SoltaVex.GenericStore;
 using UnityEngine;
 using Xunit;
 
+[Collection("Engine")]
 public class CharacterJobTests
 {
 	private static string Play(params string[] commands)

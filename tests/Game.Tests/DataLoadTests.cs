@@ -6,6 +6,7 @@ using SoltaVex;
 using UnityEngine;
 using Xunit;
 
+[Collection("Engine")]
 public class DataLoadTests
 {
 	[Fact]

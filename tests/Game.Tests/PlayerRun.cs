@@ -13,11 +13,19 @@ public static class PlayerRun
 {
 	public static readonly string[] PassIntro = { "wait 1.5", "tap NextButton Press", "wait 1.5", "tap NextButton Press", "wait 0.5" };
 
-	// The seed the Player's random draws start from (UNITY_RANDOM_SEED), so that its crates, cards and trades are those the tests expect; null: from the clock, as on a device.
-	public static string RandomSeed = "0";
+	// The settings a run of the Player reads besides its save folder. A run has only those given it: tests run side by side,
+	// and a game that a test boots in this process has its own.
+	static readonly string[] Settings = { "BACKEND_ROOT_URI", "UNITY_HOST_MAP", "UNITY_ANDROID_ID", "UNITY_GAME_SERVICES_ID", "UNITY_RANDOM_SEED" };
 
 	// Starts "Player <arguments>" with its saves in saveFolder, types the commands, and returns everything it printed.
 	public static string Run(string saveFolder, string arguments, params string[] commands)
+	{
+		return Run(saveFolder, arguments, new Dictionary<string, string>(), commands);
+	}
+
+	// The same with these settings (a null value leaves one out). Its random draws start from seed 0 (UNITY_RANDOM_SEED), so that
+	// its crates, cards and trades are those the tests expect, unless the settings say otherwise (null: from the clock, as on a device).
+	public static string Run(string saveFolder, string arguments, Dictionary<string, string> settings, params string[] commands)
 	{
 		string player = Path.Combine(AppContext.BaseDirectory, "Player.dll");
 		var start = new ProcessStartInfo("dotnet", "\"" + player + "\" " + arguments)
@@ -28,9 +36,21 @@ public static class PlayerRun
 			UseShellExecute = false,
 		};
 		start.Environment["UNITY_PERSISTENT_DATA_PATH"] = saveFolder;
-		if (RandomSeed != null)
+		foreach (string setting in Settings)
 		{
-			start.Environment["UNITY_RANDOM_SEED"] = RandomSeed;
+			start.Environment.Remove(setting);
+		}
+		start.Environment["UNITY_RANDOM_SEED"] = "0";
+		foreach (var setting in settings)
+		{
+			if (setting.Value == null)
+			{
+				start.Environment.Remove(setting.Key);
+			}
+			else
+			{
+				start.Environment[setting.Key] = setting.Value;
+			}
 		}
 		var output = new StringBuilder();
 		using (Process process = Process.Start(start))
@@ -57,19 +77,17 @@ public static class PlayerRun
 	// Runs the Player with its hosts pointed at the server (none: nothing answers).
 	public static string RunWithServer(BackendServer server, string saveFolder, params string[] commands)
 	{
-		string root = server == null ? "http://127.0.0.1:1/" : server.rootUri.ToString();
-		string hosts = server == null ? null : string.Join(",", new[] { "google.com", "mentor-stage.example", "mentor.example" }.Select(host => host + "=" + server.rootUri.Authority));
-		Environment.SetEnvironmentVariable("BACKEND_ROOT_URI", root);
-		Environment.SetEnvironmentVariable("UNITY_HOST_MAP", hosts);
-		try
+		return Run(saveFolder, "game", ServerSettings(server), commands);
+	}
+
+	// The settings that point the Player's hosts at the server (none: nothing answers).
+	public static Dictionary<string, string> ServerSettings(BackendServer server)
+	{
+		return new Dictionary<string, string>
 		{
-			return Run(saveFolder, "game", commands);
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("BACKEND_ROOT_URI", null);
-			Environment.SetEnvironmentVariable("UNITY_HOST_MAP", null);
-		}
+			{ "BACKEND_ROOT_URI", server == null ? "http://127.0.0.1:1/" : server.rootUri.ToString() },
+			{ "UNITY_HOST_MAP", server == null ? null : string.Join(",", new[] { "google.com", "mentor-stage.example", "mentor.example" }.Select(host => host + "=" + server.rootUri.Authority)) },
+		};
 	}
 
 	// Changes the player's data in a save, as if they had earned more or the clock had moved on; the game's own store signs it again.
@@ -82,17 +100,22 @@ public static class PlayerRun
 		store.Save(root, error => { });
 	}
 
+	private static readonly object _startedSaveLock = new object();
 	private static string _startedSave;
 	private static DateTime _startedSaveTime;
 
 	// A copy of a save played past the intro and the first-start tutorial, changed as a player's progress would have (the save signed again).
 	public static string StartedSave(Action<GSObject> change)
 	{
-		if (_startedSave == null)
+		lock (_startedSaveLock)
 		{
-			_startedSave = NewSaveFolder();
-			Run(_startedSave, "game", PassIntro.Concat(new[] { "wait 2.5", "tap MapPanelItemA(Clone) CollectPayoutTapped", "wait 0.3", "quit" }).ToArray());
-			_startedSaveTime = DateTime.Now;
+			if (_startedSave == null)
+			{
+				string started = NewSaveFolder();
+				Run(started, "game", PassIntro.Concat(new[] { "wait 2.5", "tap MapPanelItemA(Clone) CollectPayoutTapped", "wait 0.3", "quit" }).ToArray());
+				_startedSaveTime = DateTime.Now;
+				_startedSave = started;
+			}
 		}
 		string save = NewSaveFolder();
 		File.Copy(Path.Combine(_startedSave, "localDataStore.json"), Path.Combine(save, "localDataStore.json"));

@@ -5,6 +5,7 @@ using SoltaVex.Frameworks.Rawhide;
 using SoltaVex.Frameworks.Rawhide.Compiler;
 using Xunit;
 
+[Collection("Engine")]
 public class RawhideEquationTests
 {
 	// A context with one object ("shop") and its members, as Business and Character provide them.

@@ -11,6 +11,7 @@ using UnityEngine.Networking;
 using Xunit;
 
 // The jobs that talk to the backend and to Mentor, with the loopback server of the test as the game's server.
+[Collection("Engine")]
 public class ServerJobTests
 {
 	static readonly string[] CollectFirstPayout = { "wait 5", "tap MapPanelItemA(Clone) CollectPayoutTapped", "wait 1" };
@@ -34,17 +35,10 @@ public class ServerJobTests
 	// Runs the Player on a device of its own (its Android ID) signed into a game-services account (none: not signed in).
 	static string RunDevice(BackendServer server, string save, string androidId, string account, params string[] commands)
 	{
-		Environment.SetEnvironmentVariable("UNITY_ANDROID_ID", androidId);
-		Environment.SetEnvironmentVariable("UNITY_GAME_SERVICES_ID", account);
-		try
-		{
-			return PlayerRun.RunWithServer(server, save, commands);
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("UNITY_ANDROID_ID", null);
-			Environment.SetEnvironmentVariable("UNITY_GAME_SERVICES_ID", null);
-		}
+		Dictionary<string, string> settings = PlayerRun.ServerSettings(server);
+		settings["UNITY_ANDROID_ID"] = androidId;
+		settings["UNITY_GAME_SERVICES_ID"] = account;
+		return PlayerRun.Run(save, "game", settings, commands);
 	}
 
 	static string Cash(string output)

@@ -7,6 +7,7 @@ using UnityEngine;
 using Xunit;
 
 // The jobs of the simulator, localization and the CSV tools (the simulator's reports are also in StartTests.TheSimulatorCompletesARunAndWritesBothReports).
+[Collection("Engine")]
 public class SimulatorAndEconomyJobTests
 {
 	// The checkout's folder (the one holding Game.slnx) above the test's binaries.

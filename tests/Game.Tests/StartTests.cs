@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -15,17 +16,9 @@ public class StartTests
 	{
 		// Two fresh starts, each opening the free trunk, their draws seeded from the clock as on a device.
 		string[] saves = { PlayerRun.NewSaveFolder(), PlayerRun.NewSaveFolder() };
-		string[] outputs;
-		PlayerRun.RandomSeed = null;
-		try
-		{
-			outputs = saves.Select(save => PlayerRun.Run(save, "game", PlayerRun.PassIntro.Concat(new[] { "list ScreenManager/MapScreen/BusinessList/Businesses",
-				"list HudManager/TopHud/CashBar" }).Concat(OpenFreeTrunk).Concat(new[] { "quit" }).ToArray())).ToArray();
-		}
-		finally
-		{
-			PlayerRun.RandomSeed = "0";
-		}
+		string[] outputs = saves.Select(save => PlayerRun.Run(save, "game", new Dictionary<string, string> { { "UNITY_RANDOM_SEED", null } },
+			PlayerRun.PassIntro.Concat(new[] { "list ScreenManager/MapScreen/BusinessList/Businesses", "list HudManager/TopHud/CashBar" })
+			.Concat(OpenFreeTrunk).Concat(new[] { "quit" }).ToArray())).ToArray();
 		string output = outputs[0];
 
 		Assert.DoesNotContain("Exception", output);

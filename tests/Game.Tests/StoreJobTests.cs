@@ -13,6 +13,7 @@ using Xunit;
 
 // The store's jobs as a player taps them: buy cards, trunks, liquor and time skips with hash coins; hash coins and
 // promos for real money (billing answers unpaid); a promo's timer running out.
+[Collection("Engine")]
 public class StoreJobTests
 {
 	static string _playedSave;

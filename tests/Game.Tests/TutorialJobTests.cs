@@ -10,6 +10,7 @@ using SoltaVex.GenericStore;
 using UnityEngine;
 using Xunit;
 
+[Collection("Engine")]
 public class TutorialJobTests
 {
 	// What the Player printed for each typed command, in the order typed (the text before the first command is left out).
