@@ -82,9 +82,10 @@ namespace UnityEngine
             _lastFrameRealtime = now;
             frameCount++;
             unscaledDeltaTime = (float)unscaled;
-            deltaTime = (float)(Math.Min(unscaled, MaximumDeltaTime) * _timeScale);
+            double scaled = Math.Min(unscaled, MaximumDeltaTime) * _timeScale;
+            deltaTime = (float)scaled;
             _unscaledTime += unscaled;
-            _time += Math.Min(unscaled, MaximumDeltaTime) * _timeScale;
+            _time += scaled;
         }
 
         internal static void Reset()
