@@ -15,6 +15,7 @@ namespace UnityEngine
         internal int _yieldFrame;
         internal double _resumeAtTime = -1;
         internal bool _waitEndOfFrame;
+        internal bool _waitFixedUpdate;
         internal Coroutine _waitCoroutine;
         internal AsyncOperation _waitOperation;
 
@@ -26,6 +27,7 @@ namespace UnityEngine
         {
             _resumeAtTime = -1;
             _waitEndOfFrame = false;
+            _waitFixedUpdate = false;
             _waitCoroutine = null;
             _waitOperation = null;
         }

@@ -52,7 +52,7 @@ namespace UnityEngine
         {
             foreach (Coroutine coroutine in _running.ToArray())
             {
-                if (coroutine._done || coroutine._waitEndOfFrame)
+                if (coroutine._done || coroutine._waitEndOfFrame || coroutine._waitFixedUpdate)
                 {
                     continue;
                 }
@@ -70,9 +70,20 @@ namespace UnityEngine
 
         public static void RunEndOfFrame()
         {
+            RunWaiting(false);
+        }
+
+        // After each physics step: the coroutines that yielded WaitForFixedUpdate go on.
+        public static void RunFixedUpdate()
+        {
+            RunWaiting(true);
+        }
+
+        private static void RunWaiting(bool fixedUpdate)
+        {
             foreach (Coroutine coroutine in _running.ToArray())
             {
-                if (coroutine._done || !coroutine._waitEndOfFrame)
+                if (coroutine._done || !(fixedUpdate ? coroutine._waitFixedUpdate : coroutine._waitEndOfFrame))
                 {
                     continue;
                 }
@@ -177,6 +188,10 @@ namespace UnityEngine
                 else if (yielded is WaitForEndOfFrame)
                 {
                     coroutine._waitEndOfFrame = true;
+                }
+                else if (yielded is WaitForFixedUpdate)
+                {
+                    coroutine._waitFixedUpdate = true;
                 }
                 else if (yielded is Coroutine other)
                 {

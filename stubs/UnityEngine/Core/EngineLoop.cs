@@ -43,7 +43,7 @@ namespace UnityEngine
 
         #region Host
 
-        // One frame: Start for new behaviours, FixedUpdate, Update, coroutines, animators, LateUpdate, end of frame, destroys.
+        // One frame: Start for new behaviours, FixedUpdate (with WaitForFixedUpdate) at each physics step, Update, coroutines, animators, LateUpdate, end of frame, destroys.
         public static void Step()
         {
             _mainThreadId = Thread.CurrentThread.ManagedThreadId;
@@ -306,6 +306,9 @@ namespace UnityEngine
         {
             _fixedTimeAccumulator += Time.deltaTime;
             int steps = 0;
+            // Within a physics step deltaTime is the step's, as Unity gives it there.
+            float frameDeltaTime = Time.deltaTime;
+            Time.deltaTime = Time.fixedDeltaTime;
             while (_fixedTimeAccumulator >= Time.fixedDeltaTime && steps < MaxFixedStepsPerFrame)
             {
                 _fixedTimeAccumulator -= Time.fixedDeltaTime;
@@ -318,7 +321,9 @@ namespace UnityEngine
                         MessageTable.Call(behaviour, MessageTable.For(behaviour.GetType()).FixedUpdate);
                     }
                 }
+                CoroutineRunner.RunFixedUpdate();
             }
+            Time.deltaTime = frameDeltaTime;
             if (steps == MaxFixedStepsPerFrame)
             {
                 _fixedTimeAccumulator = 0;

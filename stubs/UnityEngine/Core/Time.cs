@@ -39,7 +39,7 @@ namespace UnityEngine
             get { return _time; }
         }
 
-        public static float deltaTime { get; private set; }
+        public static float deltaTime { get; internal set; }
 
         public static float unscaledTime
         {
