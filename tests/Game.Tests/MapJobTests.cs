@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -126,7 +127,7 @@ public class MapJobTests
 		Assert.InRange(Cash(poor).Last(), Math.Floor(cash - CarWashCost(1, count)) - 1, cash - CarWashCost(1, count) + 1);
 
 		// With more cash, max stops at the breakpoint of level 10, which gives its crate (50 to 100 cash and an item); x1 comes next.
-		EditSave(save, Set("cash", "100000.0"));
+		EditSave(save, Set("cash", "2000.0"), ("(\"ScrapYard\"[^}]*\"purchased\":)false,\"isBuilt\":false", m => m.Groups[1].Value + "true,\"isBuilt\":true"));
 		string rich = Play(save, MaxCarWash.Take(2).ToArray(), new[] { "wait 0.8", "list " + CarWash + "/_breakpointRewardParent", "wait 1.2", "list " + CarWash,
 			"tap MultiBuyButton OnButtonPressed", "wait 0.2", "list " + CarWash, "tap MapPanelItemA(Clone) UpgradeButtonTapped", "wait 2.5", "list " + CarWash, "list HudManager/TopHud/CashBar" });
 
@@ -134,10 +135,19 @@ public class MapJobTests
 		Assert.Equal(new[] { "10", "10", "11" }, Texts(rich, "_levelText"));
 		Assert.Equal(new[] { "15", "1" }, Texts(rich, "_updgradeMultiplierText").Take(2));
 		Assert.Equal("S1_CarWash_10", Business(save, "CarWash").GetProperty("unlockedBreakpointIDs")[0].GetString());
-		Assert.InRange(UserData(save).GetProperty("cash").GetDouble() - (100000 - CarWashCost(1 + count, 10 - count)), 50, 100);
-		// The crate's rewards show beside the car wash; once they have reached the HUD its cash bar shows what the save holds.
+		Assert.InRange(UserData(save).GetProperty("cash").GetDouble() - (2000 - CarWashCost(1 + count, 10 - count)), 50, 100);
+		// The crate's rewards show beside the car wash; once they have reached the HUD its cash bar shows what the save holds
+		// (whole cash below 1000, so that a sprite landing after the game has cleared its offset shows).
 		Assert.Matches("_breakpointRewardParent\\s+\\w+Breakpoint\\(Clone\\)", rich);
-		Assert.InRange(Cash(rich).Last() - UserData(save).GetProperty("cash").GetDouble(), -10, 10);
+		Assert.InRange(Cash(rich).Last() - UserData(save).GetProperty("cash").GetDouble(), -1, 1);
+
+		// The scrap yard's breakpoint, with other draws: its rewards show too, and each reaches the HUD.
+		string yard = PlayerRun.Run(save, "game", new Dictionary<string, string> { { "UNITY_RANDOM_SEED", "2" } },
+			"tap MultiBuyButton OnButtonPressed", "tap MapPanelItemB(Clone) UpgradeButtonTapped", "wait 0.8", "list " + ScrapYard + "/_breakpointRewardParent", "wait 4", "list HudManager/TopHud/CashBar", "quit");
+		Assert.DoesNotContain("Exception", yard);
+		Assert.Equal("S1_ScrapYard_10", Business(save, "ScrapYard").GetProperty("unlockedBreakpointIDs")[0].GetString());
+		Assert.Matches("_breakpointRewardParent\\s+\\w+Breakpoint\\(Clone\\)", yard);
+		Assert.InRange(Cash(yard).Last() - UserData(save).GetProperty("cash").GetDouble(), -1, 1);
 	}
 
 	[Fact]
