@@ -27,7 +27,7 @@ public class AdsAndSettingsJobTests
 	// When the notification with this text is due, as the last "Scheduled" line for it says.
 	static DateTime ScheduledAt(string output, string text)
 	{
-		Match match = Regex.Matches(output, "Scheduled \\[[0-9]+\\] " + Regex.Escape(text) + " at ([0-9: -]+)").Last();
+		Match match = Regex.Matches(output, "Scheduled \\[\\w+\\] " + Regex.Escape(text) + " at ([0-9: -]+)").Last();
 		return DateTime.ParseExact(match.Groups[1].Value.Trim(), "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 	}
 

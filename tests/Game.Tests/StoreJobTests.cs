@@ -186,7 +186,7 @@ public class StoreJobTests
 		// An epic card costs 5 hash coins and 3 more for each bought since the cards were dealt.
 		Assert.Matches("_cardTimerText \\[TextMeshProUGUI\\] text=\"[0-9]+s\"", before);
 		Assert.Contains("_buyButtonText [TextMeshProUGUI] text=\"11\"", before);
-		Assert.Contains("Scheduled [2] New cards are in the store.", dealt);
+		Assert.Matches("Scheduled \\[\\w+\\] New cards are in the store\\.", dealt);
 		Assert.Matches("_cardTimerText \\[TextMeshProUGUI\\] text=\"59m[0-9]+s\"", dealt);
 		Assert.Contains("_buyButtonText [TextMeshProUGUI] text=\"5\"", dealt);
 		JToken storeState = SavedUserData(save)["storeState"];
@@ -202,7 +202,7 @@ public class StoreJobTests
 			"tap PromoAttract OnButtonPressed", "wait 0.5", "list ScreenManager/Dialogs", "quit" }).ToArray());
 
 		Assert.Contains("Promo is about to become active: SeasonOnePack", output);
-		Assert.Contains("Scheduled [3] Last chance: the season pack ends in an hour!", output);
+		Assert.Matches("Scheduled \\[\\w+\\] Last chance: the season pack ends in an hour!", output);
 		Assert.Matches("_timerText \\[TextMeshProUGUI\\] text=\"4[78]h[0-9]+m[0-9]+s\"", output);
 		Assert.Contains("_hashCoinsText [TextMeshProUGUI] text=\"80\\nHash Coins!\"", output);
 	}
@@ -233,7 +233,7 @@ public class StoreJobTests
 		Assert.DoesNotContain("Exception", output);
 		Assert.DoesNotContain("StarterPack", output.Substring(0, output.IndexOf("> tap GoalDisplay HandleEndSeasonPressed")));
 		Assert.Contains("Promo is about to become active: StarterPack", output);
-		Assert.Matches("Scheduled \\[[0-9]+\\] Last chance: the starter pack ends in an hour!", output);
+		Assert.Matches("Scheduled \\[\\w+\\] Last chance: the starter pack ends in an hour!", output);
 		Assert.Matches("_timerText \\[TextMeshProUGUI\\] text=\"4[78]h[0-9]+m[0-9]+s\"", output);
 		JToken userData = SavedUserData(save);
 		Assert.Equal(1, (int)userData["season"]);

@@ -7,9 +7,6 @@ namespace VoxelBusters.NativePlugins
 {
     public class NotificationService
     {
-        // The next id, kept on the device (in PlayerPrefs here), so that ids are unique across runs as the plugin's are.
-        private const string NextIDKey = "VoxelBusters.NextNotificationID";
-
         private readonly List<CrossPlatformNotification> _scheduled = new List<CrossPlatformNotification>();
         private readonly List<CrossPlatformNotification> _delivered = new List<CrossPlatformNotification>();
         private bool _watching;
@@ -29,9 +26,8 @@ namespace VoxelBusters.NativePlugins
         /// <summary>Schedules the notification and returns the id it is known by.</summary>
         public string ScheduleLocalNotification(CrossPlatformNotification notification)
         {
-            int next = PlayerPrefs.GetInt(NextIDKey, 1);
-            PlayerPrefs.SetInt(NextIDKey, next + 1);
-            string id = next.ToString();
+            // Unique across runs and devices: the save that keeps it by name may move to another device.
+            string id = Guid.NewGuid().ToString("N");
             notification.SetNotificationID(id);
             _scheduled.Add(notification);
             Debug.Log("[NotificationService] Scheduled " + notification);
