@@ -127,24 +127,26 @@ public class MapJobTests
 		Assert.InRange(Cash(poor).Last(), Math.Floor(cash - CarWashCost(1, count)) - 1, cash - CarWashCost(1, count) + 1);
 
 		// With more cash, max stops at the breakpoint of level 10, which gives its crate (50 to 100 cash and an item); x1 comes next.
+		// Then, in the same run, the scrap yard's breakpoint: its rewards fly on the pooled sprites the car wash's used, which start
+		// at rest again (on seed 23 one that kept its landing speed missed the HUD's loot target).
 		EditSave(save, Set("cash", "2000.0"), ("(\"ScrapYard\"[^}]*\"purchased\":)false,\"isBuilt\":false", m => m.Groups[1].Value + "true,\"isBuilt\":true"));
-		string rich = Play(save, MaxCarWash.Take(2).ToArray(), new[] { "wait 0.8", "list " + CarWash + "/_breakpointRewardParent", "wait 1.2", "list " + CarWash,
-			"tap MultiBuyButton OnButtonPressed", "wait 0.2", "list " + CarWash, "tap MapPanelItemA(Clone) UpgradeButtonTapped", "wait 2.5", "list " + CarWash, "list HudManager/TopHud/CashBar" });
+		string[] both = MaxCarWash.Take(2).Concat(new[] { "wait 0.8", "list " + CarWash + "/_breakpointRewardParent", "wait 1.2", "list " + CarWash,
+			"tap MultiBuyButton OnButtonPressed", "wait 0.2", "list " + CarWash, "tap MapPanelItemA(Clone) UpgradeButtonTapped", "wait 2.5", "list " + CarWash, "list HudManager/TopHud/CashBar",
+			"tap MultiBuyButton OnButtonPressed", "tap MapPanelItemB(Clone) UpgradeButtonTapped", "wait 0.8", "list " + ScrapYard + "/_breakpointRewardParent", "wait 4", "list HudManager/TopHud/CashBar", "quit" }).ToArray();
+		string output = PlayerRun.Run(save, "game", new Dictionary<string, string> { { "UNITY_RANDOM_SEED", "23" } }, both);
+		string rich = output.Substring(0, output.IndexOf("> tap MapPanelItemB")), yard = output.Substring(rich.Length);
 
-		Assert.DoesNotContain("Exception", rich);
+		Assert.DoesNotContain("Exception", output);
 		Assert.Equal(new[] { "10", "10", "11" }, Texts(rich, "_levelText"));
 		Assert.Equal(new[] { "15", "1" }, Texts(rich, "_updgradeMultiplierText").Take(2));
 		Assert.Equal("S1_CarWash_10", Business(save, "CarWash").GetProperty("unlockedBreakpointIDs")[0].GetString());
-		Assert.InRange(UserData(save).GetProperty("cash").GetDouble() - (2000 - CarWashCost(1 + count, 10 - count)), 50, 100);
-		// The crate's rewards show beside the car wash; once they have reached the HUD its cash bar shows what the save holds
-		// (whole cash below 1000, so that a sprite landing after the game has cleared its offset shows).
-		Assert.Matches("_breakpointRewardParent\\s+\\w+Breakpoint\\(Clone\\)", rich);
-		Assert.InRange(Cash(rich).Last() - UserData(save).GetProperty("cash").GetDouble(), -1, 1);
+		// The crate's rewards show beside the car wash; once they have reached the HUD its cash bar shows the cash won added
+		// (whole cash below 10000, so that a sprite landing after the game has cleared its offset shows).
+		double won = double.Parse(Regex.Match(rich, "CashBreakpoint\\(Clone\\).*\\s+_amountText \\[TextMeshProUGUI\\] text=\"([0-9]+)").Groups[1].Value);
+		Assert.InRange(won, 50, 100);
+		Assert.InRange(Cash(rich).Last() - (2000 - CarWashCost(1 + count, 10 - count) + won), -1, 1);
 
-		// The scrap yard's breakpoint, with other draws: its rewards show too, and each reaches the HUD.
-		string yard = PlayerRun.Run(save, "game", new Dictionary<string, string> { { "UNITY_RANDOM_SEED", "2" } },
-			"tap MultiBuyButton OnButtonPressed", "tap MapPanelItemB(Clone) UpgradeButtonTapped", "wait 0.8", "list " + ScrapYard + "/_breakpointRewardParent", "wait 4", "list HudManager/TopHud/CashBar", "quit");
-		Assert.DoesNotContain("Exception", yard);
+		// The scrap yard's rewards show too, and each reaches the HUD, which then shows what the save holds.
 		Assert.Equal("S1_ScrapYard_10", Business(save, "ScrapYard").GetProperty("unlockedBreakpointIDs")[0].GetString());
 		Assert.Matches("_breakpointRewardParent\\s+\\w+Breakpoint\\(Clone\\)", yard);
 		Assert.InRange(Cash(yard).Last() - UserData(save).GetProperty("cash").GetDouble(), -1, 1);

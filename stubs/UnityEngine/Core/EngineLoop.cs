@@ -603,6 +603,12 @@ namespace UnityEngine
             {
                 animator.RefreshEntry(objectActive && animator.enabled && animator._gameObject.activeInHierarchy);
             }
+            // Unity drops the physics body of an object that goes inactive: it starts at rest when the object is active again.
+            Rigidbody2D body = component as Rigidbody2D;
+            if (body != null && !objectActive)
+            {
+                body.velocity = Vector2.zero;
+            }
             MonoBehaviour behaviour = component as MonoBehaviour;
             if (behaviour == null || behaviour._destroyed)
             {
