@@ -85,11 +85,17 @@ public sealed class LootExplosion
         foreach (var lootSprite in explodingSprites.ToList())
         {
             _lootSprites.Add(lootSprite);
-            var spawned = LootItemDisplay.SpawnLootItem(
+            var collectedHandler = GetHandleSpriteCollectedHandler(lootSprite, explodingSprites, isOffset);
+            LootItemDisplay spawned = null;
+            spawned = LootItemDisplay.SpawnLootItem(
                 lootSprite.sprite, 
                 worldPoint, 
                 lootSprite.lootType.GetLootTarget(), 
-                GetHandleSpriteCollectedHandler(lootSprite, explodingSprites, isOffset));
+                () =>
+                {
+                    _spawnedItems.Remove(spawned);
+                    collectedHandler();
+                });
             _spawnedItems.Add(spawned);
             while (_lootSprites.Count >= maxTotalSprites)
                 yield return null;
@@ -143,7 +149,7 @@ public sealed class LootExplosion
     {
         if (_spawnedItems != null)
         {
-            foreach (var spawnedItem in _spawnedItems)
+            foreach (var spawnedItem in _spawnedItems.ToList())
             {
                 if (spawnedItem != null)
                 {
