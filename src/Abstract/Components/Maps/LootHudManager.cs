@@ -24,7 +24,9 @@ public class LootHudManager : MonoBehaviour
     {
         get
         {
-            return _instance ?? (_instance = FindObjectOfType<LootHudManager>());
+            if (_instance == null)
+                _instance = FindObjectOfType<LootHudManager>();
+            return _instance;
         }
     }
 
