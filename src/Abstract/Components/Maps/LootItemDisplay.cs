@@ -51,13 +51,17 @@ public class LootItemDisplay:MonoBehaviour
 
     public void InvokeOnCollected()
     {
-        if (_target != null)
+        var target = _target;
+        var onCollected = _onCollected;
+        _target = null;
+        _onCollected = null;
+        if (target != null)
         {
-            _target.DidCollect();
+            target.DidCollect();
         }
-        if (_onCollected != null)
+        if (onCollected != null)
         {
-            _onCollected();
+            onCollected();
         }
     }
 
@@ -93,6 +97,7 @@ public class LootItemDisplay:MonoBehaviour
             }
         }
         
+        _collectionCoroutine = null;
         InvokeOnCollected();
         _target = null;
         _onCollected = null;
@@ -105,6 +110,7 @@ public class LootItemDisplay:MonoBehaviour
         {
             StopCoroutine(_collectionCoroutine);
             _collectionCoroutine = null;
+            InvokeOnCollected();
         }
     }
 }
