@@ -105,6 +105,8 @@ public class LootSet : ISerializationCallbackReceiver
 
     public void OnAfterDeserialize()
     {
+        _sets = new Dictionary<LootType, LootPair>();
+        totalDesiredSpriteCount = 0;
         if (_pairs != null)
         {
             foreach (var pair in _pairs)
