@@ -90,6 +90,16 @@ public abstract class SpriteRankLootType : LootType
                 divvyInfo.count = Math.Floor(divvyInfo.count * countRatio);
                 totalSpriteCount += divvyInfo.count;
             }
+            if (totalSpriteCount == 0 && maxSpriteCount >= 1)
+            {
+                // keep at least one sprite so the amount has somewhere to go
+                var firstRank = divviedRanks.FirstOrDefault(d => d.amountForRank > 0);
+                if (firstRank != null)
+                {
+                    firstRank.count = 1;
+                    totalSpriteCount = 1;
+                }
+            }
         }
 
         // an amount left over before any sprite exists goes with the next rank's sprites
