@@ -442,14 +442,14 @@ public class GoalService : ServiceBase {
             int num = 0;
             foreach (var item in activeBusinesses) {
                 Business bus = UserData.current.GetBusinessFromBusinessData(item.businessData);
-                if (bus.level >= goalTargetData.businessCardLevelToReach) {
+                if (bus.cardUpgradeLevel >= goalTargetData.businessCardLevelToReach) {
                     num++;
                 }
             }
             if (num < goalTargetData.numberOFBusinessesToUpgrade) {
                 foreach (var item in activeBusinesses) {
                     Business bus = UserData.current.GetBusinessFromBusinessData(item.businessData);
-                    if (bus.level < goalTargetData.businessCardLevelToReach) {
+                    if (bus.cardUpgradeLevel < goalTargetData.businessCardLevelToReach) {
                         var mapPanItem = ScreenManager.instance.mapScreen.GetMapPanelItem(bus.businessData);
                         PurchaseBusinessHelper(bus, mapPanItem, source, subsource);
                         UpgradeBusinessCardHelper(bus, goalTargetData.businessCardLevelToReach, source, subsource);
