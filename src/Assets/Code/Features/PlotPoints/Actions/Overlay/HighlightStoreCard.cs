@@ -31,6 +31,7 @@ namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay
             
             Button[] buttons = null;
             bool complete = false;
+            _card = null;
             BusinessUpgradePanelItem businessPanelItem = null;
             UnityAction StopGlow = delegate
             {
@@ -80,6 +81,10 @@ namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay
                         b.onClick.AddListener(StopGlow);
                     }
                 }
+            }
+            else
+            {
+                complete = true;
             }
                 
             while (!complete)
