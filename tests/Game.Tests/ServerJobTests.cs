@@ -323,5 +323,10 @@ public class ServerJobTests
 		{
 			server.Stop();
 		}
+
+		// A cache that cannot be read is left aside: the game plays on.
+		File.WriteAllText(cache, "not a cache");
+		string unreadable = PlayerRun.RunWithServer(null, save, "wait 2", "list HudManager/TopHud/CashBar", "quit");
+		Assert.Contains("CashBar [CashBar]", unreadable);
 	}
 }

@@ -144,11 +144,22 @@ namespace SoltaVex.Services.Mentor
             string path = Mentor.Instance.config.cachedEventsFilePath;
             if(File.Exists(path) == true)
             {
-                Stream stream = File.Open(path, FileMode.Open);
-                BinaryFormatter bFormatter = new BinaryFormatter();
-                bFormatter.Binder = new MentorLogger.VersionDeserializationBinder();
-                _newlyLoadedEvents = (List<Hashtable>) bFormatter.Deserialize(stream);
-                stream.Close();
+                Stream stream = null;
+                try
+                {
+                    stream = File.Open(path, FileMode.Open);
+                    BinaryFormatter bFormatter = new BinaryFormatter();
+                    bFormatter.Binder = new MentorLogger.VersionDeserializationBinder();
+                    _newlyLoadedEvents = (List<Hashtable>) bFormatter.Deserialize(stream);
+                }
+                catch(Exception e)
+                {
+                    Debug.Log("Unable to load cached events: " + e.Message);
+                }
+                finally
+                {
+                    if(stream != null) stream.Close();
+                }
             }
             _saveLocked = false;
         }
@@ -161,11 +172,29 @@ namespace SoltaVex.Services.Mentor
         /// thread pool.</param>
         private static void SaveProcess(object saveInfo)
         {
-            Stream stream = File.Open(Mentor.Instance.config.cachedEventsFilePath, FileMode.Create);
-            BinaryFormatter bFormatter = new BinaryFormatter();
-            bFormatter.Binder = new MentorLogger.VersionDeserializationBinder();
-            bFormatter.Serialize(stream, _eventsCurrentlySaving);
-            stream.Close();
+            Stream stream = null;
+            try
+            {
+                stream = File.Open(Mentor.Instance.config.cachedEventsFilePath, FileMode.Create);
+                BinaryFormatter bFormatter = new BinaryFormatter();
+                bFormatter.Binder = new MentorLogger.VersionDeserializationBinder();
+                bFormatter.Serialize(stream, _eventsCurrentlySaving);
+            }
+            catch(Exception e)
+            {
+                Debug.Log("Unable to save cached events: " + e.Message);
+            }
+            finally
+            {
+                try
+                {
+                    if(stream != null) stream.Close();
+                }
+                catch(Exception e)
+                {
+                    Debug.Log("Unable to close cached events file: " + e.Message);
+                }
+            }
             _eventsCurrentlySaving.Clear();
             _saveLocked = false;
         }
@@ -270,7 +299,14 @@ namespace SoltaVex.Services.Mentor
             if(!string.IsNullOrEmpty(response))
             {
                 Hashtable responseData = null;
-                responseData = JsonMapper.ToObject<Hashtable>(response);
+                try
+                {
+                    responseData = JsonMapper.ToObject<Hashtable>(response);
+                }
+                catch(Exception)
+                {
+                    return false;
+                }
                 if(responseData != null && responseData.ContainsKey("authentication") && responseData.ContainsKey("success"))
                 {
                     if(!bool.Parse(responseData["authentication"].ToString())
