@@ -127,16 +127,20 @@ namespace SoltaVex.Frameworks.Rawhide
 
             foreach (var variableIdentifier in context.variableIdentifiers)
             {
-                if (_variableContextLookup.ContainsKey(variableIdentifier))
+                if (_variableContextLookup.ContainsKey(variableIdentifier) && _variableContextLookup[variableIdentifier] == context)
                 {
                     _variableContextLookup.Remove(variableIdentifier);
+                    var owner = _variableContexts.LastOrDefault(c => c.variableIdentifiers.Contains(variableIdentifier));
+                    if (owner != null) _variableContextLookup[variableIdentifier] = owner;
                 }
             }
             foreach (var objectIdentifier in context.objectIdentifiers)
             {
-                if (_variableContextLookup.ContainsKey(objectIdentifier))
+                if (_variableContextLookup.ContainsKey(objectIdentifier) && _variableContextLookup[objectIdentifier] == context)
                 {
                     _variableContextLookup.Remove(objectIdentifier);
+                    var owner = _variableContexts.LastOrDefault(c => c.objectIdentifiers.Contains(objectIdentifier));
+                    if (owner != null) _variableContextLookup[objectIdentifier] = owner;
                 }
             }
         }
@@ -187,6 +191,11 @@ namespace SoltaVex.Frameworks.Rawhide
 
             double result = double.NaN;
 
+            if (_compiledEquation == null)
+            {
+                throw new InvalidOperationException("Equation failed to compile: " + _currentEquationSource);
+            }
+
             if ( _evaluationContextStack .Count > 0 )
             {
                 foreach ( var canonicalContext in _evaluationContextStack .Peek() )
@@ -201,20 +210,25 @@ namespace SoltaVex.Frameworks.Rawhide
                 AddGlobalVariableContext( canonicalContext );
             }
 
-            result = _compiledEquation.Resolve (this);
-
-            foreach ( var canonicalContext in _evaluationContextStack .Peek() )
+            try
             {
-                RemoveGlobalVariableContext( canonicalContext );
+                result = _compiledEquation.Resolve (this);
             }
-
-            _evaluationContextStack .Pop();
-
-            if ( _evaluationContextStack .Count > 0 )
+            finally
             {
                 foreach ( var canonicalContext in _evaluationContextStack .Peek() )
                 {
-                    AddGlobalVariableContext( canonicalContext );
+                    RemoveGlobalVariableContext( canonicalContext );
+                }
+
+                _evaluationContextStack .Pop();
+
+                if ( _evaluationContextStack .Count > 0 )
+                {
+                    foreach ( var canonicalContext in _evaluationContextStack .Peek() )
+                    {
+                        AddGlobalVariableContext( canonicalContext );
+                    }
                 }
             }
 
@@ -231,6 +245,10 @@ namespace SoltaVex.Frameworks.Rawhide
                 var newEquation = _rawhideParser.equation;
                 _compiledEquation = newEquation;
                 _compiledEquationSource = _currentEquationSource;
+            }
+            else
+            {
+                _compiledEquation = null;
             }
         }
     }
