@@ -63,7 +63,17 @@ public class AdMediationConfigurationData : ScriptableObject
 	public double liquorVideoAdReward { get { return _liquorVideoAdReward; } }
 	public int liquorVideoAdUnlockSeason { get { return _liquorVideoAdUnlockSeason; } }
 
-	public string ironSourceAppKey { get { return _ironSourceAndroidAppKey; } }
+	public string ironSourceAppKey
+	{
+		get
+		{
+#if UNITY_IOS
+			return _ironSourceIosAppKey;
+#else
+			return _ironSourceAndroidAppKey;
+#endif
+		}
+	}
 
 	public string uniqueUserId { get { return _getUserIdentifier == null ? IronSource.Agent.getAdvertiserId() : _getUserIdentifier(); } }
 
