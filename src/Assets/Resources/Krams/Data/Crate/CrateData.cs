@@ -317,7 +317,7 @@ public class CrateData : ScriptableObject, ICardDisplayData
 
 			if(maxesForLiquor.Count > 1)
 			{
-				maxesForLiquor.Sort();
+				maxesForLiquor.Sort((a, b) => b.CompareTo(a));
 			}
 
 			int arrayRange = maxesForLiquor.Count;
@@ -356,7 +356,7 @@ public class CrateData : ScriptableObject, ICardDisplayData
 			
 			if(maxesForCards.Count > 1)
 			{
-				maxesForCards.Sort();
+				maxesForCards.Sort((a, b) => b.CompareTo(a));
 			}
 			
 			int arrayRange = maxesForCards.Count;
