@@ -17,6 +17,7 @@ public class GameController : BaseGameController
     #region Fields
     private IntroSequence _introSequence;
     private bool _introSequenceActive;
+    private static GameController _activeController;
     #endregion
 
     #region Properties
@@ -27,6 +28,9 @@ public class GameController : BaseGameController
     protected override void Awake()
     {
         base.Awake();
+
+        if (_activeController != null && _activeController != this) { return; }
+        _activeController = this;
 
         GenericStore.instance.AddStoreService(new BackendServiceCallStoreWrapper());
         GenericStore.instance.AddStoreService(new LocalStoreService(null));
