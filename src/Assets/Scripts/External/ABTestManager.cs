@@ -60,7 +60,7 @@ public class ABTestManager
     public bool IsAssetInLoadedABTests ( string asset )
     {
         asset = Path.GetFileName(asset);
-        return _initialized && string.IsNullOrEmpty(_allAssetNames.Find((x) => x.Contains(asset)) ) == false;
+        return _initialized && string.IsNullOrEmpty(_allAssetNames.Find((x) => x == asset || Path.GetFileNameWithoutExtension(x) == asset) ) == false;
     }
 
     public T LoadFromABTest<T> ( string asset ) where T : UnityEngine.Object
@@ -71,7 +71,7 @@ public class ABTestManager
 
         foreach( var bundle in _abTests )
         {
-            var assetPath = Array.Find(bundle.GetAllAssetNames(), (x) => x.Contains(asset));
+            var assetPath = Array.Find(bundle.GetAllAssetNames(), (x) => Path.GetFileName(x) == asset || Path.GetFileNameWithoutExtension(x) == asset);
             if( string.IsNullOrEmpty(assetPath) == false )
                 return bundle.LoadAsset<T>(assetPath);
         }
@@ -86,7 +86,7 @@ public class ABTestManager
 
         foreach( var bundle in _abTests )
         {
-            var assetPath = Array.Find(bundle.GetAllAssetNames(), (x) => x.Contains(asset));
+            var assetPath = Array.Find(bundle.GetAllAssetNames(), (x) => Path.GetFileName(x) == asset || Path.GetFileNameWithoutExtension(x) == asset);
             if( string.IsNullOrEmpty(assetPath) == false )
                 return bundle.LoadAsset(assetPath);
         }
@@ -101,7 +101,7 @@ public class ABTestManager
 
         foreach( var bundle in _abTests )
         {
-            var assetPath = Array.Find(bundle.GetAllAssetNames(), (x) => x.Contains(asset));
+            var assetPath = Array.Find(bundle.GetAllAssetNames(), (x) => Path.GetFileName(x) == asset || Path.GetFileNameWithoutExtension(x) == asset);
             if( string.IsNullOrEmpty(assetPath) == false )
                 return bundle.LoadAssetAsync<T>(assetPath);
         }
@@ -116,7 +116,7 @@ public class ABTestManager
 
         foreach( var bundle in _abTests )
         {
-            var assetPath = Array.Find(bundle.GetAllAssetNames(), (x) => x.Contains(asset));
+            var assetPath = Array.Find(bundle.GetAllAssetNames(), (x) => Path.GetFileName(x) == asset || Path.GetFileNameWithoutExtension(x) == asset);
             if( string.IsNullOrEmpty(assetPath) == false )
 				return bundle.LoadAssetAsync(assetPath);
         }
