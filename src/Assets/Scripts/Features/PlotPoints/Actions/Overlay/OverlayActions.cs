@@ -294,6 +294,7 @@ namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay
             while(ScreenManager.instance.currentScreenID != ScreenID.Store)
                 yield return null;
 
+            _parentContainer = null;
             if(PlotPointDialog.dimScreen == null)
             {
                 switch(_storeCardType)
@@ -625,6 +626,8 @@ namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay
                 plotPoint.ignoreTaps = true;
                 button.onClick.AddListener(StopGlow);
             }
+            else
+                complete = true;
 
             while(!complete)
                 yield return null;
@@ -693,6 +696,8 @@ namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay
                     plotPoint.ignoreTaps = true;
                     button.onClick.AddListener(StopGlow);
                 }
+                else
+                    complete = true;
 
                 while(!complete)
                     yield return null;
