@@ -244,6 +244,11 @@ namespace SoltaVex.RalleTo.Features.PlotPoints
                     bubbleToUse = slot.speechBubble;
                 }
 
+                if (bubbleToUse == null)
+                {
+                    bubbleToUse = slot.speechBubble;
+                }
+
                 bubbleToUse.SetActive(true);
 
                 var tmpText = bubbleToUse.GetComponentInChildren<TMPro.TextMeshProUGUI>();
