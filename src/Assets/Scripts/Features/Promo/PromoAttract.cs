@@ -53,6 +53,11 @@ public class PromoAttract : MonoBehaviour
             PromoService.instance.onPromoBecameActive -= OnPromoBecameActive;
             PromoService.instance.onPromoBecameInactive -= OnPromoBecameInactive;
         }
+
+        if(ScreenManager.instance != null)
+        {
+            ScreenManager.instance.onScreenTransitionFinished -= OnScreenTransitionFinished;
+        }
     }
 
     public void OnButtonPressed()
