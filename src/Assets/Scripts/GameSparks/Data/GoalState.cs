@@ -203,7 +203,7 @@ public class GoalState : GSObject
             {
                 adjustedTargetCash = goalTarget.cashCollectRequired;
 			}
-			else if(goalTarget.dynamicCashCollectRequired != null && goalTarget.dynamicCashCollectRequired.Evaluate(null) > 0)
+			else if(goalTarget.dynamicCashCollectRequired != null)
 			{
 				adjustedTargetCash = currentDynamicCashCollectRequired;
 			}
