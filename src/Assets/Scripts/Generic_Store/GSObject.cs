@@ -94,7 +94,7 @@ namespace SoltaVex.GenericStore
 
         public void SetListProperty<T>(string listProperty, List<T> list)
         {
-            data[listProperty] = list;
+            data[listProperty] = list.Cast<object>().ToList();
             HashSet<object> set = GetHashSetForProperty(listProperty, false);
             if (set != null)
             {
