@@ -403,6 +403,10 @@ namespace SoltaVex.GenericStore
         {
             if (!_isDirty)
             {
+                if (onComplete != null)
+                {
+                    onComplete(null);
+                }
                 return;
             }
 
