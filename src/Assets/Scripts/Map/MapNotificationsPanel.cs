@@ -185,7 +185,11 @@ public class MapNotificationsPanel : MonoBehaviour
             var notificationRect = notification.pinTo.GetScreenRect(_canvas.worldCamera);
             var visible = notificationRect.Overlaps(screenRect);
 
-            if (!visible)
+            if (visible)
+            {
+                ClaimNotificationIcon(notification);
+            }
+            else
             {
                 ReleaseNotificationIcon(notification);
             }
