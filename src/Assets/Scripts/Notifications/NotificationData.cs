@@ -34,7 +34,7 @@ public class NotificationData : ScriptableObject
     {
         CrossPlatformNotification notification = new CrossPlatformNotification();
         notification.SoundName = _soundName;
-        notification.AlertBody = _androidContent.GetLocalized();
+        notification.AlertBody = (Application.platform == RuntimePlatform.IPhonePlayer ? _iosContent : _androidContent).GetLocalized();
 
         CrossPlatformNotification.AndroidSpecificProperties androidProperties = new CrossPlatformNotification.AndroidSpecificProperties();
         androidProperties.ContentTitle = _androidTitle.GetLocalized();
