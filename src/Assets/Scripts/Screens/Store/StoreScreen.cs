@@ -291,6 +291,10 @@ public class StoreScreen : ScreenBase
         foreach (StoreTrunkList list in _storeTrunkLists)
         {
             trunkGO = list.GetTrunkObjectForType(crateType);
+            if (trunkGO != null && list.IsTypeSupported(crateType))
+            {
+                break;
+            }
         }
 
         if (trunkGO != null)
