@@ -298,12 +298,12 @@ namespace SoltaVex.GenericStore
                         {
                             serializedList.Add(SerializeGSObject(obj as GSObject));
                         }
-                        else if(keyPair.Value == null)
+                        else if(obj == null)
                         {
-                            serializedDictionary[keyPair.Key] = new Dictionary<string, object>
+                            serializedList.Add(new Dictionary<string, object>
                             {
                                 { "~null", true }
-                            };
+                            });
                         }
                         else if(!(obj is ValueType) && !(obj is string))
                         {
