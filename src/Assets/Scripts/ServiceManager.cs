@@ -5,6 +5,7 @@ using System.Collections.Generic;
 public class ServiceManager : MonoBehaviour
 {
 	private List<ServiceBase> _services;
+	private Dictionary<ServiceBase, string> _serviceNames = new Dictionary<ServiceBase, string>();
 
 	private static ServiceManager _instance;
     public static ServiceManager instance
@@ -47,11 +48,11 @@ public class ServiceManager : MonoBehaviour
 		_services.Add( service );
 		if(!string.IsNullOrEmpty( name ))
 		{
-			service.name = name;
+			_serviceNames[service] = name;
 		}
 		else
 		{
-			service.name = typeof(T).Name;
+			_serviceNames[service] = typeof(T).Name;
 		}
 		service.Initialize();
 	}
@@ -59,7 +60,17 @@ public class ServiceManager : MonoBehaviour
 	public void RemoveService(ServiceBase service)
 	{
 		_services.Remove( service );
+		if (service != null)
+		{
+			_serviceNames.Remove( service );
+		}
 		Destroy( service );
+	}
+
+	private string GetServiceName(ServiceBase service)
+	{
+		string serviceName;
+		return _serviceNames.TryGetValue( service, out serviceName ) ? serviceName : service.name;
 	}
 	
 	public void RemoveService<T>()
@@ -71,7 +82,7 @@ public class ServiceManager : MonoBehaviour
 
 	public void RemoveService(string name)
 	{
-		ServiceBase service = _services.Find( x => x.name == name );
+		ServiceBase service = _services.Find( x => GetServiceName( x ) == name );
 		RemoveService( service );
 	}
 
