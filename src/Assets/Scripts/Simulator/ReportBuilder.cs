@@ -105,11 +105,14 @@ namespace SoltaVex.Simulator
                 return;
             }
 
-            if (_simulationOutput != null)
+            if (_simulationOutput == null)
             {
-                _simulationOutput.Flush();
-                _simulationOutput.Close();
+                return;
             }
+
+            _simulationOutput.Flush();
+            _simulationOutput.Close();
+            _simulationOutput = null;
 
             if (_compiledDataFile != null)
             {
