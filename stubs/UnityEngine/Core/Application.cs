@@ -19,6 +19,11 @@ namespace UnityEngine
             get { return false; }
         }
 
+        public static bool isPlaying
+        {
+            get { return true; }
+        }
+
         // An Android device when the device setting UNITY_ANDROID_ID gives it an Android ID.
         public static RuntimePlatform platform
         {

@@ -27,6 +27,18 @@ public class AdditiveImage : Image
 
     public override Material GetModifiedMaterial(Material baseMaterial)
     {
+        if (_modifiedMaterial != null)
+        {
+            if (Application.isPlaying)
+            {
+                Destroy(_modifiedMaterial);
+            }
+            else
+            {
+                DestroyImmediate(_modifiedMaterial);
+            }
+        }
+
         _modifiedMaterial = Instantiate(base.GetModifiedMaterial(baseMaterial));
 
         _modifiedMaterial.SetColor("_AdditiveColor", _additiveColor);
