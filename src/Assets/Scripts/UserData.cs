@@ -1130,6 +1130,8 @@ public partial class UserData : GSObject, INotifyPropertyChanged, IEconomyBindin
                 _cashPerSecond += business.GetCurrentCashPerSecond();
             }
         }
+
+        InvokePropertyChanged("cashPerSecond");
     }
 
     public double AveragePotentialCashPerSecond()
