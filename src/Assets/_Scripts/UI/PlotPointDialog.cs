@@ -175,6 +175,8 @@ public class PlotPointDialog : DialogBase, IPlotPointDelegate
     private bool _inputIsDelayed = false;
     private bool _waitingForInput;
     private Coroutine _runningCoroutine;
+    private bool _plotPointRunning;
+    private bool _origSaveSetting;
 
     public bool inputIsDelayed { get { return _inputIsDelayed; } }
 
@@ -187,11 +189,12 @@ public class PlotPointDialog : DialogBase, IPlotPointDelegate
     {
         base.OnClosed(dialog);
         _totalActiveSceneSetups -= _sceneSetupCount;
+        EndPlotPoint();
     }
 
     public bool ignoreTaps
     {
-        get { return _dialogGroup.interactable || _dialogGroup.blocksRaycasts; }
+        get { return !(_dialogGroup.interactable || _dialogGroup.blocksRaycasts); }
         set
         {
             _dialogGroup.interactable = !value;
@@ -275,7 +278,7 @@ public class PlotPointDialog : DialogBase, IPlotPointDelegate
             else
                 _slotsCharacterAliases.Add(characterName, slotName);
         }
-        else if (_slotsCharacterAliases.ContainsKey(characterName))
+        else if (characterName != null && _slotsCharacterAliases.ContainsKey(characterName))
         {
             _slotsCharacterAliases.Remove(characterName);
         }
@@ -426,6 +429,7 @@ public class PlotPointDialog : DialogBase, IPlotPointDelegate
     {
         if (_runningCoroutine != null)
             StopCoroutine(_runningCoroutine);
+        EndPlotPoint();
 
         Reset();
 
@@ -445,11 +449,12 @@ public class PlotPointDialog : DialogBase, IPlotPointDelegate
 
     private IEnumerator RunPlotPoint(PlotPointSequenceData data, Action onComplete = null)
     {
-        bool origSaveSetting = BaseGameController.instance.settings.blockSaving;
+        _origSaveSetting = BaseGameController.instance.settings.blockSaving;
         ScreenManager.instance.HideOverlay();
         ScreenManager.instance.keepOverlayActive = false;
 
         activePlotPointCount++;
+        _plotPointRunning = true;
         BaseGameController.instance.settings.blockSaving = true;
         foreach (PlotPointAction action in data.actions)
         {
@@ -465,12 +470,20 @@ public class PlotPointDialog : DialogBase, IPlotPointDelegate
         }
 
         Reset();
-        BaseGameController.instance.settings.blockSaving = origSaveSetting;
-        activePlotPointCount--;
+        EndPlotPoint();
 
         _runningCoroutine = null;
         if (onComplete != null)
             onComplete();
+    }
+
+    private void EndPlotPoint()
+    {
+        if (!_plotPointRunning)
+            return;
+        _plotPointRunning = false;
+        BaseGameController.instance.settings.blockSaving = _origSaveSetting;
+        activePlotPointCount--;
     }
 
     private void ShowPlotPointResult(string description, Action onComplete = null)
