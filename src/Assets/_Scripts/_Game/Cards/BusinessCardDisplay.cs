@@ -94,7 +94,7 @@ public class BusinessCardDisplay : MonoBehaviour, ICardPressedHandler<Business>,
     {
         GameObject duplicate = Instantiate(gameObject);
         ICardDisplay cardDisplay = duplicate.GetComponent<ICardDisplay>();
-        GameObject.Destroy(cardDisplay.gameObject);
+        GameObject.Destroy(cardDisplay as Component);
         return duplicate;
     }
 
