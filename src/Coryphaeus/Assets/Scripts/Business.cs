@@ -439,7 +439,7 @@ public class Business : BusinessBase
             var adBonusTime = UserData.current.adBonusEndTime;
             var timeOfAdBonusEnd = finishingTime < adBonusTime ? finishingTime : adBonusTime;
 
-            cyclesWithBonus = (int)((timeOfAdBonusEnd - _productionStartingTime).TotalSeconds / timerDuration);
+            cyclesWithBonus = Math.Max(0, (int)((timeOfAdBonusEnd - _productionStartingTime).TotalSeconds / timerDuration));
             cyclesWithoutBonus = areWeEven - cyclesWithBonus;
         }
         else
@@ -636,7 +636,7 @@ public class Business : BusinessBase
         numberOfCollect++;
         var payout = GetCurrentPayout();
         var timerDuration = businessData.GetTimerDuration(level, timerReductionMultiplier);
-        if (addCash && timerDuration > MIN_COLLECTION_TIME)
+        if (addCash && (timerDuration > MIN_COLLECTION_TIME || !hasAutoCollect))
         {
             BaseGameController.instance.user.userData.AddCurrency(UserData.Currency.Cash, payout, false);
         }
@@ -819,7 +819,7 @@ public class Business : BusinessBase
                 
                 var ticksPerIteration = _timerCompletion.initialTimerDuration.Ticks;
                 var excessTicks = timeElapsed.Ticks % ticksPerIteration;
-                var newScheduledTime = now.AddTicks(excessTicks);
+                var newScheduledTime = now.AddTicks(ticksPerIteration - excessTicks);
                 var newStartTime = newScheduledTime - _timerCompletion.initialTimerDuration;
 
                 TimerService.instance.CancelTrigger(ref _timerCompletion);
