@@ -36,7 +36,7 @@ public static class EconomyEvaluator
 
 		modifiers.Sort((EconomyModifier x, EconomyModifier y) => 
 		{
-			return (x.priority == null || y.priority == null) ? 1 : x.priority.rank - y.priority.rank;
+			return (x.priority == null || y.priority == null) ? (x.priority == null ? 1 : 0) - (y.priority == null ? 1 : 0) : x.priority.rank - y.priority.rank;
 		});
 
 		foreach (var modifier in modifiers)
