@@ -79,7 +79,11 @@ public class EconomyObject : ScriptableObject, IEconomyDependency, IEconomyEvalu
 		IEconomyBindingProvider bindingProvider = container.GetEconomyBindingProvider();
 		if (bindingProvider != null)
 		{
-			(bindingProvider as INotifyPropertyChanged).PropertyChanged -= HandlePropertyChanged;
+			INotifyPropertyChanged notifier = bindingProvider as INotifyPropertyChanged;
+			if (notifier != null)
+			{
+				notifier.PropertyChanged -= HandlePropertyChanged;
+			}
 		}		
 	}
 
