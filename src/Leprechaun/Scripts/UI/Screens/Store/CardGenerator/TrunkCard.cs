@@ -104,7 +104,10 @@ public class TrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
 		}
 
 		int iterator;
+		int start;
 		int count = 0;
+		int epicCharacterCardsShown = 0;
+		int epicBusinessCardsShown = 0;
 		bool hasContent = false;
 
 		IList<CharacterData> characterContent = _seasonalStoreCrateData.crateData.GetCharacterUnlocksByRarity(ItemRarity.Rare);
@@ -121,11 +124,11 @@ public class TrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
         if (!hasContent && count < _unlockables.Length)
         {
             IList<KeyValuePair<CharacterData, double>> randomCharacterContent = _seasonalStoreCrateData.crateData.GetRandomCharacterUnlocksByRarity(ItemRarity.Rare);
-            for (iterator = count; iterator < _unlockables.Length; ++iterator)
+            for (iterator = count, start = count; iterator < _unlockables.Length; ++iterator)
             {
-                if (iterator < randomCharacterContent.Count)
+                if (iterator - start < randomCharacterContent.Count)
                 {
-                    _unlockables[iterator].Setup(randomCharacterContent[iterator].Key.headSprite, DataManager.instance.coreConfigurationData.characterUnlockCardBacking, true);
+                    _unlockables[iterator].Setup(randomCharacterContent[iterator - start].Key.headSprite, DataManager.instance.coreConfigurationData.characterUnlockCardBacking, true);
                     ++count;
                     hasContent = true;
                     break;
@@ -136,11 +139,11 @@ public class TrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
         if (!hasContent && count < _unlockables.Length)
         {
             characterContent = _seasonalStoreCrateData.crateData.GetCharacterUnlocksByRarity(ItemRarity.Common);
-            for (iterator = count; iterator < _unlockables.Length; ++iterator)
+            for (iterator = count, start = count; iterator < _unlockables.Length; ++iterator)
             {
-                if (iterator < characterContent.Count)
+                if (iterator - start < characterContent.Count)
                 {
-                    _unlockables[iterator].Setup(characterContent[iterator].headSprite, DataManager.instance.coreConfigurationData.characterUnlockCardBacking, true);
+                    _unlockables[iterator].Setup(characterContent[iterator - start].headSprite, DataManager.instance.coreConfigurationData.characterUnlockCardBacking, true);
                     ++count;
                     hasContent = true;
                 }
@@ -150,11 +153,11 @@ public class TrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
         if (!hasContent && count < _unlockables.Length)
         {
 			IList<KeyValuePair<CharacterData, double>> randomCharacterContent = _seasonalStoreCrateData.crateData.GetRandomCharacterUnlocksByRarity(ItemRarity.Common);
-            for (iterator = count; iterator < _unlockables.Length; ++iterator)
+            for (iterator = count, start = count; iterator < _unlockables.Length; ++iterator)
             {
-                if (iterator < randomCharacterContent.Count)
+                if (iterator - start < randomCharacterContent.Count)
                 {
-                    _unlockables[iterator].Setup(randomCharacterContent[iterator].Key.headSprite, DataManager.instance.coreConfigurationData.characterUnlockCardBacking, true);
+                    _unlockables[iterator].Setup(randomCharacterContent[iterator - start].Key.headSprite, DataManager.instance.coreConfigurationData.characterUnlockCardBacking, true);
                     ++count;
                     hasContent = true;
                     break;
@@ -167,12 +170,13 @@ public class TrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
         if (count < _unlockables.Length)
         {
             IList<KeyValuePair<CharacterData, double>> randomCharacterContent = _seasonalStoreCrateData.crateData.GetRandomCharacterCardsByRarity(ItemRarity.Epic);
-            for (iterator = count; iterator < _unlockables.Length; ++iterator)
+            for (iterator = count, start = count; iterator < _unlockables.Length; ++iterator)
             {
-                if (iterator < randomCharacterContent.Count)
+                if (iterator - start < randomCharacterContent.Count)
                 {
-                    _unlockables[iterator].Setup(randomCharacterContent[iterator].Key.headSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(ItemRarity.Epic), false);
+                    _unlockables[iterator].Setup(randomCharacterContent[iterator - start].Key.headSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(ItemRarity.Epic), false);
                     ++count;
+                    ++epicCharacterCardsShown;
                     hasContent = true;
                     break;
                 }
@@ -182,12 +186,13 @@ public class TrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
         if (!hasContent && count < _unlockables.Length)
         {
             IList<KeyValuePair<BusinessData, double>> randomBusinessContent = _seasonalStoreCrateData.crateData.GetRandomBusinessByRarity(ItemRarity.Epic);
-            for (iterator = count; iterator < _unlockables.Length; ++iterator)
+            for (iterator = count, start = count; iterator < _unlockables.Length; ++iterator)
             {
-                if (iterator < randomBusinessContent.Count)
+                if (iterator - start < randomBusinessContent.Count)
                 {
-                    _unlockables[iterator].Setup(randomBusinessContent[iterator].Key.smallIconSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(ItemRarity.Epic), false);
+                    _unlockables[iterator].Setup(randomBusinessContent[iterator - start].Key.smallIconSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(ItemRarity.Epic), false);
                     ++count;
+                    ++epicBusinessCardsShown;
                     hasContent = true;
                     break;
                 }
@@ -199,11 +204,11 @@ public class TrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
         if (count < _unlockables.Length)
         {
             IList<KeyValuePair<CharacterData, double>> randomCharacterContent = _seasonalStoreCrateData.crateData.GetRandomCharacterCardsByRarity(ItemRarity.Rare);
-            for (iterator = count; iterator < _unlockables.Length; ++iterator)
+            for (iterator = count, start = count; iterator < _unlockables.Length; ++iterator)
             {
-                if (iterator < randomCharacterContent.Count)
+                if (iterator - start < randomCharacterContent.Count)
                 {
-                    _unlockables[iterator].Setup(randomCharacterContent[iterator].Key.headSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(randomCharacterContent[iterator].Key.characterRarity), false);
+                    _unlockables[iterator].Setup(randomCharacterContent[iterator - start].Key.headSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(randomCharacterContent[iterator - start].Key.characterRarity), false);
                     ++count;
                     hasContent = true;
                     break;
@@ -214,11 +219,11 @@ public class TrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
         if (!hasContent && count < _unlockables.Length)
         {
             IList<KeyValuePair<BusinessData, double>> randomBusinessContent = _seasonalStoreCrateData.crateData.GetRandomBusinessByRarity(ItemRarity.Rare);
-            for (iterator = count; iterator < _unlockables.Length; ++iterator)
+            for (iterator = count, start = count; iterator < _unlockables.Length; ++iterator)
             {
-                if (iterator < randomBusinessContent.Count)
+                if (iterator - start < randomBusinessContent.Count)
                 {
-                    _unlockables[iterator].Setup(randomBusinessContent[iterator].Key.smallIconSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(ItemRarity.Rare), false);
+                    _unlockables[iterator].Setup(randomBusinessContent[iterator - start].Key.smallIconSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(ItemRarity.Rare), false);
                     ++count;
                     hasContent = true;
                     break;
@@ -231,11 +236,11 @@ public class TrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
         if (count < _unlockables.Length)
         {
             IList<KeyValuePair<CharacterData, double>> randomCharacterContent = _seasonalStoreCrateData.crateData.GetRandomCharacterCardsByRarity(ItemRarity.Common);
-            for (iterator = count; iterator < _unlockables.Length; ++iterator)
+            for (iterator = count, start = count; iterator < _unlockables.Length; ++iterator)
             {
-                if (iterator < randomCharacterContent.Count)
+                if (iterator - start < randomCharacterContent.Count)
                 {
-                    _unlockables[iterator].Setup(randomCharacterContent[iterator].Key.headSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(randomCharacterContent[iterator].Key.characterRarity), false);
+                    _unlockables[iterator].Setup(randomCharacterContent[iterator - start].Key.headSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(randomCharacterContent[iterator - start].Key.characterRarity), false);
                     ++count;
                     hasContent = true;
                     break;
@@ -246,11 +251,11 @@ public class TrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
         if (!hasContent && count < _unlockables.Length)
         {
             IList<KeyValuePair<BusinessData, double>> randomBusinessContent = _seasonalStoreCrateData.crateData.GetRandomBusinessByRarity(ItemRarity.Common);
-            for (iterator = count; iterator < _unlockables.Length; ++iterator)
+            for (iterator = count, start = count; iterator < _unlockables.Length; ++iterator)
             {
-                if (iterator < randomBusinessContent.Count)
+                if (iterator - start < randomBusinessContent.Count)
                 {
-                    _unlockables[iterator].Setup(randomBusinessContent[iterator].Key.smallIconSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(ItemRarity.Common), false);
+                    _unlockables[iterator].Setup(randomBusinessContent[iterator - start].Key.smallIconSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(ItemRarity.Common), false);
                     ++count;
                     hasContent = true;
                     break;
@@ -263,11 +268,11 @@ public class TrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
         if (count < _unlockables.Length)
         {
             IList<KeyValuePair<CharacterData, double>> randomCharacterContent = _seasonalStoreCrateData.crateData.GetRandomCharacterCardsByRarity(ItemRarity.Epic);
-            for (iterator = count; iterator < _unlockables.Length; ++iterator)
+            for (iterator = count, start = count - epicCharacterCardsShown; iterator < _unlockables.Length; ++iterator)
             {
-                if (iterator < randomCharacterContent.Count)
+                if (iterator - start < randomCharacterContent.Count)
                 {
-                    _unlockables[iterator].Setup(randomCharacterContent[iterator].Key.headSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(randomCharacterContent[iterator].Key.characterRarity), false);
+                    _unlockables[iterator].Setup(randomCharacterContent[iterator - start].Key.headSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(randomCharacterContent[iterator - start].Key.characterRarity), false);
                     ++count;
                 }
             }
@@ -276,11 +281,11 @@ public class TrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
         if (count < _unlockables.Length)
         {
             IList<KeyValuePair<BusinessData, double>> randomBusinessContent = _seasonalStoreCrateData.crateData.GetRandomBusinessByRarity(ItemRarity.Epic);
-            for (iterator = count; iterator < _unlockables.Length; ++iterator)
+            for (iterator = count, start = count - epicBusinessCardsShown; iterator < _unlockables.Length; ++iterator)
             {
-                if (iterator < randomBusinessContent.Count)
+                if (iterator - start < randomBusinessContent.Count)
                 {
-                    _unlockables[iterator].Setup(randomBusinessContent[iterator].Key.smallIconSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(ItemRarity.Common), false);
+                    _unlockables[iterator].Setup(randomBusinessContent[iterator - start].Key.smallIconSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(ItemRarity.Common), false);
                     ++count;
                 }
             }
