@@ -126,6 +126,12 @@ public class AdsAndSettingsJobTests
 		Assert.Contains("\"liquors\":5.0", saved.Replace(" ", ""));
 		// The crew comes back after the interval of the ad settings (10 minutes).
 		AssertNear(DateTime.Now.AddMinutes(10), SavedTime(saved, "liquorAdAvailableTime"));
+
+		// Started again before the interval is over, the crew comes back once it is.
+		PlayerRun.ChangeSave(save, userData => userData.SetProperty(DateTime.Now.AddSeconds(8), "liquorAdAvailableTime"));
+		string again = PlayerRun.Run(save, "game", "list ScreenManager/MapScreen/BusinessList", "wait 10", "list ScreenManager/MapScreen/BusinessList", "quit");
+		Assert.DoesNotContain("LiquorAdCameraCrew", again.Substring(0, again.LastIndexOf("> list ScreenManager/MapScreen")));
+		Assert.Contains("LiquorAdCameraCrew", again.Substring(again.LastIndexOf("> list ScreenManager/MapScreen")));
 	}
 
 	[Fact]

@@ -32,6 +32,9 @@ public class LiquorAdController : MonoBehaviour, IVideoAdHandler, IRewardedVideo
     else if (!AdAvailable() && SeasonRequirementMet()) {
       RescheduleTimerTrigger();
     }
+    else if (SeasonRequirementMet()) {
+      CreateTimerTrigger();
+    }
   }
 
   public void AddCameraCrewParent(ICameraCrewParent cameraCrewParent)
@@ -70,6 +73,7 @@ public class LiquorAdController : MonoBehaviour, IVideoAdHandler, IRewardedVideo
   public void OnVideoWatchCanceled() {
     RemoveCameraCrew();
     UpdateAvailableAdTime();
+    CreateTimerTrigger();
   }
 
   public void SimulateTime(float seconds)
