@@ -526,6 +526,8 @@ public class CrateDialog : DialogBase, ICrateDialog
             }
             else
             {
+                _tapArea.interactable = false;
+                _readyForBackButton = false;
                 _closeCoroutine = StartCoroutine(CloseSequence());
             }
         }
