@@ -227,6 +227,17 @@ namespace SoltaVex.Screens
 
 			Vector3 contentPosition = _screenScroller.content.InverseTransformPoint(Core.RectTransformExtensions.GetWorldRect(go.transform as RectTransform).center);
 
+			if (_scrollingCoroutine != null)
+			{
+				StopCoroutine(_scrollingCoroutine);
+				_scrollingCoroutine = null;
+				if (_scrollCompleteCallback != null)
+				{
+					_scrollCompleteCallback();
+					_scrollCompleteCallback = null;
+				}
+			}
+
 			yield return StartCoroutine(ScrollToCenter(contentPosition));
 		}
 
