@@ -58,6 +58,8 @@ public class BuyAutoCollectDialog : DialogBase, IConfirmPurchaseDialog, IDuplica
 
     private ActiveBusinessData _activeBusinessData;
 
+    private string _requirementBaseText;
+
     private System.Action _onClickAction;
 
     #region Public Properties
@@ -110,6 +112,8 @@ public class BuyAutoCollectDialog : DialogBase, IConfirmPurchaseDialog, IDuplica
             _requirementText.text = string.Format("Req: {0} lvl {1}", _activeBusinessData.businessData.displayName, _activeBusinessData.requiredBusinessLevel);
         }
 
+        _requirementBaseText = _requirementText.text;
+
         _buyCardsText.text = DataManager.instance.uiLocalizationSettings.buyCards.GetLocalized();
         _upgradeText.text = DataManager.instance.uiLocalizationSettings.upgrade.GetLocalized();
         _unlockText.text = DataManager.instance.uiLocalizationSettings.buyTrunks.GetLocalized();
@@ -137,7 +141,7 @@ public class BuyAutoCollectDialog : DialogBase, IConfirmPurchaseDialog, IDuplica
             _checkBox.SetActive(true);
             _lockIcon.SetActive(false);
             _businessIcon.material = null;
-            _requirementText.text = string.Format("<#000000FF>{0}", _requirementText.text);
+            _requirementText.text = string.Format("<#000000FF>{0}", _requirementBaseText);
         }
         else if (!_activeBusinessData.doesMeetAutoCollectRequirements)
         {
@@ -168,11 +172,11 @@ public class BuyAutoCollectDialog : DialogBase, IConfirmPurchaseDialog, IDuplica
             _businessIcon.material.SetFloat("_GrayscaleAmount", 1f);
             _checkBox.SetActive(false);
             _lockIcon.SetActive(true);
-            _requirementText.text = string.Format("<#900000FF>{0}", _requirementText.text);
+            _requirementText.text = string.Format("<#900000FF>{0}", _requirementBaseText);
         }
         else if(!userCanAffordItem)
         {
-            _requirementText.text = string.Format("<#000000FF>{0}", _requirementText.text);
+            _requirementText.text = string.Format("<#000000FF>{0}", _requirementBaseText);
             _lockedObject.SetActive(true);
             _checkBox.SetActive(true);
             _lockIcon.SetActive(false);
