@@ -439,7 +439,7 @@ public class TimerService : ServiceBase
 
         if (paused)
         {
-            _lostFocusTime = now;
+            _lostFocusTime = DateTime.Now;
         }
         else
         {
