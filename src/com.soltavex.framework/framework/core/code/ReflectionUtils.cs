@@ -215,7 +215,7 @@ namespace SoltaVex.Core
                 args = new object[]{ };
             }
 
-            MethodInfo method = classType.GetMethod(methodName, args.Select(x => x.GetType()).ToArray()).MakeGenericMethod(typeParameter);
+            MethodInfo method = classType.GetMethods().First(m => m.Name == methodName && m.IsGenericMethodDefinition && m.GetParameters().Length == args.Length).MakeGenericMethod(typeParameter);
 
             return (returnT)method.Invoke(caller, args);
         }
@@ -253,7 +253,7 @@ namespace SoltaVex.Core
             {
                 args = new object[]{ };
             }
-            MethodInfo method = classType.GetMethod(methodName, args.Select(x => x.GetType()).ToArray()).MakeGenericMethod(typeParameter);
+            MethodInfo method = classType.GetMethods().First(m => m.Name == methodName && m.IsGenericMethodDefinition && m.GetParameters().Length == args.Length).MakeGenericMethod(typeParameter);
 
             method.Invoke(caller, args);
         }
