@@ -6,6 +6,7 @@ namespace SoltaVex.Core
 	using UnityEngine;
 	using UnityEngine.Serialization;
 
+	[Serializable]
 	public class SerializableDictionary <TKey, TValue> : 
 		IEnumerable<KeyValuePair<TKey, TValue>>, 
 		ICollection<KeyValuePair<TKey, TValue>>, 
@@ -50,7 +51,8 @@ namespace SoltaVex.Core
 			}
 			set {
 				if (!keys.Contains(key)) {
-					throw new KeyNotFoundException("Attempt to set a key " + key + " was attempted and not found");
+					Add(key, value);
+					return;
 				}
 				this.values[this.keys.IndexOf(key)] = value;
 			}
