@@ -194,8 +194,11 @@ public class CardListItem : MonoBehaviour, IDuplicatable
         } 
 		else 
 		{
-			_progressBar.progress = 0f;
-			_progressText.text = "0";
+			if (_progressBar != null)
+			{
+				_progressBar.progress = 0f;
+				_progressText.text = "0";
+			}
         }
     }
 
