@@ -98,7 +98,7 @@ public static class CSVUtility
 
             if ( entryDictionary.TryGetValue(field.Name, out lookupValue) )
             {
-                field.SetValue(obj, lookupValue);
+                field.SetValue(obj, field.FieldType.IsEnum ? Enum.Parse(field.FieldType, lookupValue) : Convert.ChangeType(lookupValue, field.FieldType));
             }
         }
     }
