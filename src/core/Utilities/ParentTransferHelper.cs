@@ -39,7 +39,7 @@ public class ParentTransferHelper : MonoBehaviour
             _target.SetSiblingIndex(_oldSiblingIndex);
             _ownership[target] = null;
         }
-        else if (_ownership[target] != this && _ownership[target]._oldParent == _reparentedTo)
+        else if (_ownership[target] != this && _ownership[target] != null && _ownership[target]._oldParent == _reparentedTo)
         {
             _ownership[target]._oldParent = _oldParent;
             _ownership[target]._oldSiblingIndex = _oldSiblingIndex;
