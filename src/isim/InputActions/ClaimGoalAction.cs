@@ -13,7 +13,7 @@ namespace SoltaVex.Simulator
         {
             bool old = available;
             available = GoalService.instance.hasClaimableGoal;
-            return old;
+            return old != available;
         }
         
         public override void Perform()
