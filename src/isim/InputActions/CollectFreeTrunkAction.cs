@@ -21,9 +21,9 @@ namespace SoltaVex.Simulator
                     available = UserData.current.timeUntilFreeCrate.TotalSeconds <= 0.0;
                 }
             }
-            else return old;
+            else return false;
             
-            return old;
+            return old != available;
         }
         
         public override void Perform()
