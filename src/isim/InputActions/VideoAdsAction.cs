@@ -14,7 +14,7 @@ namespace SoltaVex.Simulator
             bool old = available;
 
             available = !Singleton<DataManager>.instance.adBonusData.IsBonusActive();
-            return old;
+            return old != available;
         }
         
         public override void Perform()
