@@ -101,7 +101,7 @@ public class UpgradePerkItem : MonoBehaviour
 
 			case UpgradePerkType.Discount:
 				float businessDiscountMultiplier = business.discountMultiplier;
-				float nextLevelDiscountMultiplier = business.GetDiscountMultiplier(business.level + 1);
+				float nextLevelDiscountMultiplier = business.GetDiscountMultiplier(business.cardUpgradeLevel + 1);
 
 				_leftIcon.sprite = DataManager.instance.coreConfigurationData.discountPerkIcon.asset;
 				_currentValue.text = string.Format("x{0}", businessDiscountMultiplier);
