@@ -119,7 +119,12 @@ public class NotificationManager : MonoBehaviour
         if (_registeredNotifications.ContainsKey(tag))
         {
             _registeredNotifications[tag].callback += callback;
+            bool? previousState = _registeredNotifications[tag].state;
             CheckNotifications(new List<string> { tag });
+            if (callback != null && previousState.HasValue && previousState == _registeredNotifications[tag].state)
+            {
+                callback(previousState.Value);
+            }
         }
     }
 
