@@ -550,6 +550,10 @@ public class MapScreen : ScreenBase {
         _businessSparkleSequenceActive = true;
         yield return new WaitForEndOfFrame();
         MapPanelItem mapPanel = GetMapPanelItem(business.businessData);
+        if (null == mapPanel) {
+            _businessSparkleSequenceActive = false;
+            yield break;
+        }
         List<MapPanelItem> mapPanelList = new List<MapPanelItem>();
         mapPanelList.Add(mapPanel);
         mapPanel.StartBusinessSparkle();
@@ -618,6 +622,10 @@ public class MapScreen : ScreenBase {
         _businessSparkleSequenceActive = true;
         yield return new WaitForEndOfFrame();
         MapPanelItem mapPanel = GetMapPanelItem(business.businessData);
+        if (null == mapPanel) {
+            _businessSparkleSequenceActive = false;
+            yield break;
+        }
         mapPanel.StartBusinessSparkle();
 
         GoalService.instance.HideGoal();
@@ -773,7 +781,7 @@ public class MapScreen : ScreenBase {
         yield return new WaitForEndOfFrame();
 
         MapPanelItem mapPanel = GetMapPanelItem(businessToBuild.businessData);
-        while(mapPanel.inNewBusinessPresentation || mapPanel.inNewBusinessPlotPoint) {
+        while(null != mapPanel && (mapPanel.inNewBusinessPresentation || mapPanel.inNewBusinessPlotPoint)) {
             yield return null;
         }
 
