@@ -42,12 +42,12 @@ namespace SoltaVex.Core
 			if (ConnectionTester.isConnected)
 			{
 				Debug.Log("Going to download bundle: " + path);
-				foreach (var depBundle in manifest.GetAllDependencies(bundleName))
+				foreach (var depBundle in new List<string>(manifest.GetAllDependencies(bundleName)) { bundleName })
 				{
-					var url = _pathToBundles + bundleName;
+					var url = _pathToBundles + depBundle;
 					Debug.Log("Downloading bundle: " + url);
 
-					using (WWW www = WWW.LoadFromCacheOrDownload(url, manifest.GetAssetBundleHash(bundleName)))
+					using (WWW www = WWW.LoadFromCacheOrDownload(url, manifest.GetAssetBundleHash(depBundle)))
 					{
 						yield return www;
 
@@ -58,11 +58,14 @@ namespace SoltaVex.Core
 								onError(new WebException("[OnlineAssetSource] url " + url + " failed with error while attempting to download, and no previously cached download was available: " + www.error));
 							}
 						}
+						else
+						{
+							bundlesDownloaded.Add(depBundle);
+						}
 					}
 				}
 			}
 
-			bundlesDownloaded.Add(bundleName);
             if (onBundlesDownloaded != null)
 				onBundlesDownloaded(bundlesDownloaded);
 		}
