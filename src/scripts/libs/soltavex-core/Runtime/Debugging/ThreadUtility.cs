@@ -84,7 +84,13 @@ namespace SoltaVex.Services.Debugging
 		{
 			_mainThreadId = Thread.CurrentThread.ManagedThreadId;
 
-			while (true)
+			int count;
+			lock (_queue)
+			{
+				count = _queue.Count;
+			}
+
+			while (count-- > 0)
 			{
 				Action action;
 				lock (_queue)
