@@ -118,14 +118,12 @@ public class CoryManager : MonoBehaviour
 
     public bool IsAnimatingOnBusiness(BusinessData businessData)
     {
-        if (_automatedBusinesses != null)
+        if (_automatedBusinesses != null && _automatedBusinesses.Length > 0)
         {
-            if (_index > 0 && _index < _automatedBusinesses.Length)
+            int currentIndex = (_index + _automatedBusinesses.Length - 1) % _automatedBusinesses.Length;
+            if (_automatedBusinesses[currentIndex] == businessData)
             {
-                if (_automatedBusinesses[_index] == businessData)
-                {
-                    return true;
-                }
+                return true;
             }
         }
         return false;
