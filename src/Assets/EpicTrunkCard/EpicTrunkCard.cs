@@ -94,7 +94,12 @@ public class EpicTrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
         }
 
         int j;
+        int start;
         int collectiblesAdded = 0;
+        int epicCardsShown = 0;
+        int epicBusinessesShown = 0;
+        int rareCardsShown = 0;
+        int rareBusinessesShown = 0;
         bool itemAdded = false;
 
         var epicUnlocks = _seasonalStoreCrateData.crateData.GetCharacterUnlocksByRarity(ItemRarity.Rare);
@@ -111,11 +116,11 @@ public class EpicTrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
         if (!itemAdded && collectiblesAdded < _unlockables.Length)
         {
             var epicUnlockDrop = _seasonalStoreCrateData.crateData.GetRandomCharacterUnlocksByRarity(ItemRarity.Rare);
-            for (j = collectiblesAdded; j < _unlockables.Length; j++)
+            for (j = collectiblesAdded, start = collectiblesAdded; j < _unlockables.Length; j++)
             {
-                if (j < epicUnlockDrop.Count)
+                if (j - start < epicUnlockDrop.Count)
                 {
-                    _unlockables[j].Setup(epicUnlockDrop[j].Key.headSprite, DataManager.instance.coreConfigurationData.characterUnlockCardBacking, true);
+                    _unlockables[j].Setup(epicUnlockDrop[j - start].Key.headSprite, DataManager.instance.coreConfigurationData.characterUnlockCardBacking, true);
                     collectiblesAdded++;
                     itemAdded = true;
                     break;
@@ -127,11 +132,11 @@ public class EpicTrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
         if (collectiblesAdded < _unlockables.Length)
         {
             epicUnlocks = _seasonalStoreCrateData.crateData.GetCharacterUnlocksByRarity(ItemRarity.Common);
-            for (j = collectiblesAdded; j < _unlockables.Length; j++)
+            for (j = collectiblesAdded, start = collectiblesAdded; j < _unlockables.Length; j++)
             {
-                if (j < epicUnlocks.Count)
+                if (j - start < epicUnlocks.Count)
                 {
-                    _unlockables[j].Setup(epicUnlocks[j].headSprite, DataManager.instance.coreConfigurationData.characterUnlockCardBacking, true);
+                    _unlockables[j].Setup(epicUnlocks[j - start].headSprite, DataManager.instance.coreConfigurationData.characterUnlockCardBacking, true);
                     collectiblesAdded++;
                     itemAdded = true;
                 }
@@ -141,11 +146,11 @@ public class EpicTrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
         if (!itemAdded && collectiblesAdded < _unlockables.Length)
         {
             var epicUnlockDrop = _seasonalStoreCrateData.crateData.GetRandomCharacterUnlocksByRarity(ItemRarity.Common);
-            for (j = collectiblesAdded; j < _unlockables.Length; j++)
+            for (j = collectiblesAdded, start = collectiblesAdded; j < _unlockables.Length; j++)
             {
-                if (j < epicUnlockDrop.Count)
+                if (j - start < epicUnlockDrop.Count)
                 {
-                    _unlockables[j].Setup(epicUnlockDrop[j].Key.headSprite, DataManager.instance.coreConfigurationData.characterUnlockCardBacking, true);
+                    _unlockables[j].Setup(epicUnlockDrop[j - start].Key.headSprite, DataManager.instance.coreConfigurationData.characterUnlockCardBacking, true);
                     collectiblesAdded++;
                     itemAdded = true;
                     break;
@@ -157,12 +162,13 @@ public class EpicTrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
         if (collectiblesAdded < _unlockables.Length)
         {
             var randomCards = _seasonalStoreCrateData.crateData.GetRandomCharacterCardsByRarity(ItemRarity.Epic);
-            for (j = collectiblesAdded; j < _unlockables.Length; j++)
+            for (j = collectiblesAdded, start = collectiblesAdded; j < _unlockables.Length; j++)
             {
-                if (j < randomCards.Count)
+                if (j - start < randomCards.Count)
                 {
-                    _unlockables[j].Setup(randomCards[j].Key.headSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(ItemRarity.Epic), false);
+                    _unlockables[j].Setup(randomCards[j - start].Key.headSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(ItemRarity.Epic), false);
                     collectiblesAdded++;
+                    epicCardsShown++;
                     itemAdded = true;
                     break;
                 }
@@ -172,12 +178,13 @@ public class EpicTrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
         if (!itemAdded && collectiblesAdded < _unlockables.Length)
         {
             var randomBusinesses = _seasonalStoreCrateData.crateData.GetRandomBusinessByRarity(ItemRarity.Epic);
-            for (j = collectiblesAdded; j < _unlockables.Length; j++)
+            for (j = collectiblesAdded, start = collectiblesAdded; j < _unlockables.Length; j++)
             {
-                if (j < randomBusinesses.Count)
+                if (j - start < randomBusinesses.Count)
                 {
-                    _unlockables[j].Setup(randomBusinesses[j].Key.smallIconSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(ItemRarity.Epic), false);
+                    _unlockables[j].Setup(randomBusinesses[j - start].Key.smallIconSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(ItemRarity.Epic), false);
                     collectiblesAdded++;
+                    epicBusinessesShown++;
                     itemAdded = true;
                     break;
                 }
@@ -189,12 +196,13 @@ public class EpicTrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
         if (collectiblesAdded < _unlockables.Length)
         {
             var randomCards = _seasonalStoreCrateData.crateData.GetRandomCharacterCardsByRarity(ItemRarity.Rare);
-            for (j = collectiblesAdded; j < _unlockables.Length; j++)
+            for (j = collectiblesAdded, start = collectiblesAdded; j < _unlockables.Length; j++)
             {
-                if (j < randomCards.Count)
+                if (j - start < randomCards.Count)
                 {
-                    _unlockables[j].Setup(randomCards[j].Key.headSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(randomCards[j].Key.characterRarity), false);
+                    _unlockables[j].Setup(randomCards[j - start].Key.headSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(randomCards[j - start].Key.characterRarity), false);
                     collectiblesAdded++;
+                    rareCardsShown++;
                     itemAdded = true;
                     break;
                 }
@@ -204,12 +212,13 @@ public class EpicTrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
         if (!itemAdded && collectiblesAdded < _unlockables.Length)
         {
             var randomBusinesses = _seasonalStoreCrateData.crateData.GetRandomBusinessByRarity(ItemRarity.Rare);
-            for (j = collectiblesAdded; j < _unlockables.Length; j++)
+            for (j = collectiblesAdded, start = collectiblesAdded; j < _unlockables.Length; j++)
             {
-                if (j < randomBusinesses.Count)
+                if (j - start < randomBusinesses.Count)
                 {
-                    _unlockables[j].Setup(randomBusinesses[j].Key.smallIconSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(ItemRarity.Rare), false);
+                    _unlockables[j].Setup(randomBusinesses[j - start].Key.smallIconSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(ItemRarity.Rare), false);
                     collectiblesAdded++;
+                    rareBusinessesShown++;
                     itemAdded = true;
                     break;
                 }
@@ -220,11 +229,11 @@ public class EpicTrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
         if (collectiblesAdded < _unlockables.Length)
         {
             var randomCards = _seasonalStoreCrateData.crateData.GetRandomCharacterCardsByRarity(ItemRarity.Rare);
-            for (j = collectiblesAdded; j < _unlockables.Length; j++)
+            for (j = collectiblesAdded, start = collectiblesAdded - rareCardsShown; j < _unlockables.Length; j++)
             {
-                if (j < randomCards.Count)
+                if (j - start < randomCards.Count)
                 {
-                    _unlockables[j].Setup(randomCards[j].Key.headSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(randomCards[j].Key.characterRarity), false);
+                    _unlockables[j].Setup(randomCards[j - start].Key.headSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(randomCards[j - start].Key.characterRarity), false);
                     collectiblesAdded++;
                     itemAdded = true;
                     break;
@@ -235,11 +244,11 @@ public class EpicTrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
         if (!itemAdded && collectiblesAdded < _unlockables.Length)
         {
             var randomBusinesses = _seasonalStoreCrateData.crateData.GetRandomBusinessByRarity(ItemRarity.Rare);
-            for (j = collectiblesAdded; j < _unlockables.Length; j++)
+            for (j = collectiblesAdded, start = collectiblesAdded - rareBusinessesShown; j < _unlockables.Length; j++)
             {
-                if (j < randomBusinesses.Count)
+                if (j - start < randomBusinesses.Count)
                 {
-                    _unlockables[j].Setup(randomBusinesses[j].Key.smallIconSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(ItemRarity.Rare), false);
+                    _unlockables[j].Setup(randomBusinesses[j - start].Key.smallIconSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(ItemRarity.Rare), false);
                     collectiblesAdded++;
                     itemAdded = true;
                     break;
@@ -252,11 +261,11 @@ public class EpicTrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
         if (collectiblesAdded < _unlockables.Length)
         {
             var randomCards = _seasonalStoreCrateData.crateData.GetRandomCharacterCardsByRarity(ItemRarity.Epic);
-            for (j = collectiblesAdded; j < _unlockables.Length; j++)
+            for (j = collectiblesAdded, start = collectiblesAdded - epicCardsShown; j < _unlockables.Length; j++)
             {
-                if (j < randomCards.Count)
+                if (j - start < randomCards.Count)
                 {
-                    _unlockables[j].Setup(randomCards[j].Key.headSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(randomCards[j].Key.characterRarity), false);
+                    _unlockables[j].Setup(randomCards[j - start].Key.headSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(randomCards[j - start].Key.characterRarity), false);
                     collectiblesAdded++;
                 }
             }
@@ -264,11 +273,11 @@ public class EpicTrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
         if (collectiblesAdded < _unlockables.Length)
         {
             var randomBusinesses = _seasonalStoreCrateData.crateData.GetRandomBusinessByRarity(ItemRarity.Epic);
-            for (j = collectiblesAdded; j < _unlockables.Length; j++)
+            for (j = collectiblesAdded, start = collectiblesAdded - epicBusinessesShown; j < _unlockables.Length; j++)
             {
-                if (j < randomBusinesses.Count)
+                if (j - start < randomBusinesses.Count)
                 {
-                    _unlockables[j].Setup(randomBusinesses[j].Key.smallIconSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(ItemRarity.Common), false);
+                    _unlockables[j].Setup(randomBusinesses[j - start].Key.smallIconSprite, DataManager.instance.coreConfigurationData.GetCardBackingForRarity(ItemRarity.Common), false);
                     collectiblesAdded++;
                 }
             }
