@@ -9,7 +9,9 @@ public class TradeService : ServiceBase
     {
         get
         {
-            return _instance ?? (_instance = FindObjectOfType<TradeService>());
+            if (_instance == null)
+                _instance = FindObjectOfType<TradeService>();
+            return _instance;
         }
     }
     public TimerService.TimerEventRequest tradeIntervalTimer
