@@ -11,7 +11,9 @@ public class BossEventService : ServiceBase
 
     public static BossEventService instance {
         get {
-            return _instance ?? (_instance = FindObjectOfType<BossEventService>());
+            if (_instance == null)
+                _instance = FindObjectOfType<BossEventService>();
+            return _instance;
         }
     }
     public TimerService.TimerEventRequest bossEventIntervalTimer {
