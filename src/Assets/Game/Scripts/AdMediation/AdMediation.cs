@@ -15,7 +15,8 @@ public class AdMediation : ServiceBase
 	{
 		get
 		{
-			_instance = _instance ?? FindObjectOfType<AdMediation>();
+			if (_instance == null)
+				_instance = FindObjectOfType<AdMediation>();
 			return _instance;
 		}
 	}
