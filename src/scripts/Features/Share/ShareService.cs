@@ -9,7 +9,8 @@ public class ShareService : ServiceBase
     {
         get
         {
-			_instance = _instance ?? FindObjectOfType<ShareService>();
+			if (_instance == null)
+				_instance = FindObjectOfType<ShareService>();
 			return _instance;
         }
     }
