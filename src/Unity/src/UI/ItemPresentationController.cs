@@ -22,7 +22,8 @@ public class ItemPresentationController : MonoBehaviour
     {
         get
         {
-            _instance = _instance ?? FindObjectOfType(typeof(ItemPresentationController)) as ItemPresentationController;
+            if (_instance == null)
+                _instance = FindObjectOfType(typeof(ItemPresentationController)) as ItemPresentationController;
             return _instance;
         }
 
