@@ -18,7 +18,17 @@ public class OfferwallConfigurationData : ScriptableObject
     [SerializeField]
     private string _testSid = string.Empty;
 
-    public string appId { get { return _androidAppId; } }
+    public string appId
+    {
+        get
+        {
+#if UNITY_IOS
+            return _iosAppId;
+#else
+            return _androidAppId;
+#endif
+        }
+    }
     public string eventName { get { return _prodEventName; } }
     public bool useTestSid { get { return _useTestSid; } }
     public string testSid { get { return _useTestSid ? _testSid : string.Empty; } }
