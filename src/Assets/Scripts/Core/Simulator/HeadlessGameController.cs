@@ -58,6 +58,8 @@ namespace SoltaVex.Simulator
 
             base.Awake();
 
+            if (instance != this) { return; }
+
             SoltaVex.GenericStore.GenericStore.instance.AddStoreService(new BackendServiceCallStoreWrapper());
             SoltaVex.GenericStore.GenericStore.instance.AddStoreService(new SoltaVex.GenericStore.LocalStoreService(null));
 
