@@ -72,14 +72,14 @@ public class LevelUpDialog : DialogBase
             _payoutUpgradePerkItem.transform.SetParent(_upgradePerkItemContainer, false);
         }
 
-        if (_business.timerReductionMultiplier > 1 || _business.GetTimerReductionMultiplier(_business.level + 1) > 1)
+        if (_business.timerReductionMultiplier > 1 || _business.GetTimerReductionMultiplier(_business.cardUpgradeLevel + 1) > 1)
         {
             _timerReductionUpgradePerkItem = Instantiate(_upgradePerkItemPrefab).GetComponent<UpgradePerkItem>();
             _timerReductionUpgradePerkItem.Setup(_business, UpgradePerkType.TimerReduction, true);
             _timerReductionUpgradePerkItem.transform.SetParent(_upgradePerkItemContainer, false);
         }
 
-        if (_business.discountMultiplier > 1 || _business.GetDiscountMultiplier(_business.level + 1) > 1)
+        if (_business.discountMultiplier > 1 || _business.GetDiscountMultiplier(_business.cardUpgradeLevel + 1) > 1)
         {
             _discountUpgradePerkItem = Instantiate(_upgradePerkItemPrefab).GetComponent<UpgradePerkItem>();
             _discountUpgradePerkItem.Setup(_business, UpgradePerkType.Discount, true);
