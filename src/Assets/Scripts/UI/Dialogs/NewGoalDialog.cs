@@ -29,7 +29,7 @@ public class NewGoalDialog : DialogBase
         double goalAmount = goalTargetData.GetRequiredAmount(ref payoutPerSecond);
         if (goalTargetData.cashCollectRequired > 0
             || goalTargetData.liquorCollectRequired > 0
-            || (goalTargetData.dynamicCashCollectRequired != null && goalTargetData.dynamicCashCollectRequired.Evaluate(null, false) > 0))
+            || (goalTargetData.dynamicCashCollectRequired != null && UserData.current.GetGoalDynamicCashRequired(goalTargetData) > 0))
         {
             payoutPerSecond = 0;
         }
