@@ -56,7 +56,6 @@ public class SimulatedCrate {
                 if(quantityToAdd > 0)
                 {
                     //Sim: ignoring CrateService PlayRewardEffect stuff                   
-                    double pbal = UserData.current.cash;
                     reward.RewardPlayer(quantityToAdd, string.Empty, string.Empty);
                 }
                 
@@ -64,7 +63,6 @@ public class SimulatedCrate {
             else if (crateContentType == CrateContentType.Liquors)
             {
                 //Sim: ignoring CrateService PlayRewardEffect stuff
-                double pbal = UserData.current.liquors;
                 reward.RewardPlayer(quantityToAdd, string.Empty, string.Empty);
                 
                 
@@ -72,7 +70,6 @@ public class SimulatedCrate {
             else if (crateContentType == CrateContentType.HashCoins)
             {
                 //Sim: ignoring CrateService PlayRewardEffect stuff
-                double pbal = UserData.current.hashCoins;                    
                 reward.RewardPlayer(quantityToAdd, string.Empty, string.Empty);
             }            
         }

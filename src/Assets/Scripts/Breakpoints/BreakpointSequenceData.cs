@@ -74,9 +74,7 @@ public class BreakpointSequenceData
         }
         else
         {
-            CrateItemDataBase crateItemdataBase = _crateReward;
-            double rewardAmount2 = _rewardAmount;
-            crateItemdataBase.RewardPlayer(rewardAmount2, "Breakpoint", subSource, string.Empty, string.Empty, _customerCount);
+            _crateReward.RewardPlayer(_rewardAmount, "Breakpoint", subSource, string.Empty, string.Empty, _customerCount);
         }
     }
 
