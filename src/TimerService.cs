@@ -222,13 +222,13 @@ public class TimerService : ServiceBase
 
     public bool DeleteEventRequest(TimerEventRequest eventRequest)
     {
-        bool theEraMaiCheSemu = false;
+        bool foundAndDeleted = false;
 
         List<TimerEventRequest> listByDate;
 
         if (_registeredEvents.TryGetValue(eventRequest.scheduledTime, out listByDate))
         {
-            theEraMaiCheSemu = listByDate.Remove(eventRequest);
+            foundAndDeleted = listByDate.Remove(eventRequest);
             // remove node if event list is empty
             if (listByDate.Count == 0)
             {
@@ -236,7 +236,7 @@ public class TimerService : ServiceBase
             }
         }
 
-        return theEraMaiCheSemu;
+        return foundAndDeleted;
     }
 
     public void CancelTrigger(ref TimerEventRequest trigger)
@@ -251,14 +251,14 @@ public class TimerService : ServiceBase
 
     public IEnumerable<TimerEventRequest> GetAllTimerEventRequests()
     {
-        List<TimerEventRequest> gingaLill = new List<TimerEventRequest>();
+        List<TimerEventRequest> allRequests = new List<TimerEventRequest>();
 
         foreach (KeyValuePair<DateTime, List<TimerEventRequest>> entry in _registeredEvents)
         {
-            gingaLill.AddRange(entry.Value);
+            allRequests.AddRange(entry.Value);
         }
 
-        return gingaLill;
+        return allRequests;
     }
 
     public void DumpPendingEvents()

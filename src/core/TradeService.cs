@@ -42,16 +42,16 @@ public class TradeService : ServiceBase
             return;
         if (resetTradeState)
             UserData.current.tradeState.Reset(false);
-        bool flag = false;
+        bool anyBusinessBuilt = false;
         foreach (Business business in UserData.current.businesses)
         {
             if (business.isBuilt)
             {
-                flag = true;
+                anyBusinessBuilt = true;
                 break;
             }
         }
-        if (!flag)
+        if (!anyBusinessBuilt)
         {
             foreach (Business business in UserData.current.businesses)
                 business.onBusinessBuilt += new Action<Business>(this.HandleBusinessBuilt);
@@ -149,7 +149,6 @@ public class TradeService : ServiceBase
     }
     private bool IsValidTradeData(TradeData tradeData)
     {
-        bool flag = true;
         if (tradeData.removeFromPoolWhenComplete && UserData.current.tradeState.HasCompletedTrade(tradeData))
             return false;
         if (!UserData.current.IsCharacterUnlocked(tradeData.tradeCharacter))
@@ -164,17 +163,17 @@ public class TradeService : ServiceBase
             return false;
         if (tradeData.takesCardData != null)
         {
-            bool flag1 = false;
+            bool isBusinessCard = false;
             Business businessForCardType = UserData.current.GetBusinessForCardType(tradeData.takesCardData.cardType);
             if (businessForCardType != null)
             {
-                flag1 = true;
+                isBusinessCard = true;
                 if (!businessForCardType.purchased)
                     return false;
                 if (UserData.current.cards.GetCardAmount(tradeData.takesCardData.cardType) < tradeData.takesQuantity)
                     return false;
             }
-            if (!flag1)
+            if (!isBusinessCard)
             {
                 Character characterForCardType = UserData.current.GetCharacterForCardType(tradeData.takesCardData.cardType);
                 if (characterForCardType == null || !UserData.current.IsCharacterUnlocked(characterForCardType))
@@ -183,6 +182,6 @@ public class TradeService : ServiceBase
                     return false;
             }
         }
-        return flag;
+        return true;
     }
 }

@@ -77,9 +77,9 @@ public static class CSVUtility
         string csvHeader = GetGenericCSVHeader<T>();
         csvLines.Add(csvHeader);
 
-        foreach (T businessData in objects)
+        foreach (T row in objects)
         {
-            csvLines.Add(businessData.GetCSVOutput());
+            csvLines.Add(row.GetCSVOutput());
         }
 
         File.WriteAllLines(filename, csvLines.ToArray());

@@ -18,8 +18,8 @@ namespace SoltaVex.Simulator
             available = !_business.hasAutoCollect;
             if(available)
             {
-                var foo = SeasonService.instance.currentSeasonData.GetActiveBusinessData(_business.businessData);
-                available = foo != null && foo.canPurchaseAutoCollect;
+                var activeBusinessData = SeasonService.instance.currentSeasonData.GetActiveBusinessData(_business.businessData);
+                available = activeBusinessData != null && activeBusinessData.canPurchaseAutoCollect;
             }
 
             return old != available;

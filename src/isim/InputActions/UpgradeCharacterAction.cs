@@ -6,9 +6,9 @@ namespace SoltaVex.Simulator
     {
         CharacterData _characterData;
         
-        public UpgradeCharacterAction(CharacterData biz) : base(Category.Upgrade, ConditionType.CashCost | ConditionType.LiquorCost | ConditionType.CardCost, ConditionBehavior.Dynamic)
+        public UpgradeCharacterAction(CharacterData characterData) : base(Category.Upgrade, ConditionType.CashCost | ConditionType.LiquorCost | ConditionType.CardCost, ConditionBehavior.Dynamic)
         {
-            _characterData = biz;
+            _characterData = characterData;
         }
         
         public override bool Refresh()

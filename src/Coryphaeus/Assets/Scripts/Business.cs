@@ -427,7 +427,7 @@ public class Business : BusinessBase
     {
         var timerDuration = businessData.GetTimerDuration(level, timerReductionMultiplier);
 
-        var areWeEven = (int)((finishingTime - _productionStartingTime).TotalSeconds / timerDuration);
+        var missedCycles = (int)((finishingTime - _productionStartingTime).TotalSeconds / timerDuration);
         if((finishingTime - _productionStartingTime).TotalSeconds < 0)
         {
             cyclesWithBonus = 0;
@@ -440,12 +440,12 @@ public class Business : BusinessBase
             var timeOfAdBonusEnd = finishingTime < adBonusTime ? finishingTime : adBonusTime;
 
             cyclesWithBonus = Math.Max(0, (int)((timeOfAdBonusEnd - _productionStartingTime).TotalSeconds / timerDuration));
-            cyclesWithoutBonus = areWeEven - cyclesWithBonus;
+            cyclesWithoutBonus = missedCycles - cyclesWithBonus;
         }
         else
         {
             cyclesWithBonus = 0;
-            cyclesWithoutBonus = areWeEven;
+            cyclesWithoutBonus = missedCycles;
         }
     }
     
@@ -554,7 +554,7 @@ public class Business : BusinessBase
 
     public void AwardIdleCash(double elapsedDuration, int bonusCycles, int noBonusCycles)
     {
-        bool wasIsActive = DataManager.instance.adBonusData.GetBonusModifier().isActive;
+        bool bonusWasActive = DataManager.instance.adBonusData.GetBonusModifier().isActive;
         
         if (bonusCycles > 0)
         {
@@ -574,7 +574,7 @@ public class Business : BusinessBase
         }
 
         // Just to get back to how it was before farming
-        if (wasIsActive)
+        if (bonusWasActive)
         {
             DataManager.instance.adBonusData.GetBonusModifier().Activate(); // set for ad bonus
         }

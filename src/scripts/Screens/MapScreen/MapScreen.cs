@@ -193,10 +193,10 @@ public class MapScreen : ScreenBase {
         }
 
         // Setup Ambient Sound
-        float amb = DataManager.instance.audioConfigurationData.mapScreenAmbience.asset.length * Random.value;
+        float ambientStartTime = DataManager.instance.audioConfigurationData.mapScreenAmbience.asset.length * Random.value;
         _ambientSound = AudioController.instance.PlaySound(DataManager.instance.audioConfigurationData.mapScreenAmbience.asset, 1f);
         _ambientSound.setLoop(true);
-        _ambientSound.setTime(amb);
+        _ambientSound.setTime(ambientStartTime);
 
         _coryAnimationReady = true;
         CoryManager.Instance.StartAutomationAnimation();

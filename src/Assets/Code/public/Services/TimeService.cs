@@ -181,12 +181,12 @@ namespace SoltaVex.Services.Time
             List<Timer> pendingTriggers = new List<Timer>();
             foreach (KeyValuePair<DateTime,List<Timer>> it in _registeredEvents)
             {
-                foreach(Timer regEvents in it.Value)
+                foreach(Timer timer in it.Value)
                 {
-                    regEvents.Update(now);
-                    if (regEvents.eventReady)
+                    timer.Update(now);
+                    if (timer.eventReady)
                     {
-                        pendingTriggers.Add(regEvents);
+                        pendingTriggers.Add(timer);
                     }
                 }
             }

@@ -30,9 +30,9 @@ public class PromoConfigurationData : ScriptableObject
         where T : PromoData
     {
         var promoDatas = _promoData.FindAll(match => match.asset != null && match.asset.GetType() == typeof(T));
-        var iconDataT = promoDatas.Find(match => predicate(match.asset as T));
+        var promoData = promoDatas.Find(match => predicate(match.asset as T));
             
-        return iconDataT != null ? iconDataT.asset as T : null;
+        return promoData != null ? promoData.asset as T : null;
     }
 
     public Coroutine PreloadAssets()

@@ -22,17 +22,17 @@ public class SeasonSummaryEvent : ELRIRAMentorEvent
 	public SeasonSummaryEvent(UserData userData)
 	: base("seasonSummary")
 	{
-		List<Business> landBusinesses =
+		List<Business> purchasedBusinesses =
 			new List<Business>(userData.businesses).FindAll(delegate(Business business) { return business.purchased; });
 		List<Character> purchasedCharacters = new List<Character>(userData.characters);
 		
 		_hashcoinsBalance = Convert.ToInt32(userData.hashCoins);
 		_liquorBalance = Convert.ToInt32(userData.liquors);
 		
-		_businessLevels = FormatString(GetStringData(landBusinesses, GetBusinessLevelData), BUSINESSES_SIZE);
+		_businessLevels = FormatString(GetStringData(purchasedBusinesses, GetBusinessLevelData), BUSINESSES_SIZE);
 		_characterLevels = FormatString(GetStringData(purchasedCharacters, GetCharacterLevelData), CHARACTERS_SIZE);
 		
-		_businessCards = FormatString(GetStringData(landBusinesses, GetBusinessCardData), BUSINESSES_SIZE);
+		_businessCards = FormatString(GetStringData(purchasedBusinesses, GetBusinessCardData), BUSINESSES_SIZE);
 		_characterCards = FormatString(GetStringData(purchasedCharacters, GetCharacterCardData), CHARACTERS_SIZE);
     }
 	

@@ -197,8 +197,8 @@ public class GoalTargetData : ScriptableObject
 			return DataManager.instance.uiLocalizationSettings.goalCardsCollectRequired.GetLocalized();
 		else if (businessDataForLevelGoal != null)
 		{
-			Business reward = UserData.current.GetBusinessFromBusinessData(businessDataForLevelGoal);
-			return DataManager.instance.uiLocalizationSettings.goalBusinessLevelRequired.FormatLocalized(reward.GetDisplayName(), businessLevelToReach);
+			Business business = UserData.current.GetBusinessFromBusinessData(businessDataForLevelGoal);
+			return DataManager.instance.uiLocalizationSettings.goalBusinessLevelRequired.FormatLocalized(business.GetDisplayName(), businessLevelToReach);
 		}
 		else if (numberOfBusinessLevelToReach != 0)
 			return DataManager.instance.uiLocalizationSettings.goalNumberOfBusinessLevelRequired.FormatLocalized(businessLevelToReach, numberOfBusinessLevelToReach);
@@ -211,8 +211,8 @@ public class GoalTargetData : ScriptableObject
 			return DataManager.instance.uiLocalizationSettings.goalNumberOfCharactersToUpgrade.FormatLocalized(numberOFCharactersToUpgrade, characterCardLevelToReach);
 		else if (businessToUpgrade != null && businessCardLevelToReach != 0)
 		{
-			Business reward = UserData.current.GetBusinessFromBusinessData(businessToUpgrade);
-			return DataManager.instance.uiLocalizationSettings.goalBusinessToUpgrade.FormatLocalized(reward.GetDisplayName(), businessCardLevelToReach);
+			Business business = UserData.current.GetBusinessFromBusinessData(businessToUpgrade);
+			return DataManager.instance.uiLocalizationSettings.goalBusinessToUpgrade.FormatLocalized(business.GetDisplayName(), businessCardLevelToReach);
 		}
 		else if (numberOFBusinessesToUpgrade != 0 && businessCardLevelToReach != 0)
 			return DataManager.instance.uiLocalizationSettings.goalNumberOfBusinessesToUpgrade.FormatLocalized(numberOFBusinessesToUpgrade, businessCardLevelToReach);
@@ -220,8 +220,8 @@ public class GoalTargetData : ScriptableObject
 			return DataManager.instance.uiLocalizationSettings.goalNumberOfCharacterUpgradesRequired.GetLocalized();
 		else if (businessToPurchaseAutoCollect != null)
 		{
-			Business reward = UserData.current.GetBusinessFromBusinessData(businessToPurchaseAutoCollect);
-			return DataManager.instance.uiLocalizationSettings.goalBusinessToPurchaseAutoCollect.FormatLocalized(reward.GetDisplayName());
+			Business business = UserData.current.GetBusinessFromBusinessData(businessToPurchaseAutoCollect);
+			return DataManager.instance.uiLocalizationSettings.goalBusinessToPurchaseAutoCollect.FormatLocalized(business.GetDisplayName());
 		}
 		else if (totalCustomersRequired > 0)
 			return DataManager.instance.uiLocalizationSettings.goalTotalCustomersRequired.FormatLocalized(totalCustomersRequired);
@@ -229,8 +229,8 @@ public class GoalTargetData : ScriptableObject
 			return DataManager.instance.uiLocalizationSettings.goalCustomersToPurchase.FormatLocalized(_customersToPurchase);
 		else if (numberOfCollect != 0)
 		{
-			Business reward = UserData.current.GetBusinessFromBusinessData(businessToCollect);
-			return DataManager.instance.uiLocalizationSettings.goalBusinessToCollectFrom.FormatLocalized(reward.GetDisplayName());
+			Business business = UserData.current.GetBusinessFromBusinessData(businessToCollect);
+			return DataManager.instance.uiLocalizationSettings.goalBusinessToCollectFrom.FormatLocalized(business.GetDisplayName());
 		}
 		else if (businessToOwn != null)
 			return DataManager.instance.uiLocalizationSettings.goalBusinessToOwn.FormatLocalized(businessToOwn.displayName);

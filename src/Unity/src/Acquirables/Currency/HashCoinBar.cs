@@ -12,8 +12,8 @@ public class HashCoinBar : MonoBehaviour, ILootTarget
 
     public void UpdateHud()
     {
-        double promotionalApples = UserData.current.GetCurrencyQuantityWithOffset(UserData.Currency.HashCoins);
-        _hashCoinAmount.text = ((long)promotionalApples).ToString();
+        double hashCoins = UserData.current.GetCurrencyQuantityWithOffset(UserData.Currency.HashCoins);
+        _hashCoinAmount.text = ((long)hashCoins).ToString();
 
         if (!_addHashCoinsButton.activeSelf && Singleton<DataManager>.instance.coreConfigurationData.CanHudButtonBeEnabled(ScreenID.Store))
         {

@@ -17,9 +17,9 @@ public class TradeRewardBusinessCardDisplay : NonInteractableBusinessCardDisplay
 
     public override void Setup(ICardDisplayData cardDisplayData)
     {
-        var tradeData = cardDisplayData as CardData;
+        var cardData = cardDisplayData as CardData;
 
-        _businessData = Singleton<DataManager>.instance.GetBusinessDataFromCardType(tradeData.cardType);
+        _businessData = Singleton<DataManager>.instance.GetBusinessDataFromCardType(cardData.cardType);
         _business = UserData.current.GetBusinessFromBusinessData(_businessData);
 
         _businessIcon.sprite = _businessData.upgradeCardData.icon;

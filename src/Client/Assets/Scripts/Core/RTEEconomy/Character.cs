@@ -236,9 +236,9 @@ public class Character : GSObject, INotifyPropertyChanged, IEconomyBindingProvid
 
             if( BusinessInfluence.All == _characterDataCache.businessInfluence )
             {
-                foreach( Business gameLevelInfo in UserData.current.businesses )
+                foreach( Business business in UserData.current.businesses )
                 {
-                    gameLevelInfo.UpdateUpgradeMultipliers();
+                    business.UpdateUpgradeMultipliers();
                 }
             }
             else if( BusinessInfluence.One == _characterDataCache.businessInfluence )

@@ -107,17 +107,16 @@ public class EconomyService : MonoBehaviour, IRawhideEquationContext {
             return;
         }
 
-        var kernals = new List<List<IEconomyBindingProvider>>();
-        foreach (var kernal in _bindingListeners) {
-            if (kernal.Key.All(listenerList => _main._economyProviders.Values.Contains(listenerList))) {
-                Action<List<IEconomyBindingProvider>> moved = kernal.Value;
-                moved(kernal.Key);
+        var boundKeys = new List<List<IEconomyBindingProvider>>();
+        foreach (var listener in _bindingListeners) {
+            if (listener.Key.All(provider => _main._economyProviders.Values.Contains(provider))) {
+                listener.Value(listener.Key);
 
-                kernals.Add(kernal.Key);
+                boundKeys.Add(listener.Key);
             }
         }
-        foreach (var kernal in kernals) {
-            _bindingListeners.Remove(kernal);
+        foreach (var key in boundKeys) {
+            _bindingListeners.Remove(key);
         }
     }
 

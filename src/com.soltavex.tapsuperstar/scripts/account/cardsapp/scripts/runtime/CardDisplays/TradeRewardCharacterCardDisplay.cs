@@ -17,9 +17,9 @@ public class TradeRewardCharacterCardDisplay : NonInteractableCharacterCardDispl
 
     public override void Setup(ICardDisplayData cardDisplayData)
     {
-        var tradeData = cardDisplayData as CardData;
+        var cardData = cardDisplayData as CardData;
 
-        _characterData = Singleton<DataManager>.instance.GetCharacterDataFromCardType(tradeData.cardType);
+        _characterData = Singleton<DataManager>.instance.GetCharacterDataFromCardType(cardData.cardType);
         _character = UserData.current.GetCharacterFromCharacterData(_characterData);
         _characterImage.sprite = _characterData.cardSprite;
         _nameText.text = _characterData.displayName.ToUpper();
