@@ -17,7 +17,6 @@ public class GameController : BaseGameController
     #region Fields
     private IntroSequence _introSequence;
     private bool _introSequenceActive;
-    private static GameController _activeController;
     #endregion
 
     #region Properties
@@ -29,8 +28,7 @@ public class GameController : BaseGameController
     {
         base.Awake();
 
-        if (_activeController != null && _activeController != this) { return; }
-        _activeController = this;
+        if (instance != this) { return; }
 
         GenericStore.instance.AddStoreService(new BackendServiceCallStoreWrapper());
         GenericStore.instance.AddStoreService(new LocalStoreService(null));
