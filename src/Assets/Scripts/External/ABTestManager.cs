@@ -60,7 +60,13 @@ public class ABTestManager
     public bool IsAssetInLoadedABTests ( string asset )
     {
         asset = Path.GetFileName(asset);
-        return _initialized && string.IsNullOrEmpty(_allAssetNames.Find((x) => x == asset || Path.GetFileNameWithoutExtension(x) == asset) ) == false;
+        return _initialized && string.IsNullOrEmpty(_allAssetNames.Find((x) => IsPathOfAsset(x, asset)) ) == false;
+    }
+
+    // The asset path names the asset by its file name, with or without the extension.
+    private static bool IsPathOfAsset ( string path, string asset )
+    {
+        return Path.GetFileName(path) == asset || Path.GetFileNameWithoutExtension(path) == asset;
     }
 
     public T LoadFromABTest<T> ( string asset ) where T : UnityEngine.Object
@@ -71,7 +77,7 @@ public class ABTestManager
 
         foreach( var bundle in _abTests )
         {
-            var assetPath = Array.Find(bundle.GetAllAssetNames(), (x) => Path.GetFileName(x) == asset || Path.GetFileNameWithoutExtension(x) == asset);
+            var assetPath = Array.Find(bundle.GetAllAssetNames(), (x) => IsPathOfAsset(x, asset));
             if( string.IsNullOrEmpty(assetPath) == false )
                 return bundle.LoadAsset<T>(assetPath);
         }
@@ -86,7 +92,7 @@ public class ABTestManager
 
         foreach( var bundle in _abTests )
         {
-            var assetPath = Array.Find(bundle.GetAllAssetNames(), (x) => Path.GetFileName(x) == asset || Path.GetFileNameWithoutExtension(x) == asset);
+            var assetPath = Array.Find(bundle.GetAllAssetNames(), (x) => IsPathOfAsset(x, asset));
             if( string.IsNullOrEmpty(assetPath) == false )
                 return bundle.LoadAsset(assetPath);
         }
@@ -101,7 +107,7 @@ public class ABTestManager
 
         foreach( var bundle in _abTests )
         {
-            var assetPath = Array.Find(bundle.GetAllAssetNames(), (x) => Path.GetFileName(x) == asset || Path.GetFileNameWithoutExtension(x) == asset);
+            var assetPath = Array.Find(bundle.GetAllAssetNames(), (x) => IsPathOfAsset(x, asset));
             if( string.IsNullOrEmpty(assetPath) == false )
                 return bundle.LoadAssetAsync<T>(assetPath);
         }
@@ -116,7 +122,7 @@ public class ABTestManager
 
         foreach( var bundle in _abTests )
         {
-            var assetPath = Array.Find(bundle.GetAllAssetNames(), (x) => Path.GetFileName(x) == asset || Path.GetFileNameWithoutExtension(x) == asset);
+            var assetPath = Array.Find(bundle.GetAllAssetNames(), (x) => IsPathOfAsset(x, asset));
             if( string.IsNullOrEmpty(assetPath) == false )
 				return bundle.LoadAssetAsync(assetPath);
         }
