@@ -227,16 +227,7 @@ namespace SoltaVex.Screens
 
 			Vector3 contentPosition = _screenScroller.content.InverseTransformPoint(Core.RectTransformExtensions.GetWorldRect(go.transform as RectTransform).center);
 
-			if (_scrollingCoroutine != null)
-			{
-				StopCoroutine(_scrollingCoroutine);
-				_scrollingCoroutine = null;
-				if (_scrollCompleteCallback != null)
-				{
-					_scrollCompleteCallback();
-					_scrollCompleteCallback = null;
-				}
-			}
+			StopFrameScroll();
 
 			yield return StartCoroutine(ScrollToCenter(contentPosition));
 		}
@@ -245,16 +236,7 @@ namespace SoltaVex.Screens
 		{
 			SequenceService.instance.delaySequence = true;
 
-			if (_scrollingCoroutine != null)
-			{
-				StopCoroutine(_scrollingCoroutine);
-				_scrollingCoroutine = null;
-				if (_scrollCompleteCallback != null)
-				{
-					_scrollCompleteCallback();
-					_scrollCompleteCallback = null;
-				}
-			}
+			StopFrameScroll();
 
 			Vector3 contentPosition = _screenScroller.content.InverseTransformPoint(gameObject.transform.position);
 
@@ -268,6 +250,21 @@ namespace SoltaVex.Screens
 			return _scrollingCoroutine;
 		}
 		
+		// Stops a frame scroll that is still running, and calls its completion as though it had ended.
+		private void StopFrameScroll()
+		{
+			if (_scrollingCoroutine != null)
+			{
+				StopCoroutine(_scrollingCoroutine);
+				_scrollingCoroutine = null;
+				if (_scrollCompleteCallback != null)
+				{
+					_scrollCompleteCallback();
+					_scrollCompleteCallback = null;
+				}
+			}
+		}
+
 		private IEnumerator ScrollToCenter(Vector2 contentPosition, Action onScrollComplete = null)
 		{
 			Vector2 target = contentPosition + _screenScroller.viewport.rect.center;
