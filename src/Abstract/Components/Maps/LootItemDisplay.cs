@@ -99,8 +99,6 @@ public class LootItemDisplay:MonoBehaviour
         
         _collectionCoroutine = null;
         InvokeOnCollected();
-        _target = null;
-        _onCollected = null;
         this.gameObject.Recycle();
     }
 
