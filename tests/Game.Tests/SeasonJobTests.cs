@@ -111,6 +111,8 @@ public class SeasonJobTests
 		Assert.DoesNotContain("CarWashBusiness", map);
 		Assert.Matches("OilRefineryBusiness\\(Clone\\)[^>]*?BuyButton \\[Image, Button\\] interactable=false[^>]*?_buyingCostText \\[TextMeshProUGUI\\] text=\"2500\"", map);
 		Assert.Matches("ScrapYardBusiness\\(Clone\\)[^>]*?BuyButton \\[Image, Button\\] interactable=true[^>]*?_buyingCostText \\[TextMeshProUGUI\\] text=\"150\"", map);
+		// The camera crew, sent anew at the season's start, stays on the new map.
+		Assert.Contains("LiquorAdCameraCrew(Clone)", map);
 		// The new season's goals count from its own play: the bought Scrap Yard and one more customer.
 		Assert.Contains("_progressText [TextMeshProUGUI] text=\"0/40\"", end);
 		Assert.Contains("_progressText [TextMeshProUGUI] text=\"2/40\"", After(output, "list ScreenManager/MapScreen/GoalDisplay/EasyGoal"));

@@ -22,6 +22,6 @@ public class LiquorAdCameraCrew : MonoBehaviour
 
   private void OnDestroy()
   {
-    _controller.OnCameraCrewDestroyed();
+    _controller.OnCameraCrewDestroyed(this);
   }
 }

@@ -48,9 +48,11 @@ public class LiquorAdController : MonoBehaviour, IVideoAdHandler, IRewardedVideo
     if (parent != null) { _cameraCrewParents.Remove(parent); }
   }
 
-  public void OnCameraCrewDestroyed()
+  public void OnCameraCrewDestroyed(LiquorAdCameraCrew cameraCrew)
   {
-    RemoveCameraCrew();
+    if (cameraCrew == _currentCameraCrew) {
+      RemoveCameraCrew();
+    }
   }
 
   public void OnCameraCrewPressed()
