@@ -50,6 +50,10 @@ public class StartTests
 		Assert.DoesNotContain("Amount [TextMeshProUGUI] text=\"50 ", output);
 		Assert.Matches("Amount \\[TextMeshProUGUI\\] text=\"[0-9]+ ", output);
 		Assert.DoesNotContain("NextButton", output);
+
+		// A plain dictionary in a list keeps its values through a save and a load.
+		PlayerRun.ChangeSave(save, userData => userData.SetListProperty("plain", new List<Dictionary<string, object>> { new Dictionary<string, object> { { "amount", 5L } } }));
+		PlayerRun.ChangeSave(save, userData => Assert.Equal(5L, userData.GetListProperty<Dictionary<string, object>>("plain")[0]["amount"]));
 	}
 
 	[Fact]

@@ -177,6 +177,25 @@ namespace SoltaVex.GenericStore
                             value = Enum.Parse(enumType, enumValue)
                         };
                     }
+                    // A plain object or dictionary, as SerializeObject and Serialize write it: its values by name, set as an object's are
+                    else
+                    {
+                        GSObject plainObject = new GSObject();
+                        foreach(object key in dictionary.Keys)
+                        {
+                            _propertiesToSet.Add(new PropertyAssignment
+                            {
+                                propertyOrField = (string)key,
+                                target = plainObject,
+                                value = Deserialize(dictionary[key] as JsonData)
+                            });
+                        }
+
+                        return new ReferenceOrValue()
+                        {
+                            value = plainObject.data
+                        };
+                    }
                 }
             }
             else if(data.IsArray)
