@@ -45,7 +45,7 @@ using TMPro;
 
     public void HandleTradingButtonPressed()
     {
-        if(_spawningTimerRequest.remainingTime == TimeSpan.Zero && !_isTrading)
+        if(_spawningTimerRequest != null && _spawningTimerRequest.remainingTime == TimeSpan.Zero && !_isTrading)
         {
             ScreenManager.instance.ShowDialogAsync<TradingDialog>("TradingDialog", true, false, (dialog) =>
             {
@@ -89,7 +89,7 @@ using TMPro;
     {
         if (_notificationsPanel == null) { return; }
 
-        bool hasNotification = _spawningTimerRequest.remainingTime == TimeSpan.Zero && !_isTrading;
+        bool hasNotification = _spawningTimerRequest != null && _spawningTimerRequest.remainingTime == TimeSpan.Zero && !_isTrading;
 
         if (hasNotification != _notificationsPanel.IsNotificationRegistered(_speechBubbleButton))
         {
